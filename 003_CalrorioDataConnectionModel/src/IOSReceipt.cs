@@ -1,0 +1,10 @@
+namespace Calrorio.DataConnection.Model
+{
+	/// <summary>
+	/// Holds an iOS receipt as one payload string.
+	/// </summary>
+	public class IOSReceipt
+	{
+		public string Payload;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Calrorio.DataConnection.Presenter {
+    /// <summary>
+    /// The list of Badge models.
+    /// </summary>
+    public class Badges : UIModel, IUIModelList<Badge> {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Calrorio.DataConnection.Presenter {
+
+    /// <summary>
+    /// The list of FAQ categories.
+    /// </summary>
+    public class Faq : UIModel, IUIModelList<FaqCategory> {
+
+    }
+
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Calrorio.DataConnection.Presenter {
+
+	[AddComponentMenu("Presenter/Preferred Height Presenter")]
+	public class PreferredHeightPresenter : Presenter {
+
+		[PresenterProperty(PresenterProperty.PropertyType.Float)]
+		public PresenterProperty heightSource;
+    /// <summary>
+    /// Writes the value into both the rect height and the LayoutElement, so both fixed and
+    /// layout-driven parents follow it.
+    /// </summary>
+    public override void AddStateChangedAction() { }
+    public override PresenterProperty GetSourceProperty() {
+			return heightSource;
+		}
+		protected override void UIRefreshDerived() {
+			
+			
+			RectTransform rectTransform = this.transform.GetComponent<RectTransform>();
+			LayoutElement layoutElement = this.transform.GetComponent<LayoutElement>();
+			if (rectTransform != null) {
+				rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, GetPropertyValue<float>());
+			}
+			if (layoutElement != null) {
+				layoutElement.preferredHeight = GetPropertyValue<float>();
+			}
+		}
+	}
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+
+namespace Calrorio
+{
+    public class DatePicker : MonoBehaviour
+    {
+        /// <summary>
+        /// Defaults to today, read when the component is created.
+        /// </summary>
+        int selectedYear = DateTime.Now.Year;
+        int selectedMonth = DateTime.Now.Month;
+        int selectedDay = DateTime.Now.Day;
+
+        public Transform mWeekDaysPanel;
+        public ToggleGroup mDaysPanel;
+        public GameObject mWeekDayItemPrefab;
+        public GameObject mWeekPanelPrefab;
+        public Toggle mDayItemPrefab;
+        public Toggle mFaultDayItemPrefab;
+        public Button mNextButton;
+        public Button mPrevButton;
+        public Text mResult;
+
+        public DateTime GetSelectedDate()
+        {
+            return new DateTime(selectedYear, selectedMonth, selectedDay);
+        }
+
+        /// <summary>
+        /// The day is clamped to the month's length when the grid is rebuilt, so 2024, 2, 31 shows
+        /// as 29 February.
+        /// </summary>
+        public void SetDate(int year, int month, int day)
+        {
+            selectedMonth = month;
+            selectedDay = day;
+            selectedYear = year;
+            SetDateUI();
+        }
+
+        void Start()
+        {
+            // DayNames always starts at Sunday, whatever the culture's first weekday, so headers
+            // line up with the grid only when the week starts on Sunday.
+            foreach (var item in DateTimeFormatInfo.CurrentInfo.DayNames)
+            {
+                var weekday = Instantiate(mWeekDayItemPrefab, mWeekDaysPanel);
+                var weekdayText = weekday.GetComponentInChildren<Text>();
+                weekdayText.text = item;
+            }
+
+            SetDateUI();
+
+            // Paging keeps the day number; SetDateUI clamps it, so 31 January goes to 28 or 29
+            // February.
+            mNextButton.onClick.AddListener(() => {
+                selectedMonth++;
+                if (selectedMonth > 12)
+                {
+                    selectedMonth = 1; selectedYear++;
+                }
+                SetDateUI();
+            });
+
+            mPrevButton.onClick.AddListener(() => {
+                selectedMonth--;
+                if (selectedMonth < 1)
+                {
+                    selectedMonth = 12; selectedYear--;
+                }
+                SetDateUI();
+            });
+        }
+
+
+        private void UpdateResult()
+        {
+            mResult.text = new DateTime(selectedYear, selectedMonth, selectedDay).ToString("d");
+        }
+
+        private void SetDateUI()
+        {
+            //clear 
+            foreach (var item in mDaysPanel.transform)
+            {
+                // Destroy takes effect at the end of the frame, so old rows stay as children while
+                // new ones are added.
+                if (item is Transform child)
+                    Destroy(child.gameObject);
+            }
+
+            var firstDayOfWeek = DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek;
+
+            //get date range
+            int dayInMonth = DateTime.DaysInMonth(selectedYear, selectedMonth);
+            if (selectedDay > dayInMonth)
+                selectedDay = dayInMonth;
+
+            //create 
+            var dayPanel = Instantiate(mWeekPanelPrefab, mDaysPanel.transform);
+
+            //fill start
+            var firstMonthDay = new DateTime(selectedYear, selectedMonth, 1);
+            // Blank cells before day 1. When day 1 falls on the first weekday this gives 7, not 0:
+            // one whole blank row, and day 1 then opens a new row.
+            int fillStart = (int)firstMonthDay.DayOfWeek > (int)firstDayOfWeek ? (int)firstMonthDay.DayOfWeek - (int)firstDayOfWeek : (int)firstMonthDay.DayOfWeek + 7 - (int)firstDayOfWeek;
+            for (int i = 1; i <= fillStart; i++)
+            {
+                var dayPrefab = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
+                    .GetComponent<Toggle>();
+                dayPrefab.interactable = false;
+            }
+
+            for (int i = 1; i <= dayInMonth; i++)
+            {
+                var day = new DateTime(selectedYear, selectedMonth, i);
+                // Each week starts a new row panel at the culture's first weekday.
+                if (day.DayOfWeek == firstDayOfWeek)
+                {
+                    //new row
+                    dayPanel = Instantiate(mWeekPanelPrefab, mDaysPanel.transform);
+                }
+
+
+                var dayPrefab = Instantiate(mDayItemPrefab, dayPanel.transform).GetComponent<Toggle>();
+                dayPrefab.interactable = true;
+                dayPrefab.group = mDaysPanel;
+                dayPrefab.isOn = i == selectedDay;
+                // The toggle group turns the old day off and this one on, so only the on event
+                // updates the selection.
+                dayPrefab.onValueChanged.AddListener((value) => {
+                    if (value)
+                    {
+                        selectedDay = day.Day;
+                        UpdateResult();
+                    }
+                });
+                var dayText = dayPrefab.GetComponentInChildren<Text>();
+                dayText.text = i + "";
+
+            }
+
+            //fill end
+            var lastMonthDay = new DateTime(selectedYear, selectedMonth, dayInMonth);
+            // Ranges 1 to 7, and the loop adds one fewer cell, so 0 to 6 blanks complete the last
+            // row; a month ending on the last weekday gets none.
+            int fillEnd = (int)lastMonthDay.DayOfWeek < (int)firstDayOfWeek ? (int)firstDayOfWeek - (int)lastMonthDay.DayOfWeek : (int)firstDayOfWeek - (int)lastMonthDay.DayOfWeek + 7;
+            for (int i = 1; i < fillEnd; i++)
+            {
+                var dayPrefab = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
+                    .GetComponent<Toggle>();
+                dayPrefab.interactable = false;
+            }
+
+            UpdateResult();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+namespace HSVPicker
+{
+    public class HSVChangedEvent : UnityEvent<float, float, float> { };
+}
