@@ -1,6 +1,6 @@
 using System;
 using Calrorio.DataConnection.Model;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 
 namespace Calrorio.DataConnection.API
 {

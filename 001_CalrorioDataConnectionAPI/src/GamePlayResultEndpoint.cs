@@ -4,11 +4,11 @@ using System.Linq;
 using Calrorio.DataConnection.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 
 namespace Calrorio.DataConnection.API
 {
-    class GamePlayResultEndpoint : IMultipleSendEndpoint<GamePlayResult>
+    class GamePlayResultEndpoint : IMultipleSendEndpoint<GamePlayResult>, Endpoint<GamePlayResult>
     {
 
         public void GetLatestUpdate(Action<DateTime> callback, ErrorMessage errorCallback)
@@ -35,7 +35,7 @@ namespace Calrorio.DataConnection.API
                 // With no linked children, no request is sent, so this gives exactly one empty
                 // callback. It reports Lang.nl, not the requested language.
                 if (ids.Length == 0)
-                    callback(new GamePlayResult[0], Lang.nl);
+                    callback(new GamePlayResult[0], Lang.en);
             }
         }
 

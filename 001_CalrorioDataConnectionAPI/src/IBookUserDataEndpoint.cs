@@ -1,6 +1,6 @@
 using Calrorio.DataConnection.Model;
 using System;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 namespace Calrorio.DataConnection.API
 {
     public interface IBookUserDataEndpoint

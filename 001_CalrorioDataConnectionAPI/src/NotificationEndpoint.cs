@@ -1,7 +1,7 @@
 using Calrorio.DataConnection.Model;
 using Newtonsoft.Json;
 using System;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 
 
 namespace Calrorio.DataConnection.API

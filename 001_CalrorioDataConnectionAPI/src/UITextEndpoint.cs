@@ -1,0 +1,28 @@
+using Calrorio.DataConnection.Model;
+using Newtonsoft.Json;
+using System;
+
+namespace Calrorio.DataConnection.API
+{
+    /// <summary>
+    /// The server's UI texts: each item's id is the text key and value the text.
+    /// </summary>
+    class UITextEndpoint : Endpoint<UIText>
+    {
+        public void GetItems(Action<UIText[], Translations.Lang> callback, ErrorMessage errorCallback, Translations.Lang language)
+        {
+            APIRequestHandler.SendApiCall(new APIRequest()
+            {
+                path = "uiTexts",
+                query = APIRequest.LANGUEGEQUERY + "=" + language,
+                apiCallback = (apiResponseBody) => callback(JsonConvert.DeserializeObject<UIText[]>(apiResponseBody), language),
+                errorCallback = errorCallback
+            });
+        }
+
+        public void GetLatestUpdate(Action<DateTime> callback, ErrorMessage errorCallback)
+        {
+            SimpleEndpoints.GetLatestUpdate("uiTexts", callback, errorCallback);
+        }
+    }
+}
