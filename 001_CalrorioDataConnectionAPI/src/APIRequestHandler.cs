@@ -66,7 +66,7 @@ namespace Calrorio.DataConnection.API
         readonly SortedSet<APIRequest> sortedrequests = new SortedSet<APIRequest>();
         static APIRequestHandler Instance;
 
-        internal static readonly string APIBASE = Environment.GetEnvironmentVariable("CALRORIO_MOCK_API_BASE") ?? "https://requestbin.example";
+        internal static string APIBASE => Environment.GetEnvironmentVariable("CALRORIO_MOCK_API_BASE") ?? "https://requestbin.example";
         internal static readonly string MOBILE = "mobile/";
         static readonly string OAUTH = "oauth/";
         static readonly string MOBILECLIENTSECRET = "YOUR_CLIENT_SECRET";
@@ -182,7 +182,7 @@ namespace Calrorio.DataConnection.API
             string userInfo = responseObject["user"]?.ToString();
             return (access_token, refresh_token, userInfo);
         }
-        internal static readonly string REALAPIBASE = Environment.GetEnvironmentVariable("CALRORIO_API_BASE") ?? "https://api.example/api/";
+        internal static string REALAPIBASE => Environment.GetEnvironmentVariable("CALRORIO_API_BASE") ?? "https://api.example/api/";
         /// <summary>
         /// time counts retries: a 5xx response is resent up to three more times, so four attempts
         /// in all.

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Calrorio.Tests.Helpers
+{
+    /// <summary>Gives each test a clean engine: no objects, a fresh persistentDataPath.</summary>
+    public abstract class EngineTest : IDisposable
+    {
+        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "calrorio-tests", Guid.NewGuid().ToString("N"));
+
+        protected EngineTest()
+        {
+            Host.Clear();
+            Application.persistentDataPath = DataPath;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        /// <summary>Runs frames until the condition holds; fails the test when it does not.</summary>
+        protected static void Pump(Func<bool> condition, double seconds = 20)
+        {
+            Assert.True(Host.RunUntil(condition, seconds), "timed out waiting for the frames");
+        }
+
+        public virtual void Dispose()
+        {
+            Host.Clear();
+        }
+    }
+}
