@@ -5,8 +5,6 @@ using Calrorio.DataConnection.Model;
 using Newtonsoft.Json;
 using System.Linq;
 using System.IO;
-using Calrorio.DataConnection.Util;
-using UB= UnityEngine.Calrorio;
 
 namespace Calrorio.DataConnection.LocalDb
 {

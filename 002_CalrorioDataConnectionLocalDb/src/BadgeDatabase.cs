@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Calrorio.DataConnection.API;
 using Calrorio.DataConnection.Model;
-using UnityEngine.Calrorio;
 using Endpoint = Calrorio.DataConnection.API;
 using System.Linq;
 

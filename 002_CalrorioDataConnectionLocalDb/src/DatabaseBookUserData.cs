@@ -71,7 +71,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.Ready)
+            if (state == TableState.Downloaded)
             {
                 SendOneTimeNotification(state);
                 

@@ -4,7 +4,7 @@ using System.Linq;
 using Calrorio.DataConnection.API;
 using Calrorio.DataConnection.Model;
 using Newtonsoft.Json;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 using ErrorMessage = Calrorio.DataConnection.API.ErrorMessage;
 
 namespace Calrorio.DataConnection.LocalDb
@@ -66,7 +66,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.UpToDate)
+            if (state == TableState.Downloaded)
             {
                 SendOneTimeNotification(state);
                 return;
@@ -160,7 +160,7 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 mState.UpdateRequestSent();
                 // Only the English list is requested, whatever language the caller uses.
-                mEndpoint.GetItems(DataArrived, OnErrorRecived, Lang.English);
+                mEndpoint.GetItems(DataArrived, OnErrorRecived, Lang.en);
             }
             else
             {
@@ -279,7 +279,7 @@ namespace Calrorio.DataConnection.LocalDb
 
         public Notification[] SelectItems(Func<Notification, bool> predictate, Func<Notification, int> orderPredictate)
         {
-            return SelectItems(predictate, orderPredictate, Lang.English);
+            return SelectItems(predictate, orderPredictate, Lang.en);
         }
 
         public Notification[] SelectItems(Func<Notification, bool> predictate, Func<Notification, int> orderPredictate,

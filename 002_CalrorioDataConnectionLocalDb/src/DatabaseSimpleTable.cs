@@ -4,7 +4,7 @@ using System.Linq;
 using Calrorio.DataConnection.API;
 using Calrorio.DataConnection.Model;
 using Newtonsoft.Json;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 using ErrorMessage = Calrorio.DataConnection.API.ErrorMessage;
 
 namespace Calrorio.DataConnection.LocalDb
@@ -13,7 +13,7 @@ namespace Calrorio.DataConnection.LocalDb
     /// Holds one list of items from the server, fully replaced on each download, with no language
     /// split.
     /// </summary>
-    public class DatabaseSimpleTable<T> : DatabaseTableBase<T>, IDataProviderSimple<T>
+    public class DatabaseSimpleTable<T> : DatabaseTableBase<T>, IDataProviderSimple<T>, IDatabaseManagable
     {
         protected override SavableDatabaseBase mDatabase => database;
 
@@ -62,7 +62,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.UpToDate)
+            if (state == TableState.Downloaded)
             {
                 SendOneTimeNotification(state);
                 return;
@@ -116,7 +116,7 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 mState.UpdateRequestSent();
                 // The English list is always requested; SetData ignores the language anyway.
-                mEndpoint.GetItems(DataArrived, OnErrorRecived, Lang.English);
+                mEndpoint.GetItems(DataArrived, OnErrorRecived, Lang.en);
             }
         }
 

@@ -125,7 +125,7 @@ namespace Calrorio.DataConnection.LocalDb
                 mState = State.NeedsUpdate;
                 foreach (var connectedState in connectedStates)
                 {
-                    RefreshReqested?.Invoke();
+                    connectedState.RefreshReqested?.Invoke();
                 }
             }
         }

@@ -7,9 +7,8 @@ using UnityEngine;
 
 namespace Calrorio.DataConnection.LocalDb
 {
-    public enum UsertableInnerState { NotLoggedIn, LogintSent, Online_LoggedIn, Local_LoggedIn, TokenUpdateSent, TokenArrived };
 
-    public class DatabaseUserTable : DatabaseTableBase<User>, IUserProvider
+    public class DatabaseUserTable : DatabaseTableBase<User>, IUserProvider, IDatabaseManagable
     {
         public event Action<UsertableInnerState> InnerStateChanged;
 
@@ -241,7 +240,7 @@ namespace Calrorio.DataConnection.LocalDb
         {
             var state = GetStateAndLoadOfflineIfNeeded();
 
-            if(activeUser.IsLoggedIn() && state == TableState.UpToDate) // fine as it is
+            if(activeUser.IsLoggedIn() && state == TableState.Downloaded) // fine as it is
             {
                 SendOneTimeNotification(state);
                 return;

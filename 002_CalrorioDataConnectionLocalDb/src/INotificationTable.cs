@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Calrorio.DataConnection.Model;
-using Translations;
+using static Calrorio.DataConnection.Translations;
 
 namespace Calrorio.DataConnection.LocalDb
 {
