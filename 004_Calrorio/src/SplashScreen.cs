@@ -38,6 +38,10 @@ public class SplashScreen : MonoBehaviour
         global::System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = global::System.Globalization.CultureInfo.CreateSpecificCulture(culture);
         global::System.Globalization.CultureInfo.CurrentUICulture = global::System.Globalization.CultureInfo.CreateSpecificCulture(culture);
         global::System.Globalization.CultureInfo.CurrentCulture = global::System.Globalization.CultureInfo.CreateSpecificCulture(culture);
+        // The tables are started once, before their first use here and in the loader, and
+        // saved when the app quits.
+        DatabaseTables.Initialize();
+        PresenterNavigator.EventApplicationQuit += DatabaseTables.SaveToDisk;
     }
     // Called by Unity when this is loaded as a part of the main app
     void Start()

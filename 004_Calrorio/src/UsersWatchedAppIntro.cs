@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System;
-using Calrorio.Q;
-
 /// <summary>
 /// Unity's serializer needs this attribute and public fields.
 /// </summary>

@@ -1,5 +1,4 @@
 using Calrorio.App.UI;
-using Calrorio.Data.Model;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using Calrorio.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Builder;
-
 using Xml;
 
 namespace Calrorio

@@ -18,7 +18,7 @@ namespace Calrorio.DataConnection
     public class TranslationManager : MonoBehaviour
     {
 
-        public static Translations.Lang defaultLang = Translations.Lang.English;
+        public static Translations.Lang defaultLang = Translations.Lang.en;
 
         public static TranslationManager Instance = null;
 
@@ -168,16 +168,16 @@ namespace Calrorio.DataConnection
             {
                 text += "\"" + translatedText.Key + "\"";
                 text += "\t";
-                if (translatedText.Value.ContainsKey(Translations.Lang.English))
+                if (translatedText.Value.ContainsKey(Translations.Lang.en))
                 {
-                    text += "\"" + translatedText.Value[Translations.Lang.English].Replace("\n", "\\n") + "\"";
+                    text += "\"" + translatedText.Value[Translations.Lang.en].Replace("\n", "\\n") + "\"";
                 }
                 else
                 {
                     text += "\"\"";
                 }
                 text += "\t";
-                var dbValue = DatabaseTables.textTable.GetById(translatedText.Key, Translations.Lang.English);
+                var dbValue = DatabaseTables.textTable.GetById(translatedText.Key, Translations.Lang.en);
                 if (dbValue != null)
                 {
                     text += "\"" + dbValue.value.Replace("\n", "\\n") + "\"";

@@ -1,4 +1,4 @@
-using Calrorio.Dataconnection.LocalDb;
+using Calrorio.DataConnection.LocalDb;
 using Xml;
 using UnityEngine.UI;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Calrorio.App.Services;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

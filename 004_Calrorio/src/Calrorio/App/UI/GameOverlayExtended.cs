@@ -6,7 +6,6 @@ namespace Calrorio.App.UI
     using Calrorio.DataConnection.Presenter;
     using Calrorio.DataConnection.Model;
     using Calrorio.App;
-    using Calrorio.App.GameLogic;
     /// <summary>
     /// Game overlay that adds a progress fill bar and follows the page's pause and resume events to
     /// hide and show the coloring book overlay.

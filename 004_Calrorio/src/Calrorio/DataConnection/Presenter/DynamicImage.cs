@@ -1,5 +1,4 @@
 using Calrorio.DataConnection.Model;
-using Calrorio.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

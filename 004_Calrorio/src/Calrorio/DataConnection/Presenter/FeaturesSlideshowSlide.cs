@@ -1,4 +1,3 @@
-using Calrorio.DataConnection.Load;
 using Calrorio.DataConnection.Model;
 
 namespace Calrorio.DataConnection.Presenter

@@ -1,7 +1,6 @@
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Presenter.CustomScripts;
 using Calrorio.Main;
-using Calrorio.Utils;
 using UnityEngine;
 
 namespace Calrorio.DataConnection.Presenter {
@@ -39,12 +38,12 @@ namespace Calrorio.DataConnection.Presenter {
         /// </summary>
         public static void SetFirstScreen(LoginState loginState) {
             switch (loginState) {
-                case LoginState.notLoggedIn:
-                    firstScreenIndex = 1;
+                case LoginState.LoginNeeded:
+                    firstScreenIndex = 0;
                     loggedInChecked = true;
                     break;
-                case LoginState.loggedIn:
-                    firstScreenIndex = 0;
+                case LoginState.LoggedIn:
+                    firstScreenIndex = 1;
                     loggedInChecked = true;
                     break;
             }

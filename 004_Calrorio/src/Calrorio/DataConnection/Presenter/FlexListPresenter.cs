@@ -32,7 +32,7 @@ namespace Calrorio.DataConnection.Presenter {
         /// UIPresenter által hívott callback. Elkülöníti a visible/invisible elemeket, és kiszámolja a teljes méretet.
         /// </summary>
         /// <param name="uIModelList">UI elem listája</param>
-        public void GeneratePlaces(List<UIModel.IUIModel> uIModelList) {
+        public void GeneratePlaces(List<IUIModel> uIModelList) {
             realSize = uIModelList.Count;
             this.places.Clear();
             fullHeight = 0;

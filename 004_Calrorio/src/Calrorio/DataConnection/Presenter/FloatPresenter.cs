@@ -9,10 +9,10 @@ namespace Calrorio.DataConnection.Presenter {
     [AddComponentMenu("Presenter/Float Presenter")]
     public class FloatPresenter : Presenter {
 
-        [PresenterProperty(PresenterProperty.PropertyType.Float)]
-        public PresenterProperty floatSource;
+        [PresenterProperty(PresenterPropertyAttribute.PropertyType.Float)]
+        public PresenterPropertyProperty floatSource;
         public override void AddStateChangedAction() { }
-        public override PresenterProperty GetSourceProperty() {
+        public override PresenterPropertyProperty GetSourceProperty() {
             return floatSource;
         }
         protected override void UIRefreshDerived() {

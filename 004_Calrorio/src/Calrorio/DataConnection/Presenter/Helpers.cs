@@ -1,5 +1,4 @@
 using Calrorio.Main;
-using Calrorio.Utils;
 using UnityEngine;
 
 namespace Calrorio.DataConnection.Presenter {

@@ -13,10 +13,10 @@ namespace Calrorio.DataConnection.Presenter {
         /// <summary>
         /// The property is typed as Text but is read as a float.
         /// </summary>
-        [PresenterProperty(PresenterProperty.PropertyType.Text)]
-        public PresenterProperty floatSource;
+        [PresenterProperty(PresenterPropertyAttribute.PropertyType.Text)]
+        public PresenterPropertyProperty floatSource;
         public override void AddStateChangedAction() { }
-        public override PresenterProperty GetSourceProperty() {
+        public override PresenterPropertyProperty GetSourceProperty() {
             return floatSource;
         }
         protected override void UIRefreshDerived() {

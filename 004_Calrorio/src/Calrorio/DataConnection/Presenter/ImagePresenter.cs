@@ -9,8 +9,8 @@ namespace Calrorio.DataConnection.Presenter {
     public class ImagePresenter : Presenter {
     
 
-        [PresenterProperty(PresenterProperty.PropertyType.Image)]
-        public PresenterProperty imageField;
+        [PresenterProperty(PresenterPropertyAttribute.PropertyType.Image)]
+        public PresenterPropertyProperty imageField;
         /// <summary>
         /// Spinner shown while a download runs. It is created once, on the first download.
         /// </summary>
@@ -28,7 +28,7 @@ namespace Calrorio.DataConnection.Presenter {
         public string loadedImageUrl = "";
         public Davinci davinciQuerypart { get; private set; }
 
-        public override PresenterProperty GetSourceProperty() {
+        public override PresenterPropertyProperty GetSourceProperty() {
             return imageField;
         }
 

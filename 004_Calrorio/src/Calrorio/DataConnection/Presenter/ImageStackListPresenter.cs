@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Calrorio.DataConnection.ModelCreator;
 namespace Calrorio.DataConnection.Presenter {
 	/// <summary>
 	/// Reveals the items of listPresenter in batches: first showItemsFirst, then loadMoreItemCount
@@ -10,8 +9,8 @@ namespace Calrorio.DataConnection.Presenter {
 	/// </summary>
 	public class ImageStackListPresenter : Presenter {
 
-		[PresenterProperty(PresenterProperty.PropertyType.ListItem)]
-		public PresenterProperty field;
+		[PresenterProperty(PresenterPropertyAttribute.PropertyType.ListItem)]
+		public PresenterPropertyProperty field;
 		public RectTransform content;
 		public ListPresenter listPresenter;
 		public int showItemsFirst = 20;
@@ -22,7 +21,7 @@ namespace Calrorio.DataConnection.Presenter {
 		private int delayedRebuild;
 
 		public override void AddStateChangedAction() { }
-		public override PresenterProperty GetSourceProperty() {
+		public override PresenterPropertyProperty GetSourceProperty() {
 			return field;
 		}
 

@@ -6,8 +6,8 @@ namespace Calrorio.DataConnection.Presenter {
     [AddComponentMenu("Presenter/Image Stack Presenter")]
 
     public class ImageStackPresenter : Presenter {
-        [PresenterProperty(PresenterProperty.PropertyType.Image)]
-        public PresenterProperty imageField;
+        [PresenterProperty(PresenterPropertyAttribute.PropertyType.Image)]
+        public PresenterPropertyProperty imageField;
         
 
 
@@ -33,7 +33,7 @@ namespace Calrorio.DataConnection.Presenter {
         private void Awake() {
             image = GetComponent<Image>();
         }
-        public override PresenterProperty GetSourceProperty() {
+        public override PresenterPropertyProperty GetSourceProperty() {
             return imageField;
         }
         public override void AddStateChangedAction() { }

@@ -6,15 +6,15 @@ namespace Calrorio.DataConnection.Presenter {
 	[AddComponentMenu("Presenter/Interactable Presenter")]
 	public class InteractablePresenter : Presenter {
 
-		[PresenterProperty(PresenterProperty.PropertyType.Interactable)]
-		public PresenterProperty interactableSource;
+		[PresenterProperty(PresenterPropertyAttribute.PropertyType.Interactable)]
+		public PresenterPropertyProperty interactableSource;
 
 		/// <summary>
 		/// When true the button is enabled for a false value and disabled for a true one.
 		/// </summary>
 		public bool inverseValue = false;
 
-		public override PresenterProperty GetSourceProperty() {
+		public override PresenterPropertyProperty GetSourceProperty() {
 			return interactableSource;
 		}
 		public override void AddStateChangedAction() { }

@@ -1,5 +1,3 @@
-using Calrorio.DataConnection.Load;
-
 namespace Calrorio.DataConnection.Presenter
 {
     /// <summary>

@@ -6,10 +6,10 @@ namespace Calrorio.DataConnection.Presenter {
 	[UnityEngine.AddComponentMenu("Presenter/List Item Presenter")]
 	
 	public class ListItemPresenter : Presenter {
-		[PresenterProperty(PresenterProperty.PropertyType.ListItem)]
-		public PresenterProperty field;
+		[PresenterProperty(PresenterPropertyAttribute.PropertyType.ListItem)]
+		public PresenterPropertyProperty field;
 
-		public override PresenterProperty GetSourceProperty() {
+		public override PresenterPropertyProperty GetSourceProperty() {
 			return field;
 		}
 		public override void AddStateChangedAction() { }

@@ -38,7 +38,7 @@ namespace Calrorio.DataConnection.Presenter
                 else
                 {
                     // A table type with no remote mapping counts as loaded and ready right away.
-                    OnRefreshDatabaseTable(TableState.Untouched);
+                    OnRefreshDatabaseTable(TableState.Local);
                 }
             }
 
@@ -46,15 +46,15 @@ namespace Calrorio.DataConnection.Presenter
             {
                 switch (state)
                 {
-                    case TableState.Loaded:
-                    case TableState.Untouched:
+                    case TableState.Downloaded:
+                    case TableState.Local:
                         loaded = true;
                         ready = true;
                         eventOnReady?.Invoke(this);
                         break;
                     // A failed or unknown state still marks the table ready, so the overall wait
                     // finishes with loaded false instead of hanging.
-                    case TableState.NotLoaded:
+                    case TableState.ConnectionNeeded:
                     default:
                         loaded = false;
                         ready = true;

@@ -1,6 +1,5 @@
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
-using Calrorio.DataConnection.Save;
 using System;
 using static Calrorio.DataConnection.LocalDb.DatabaseTables;
 

@@ -6,8 +6,8 @@ namespace Calrorio.DataConnection.Presenter {
     /// Rendezni kell a ListItemPresenter-ek után, hogy azok előbb egy érvényes értéket kapjanak a listIndexes-be
     /// </summary>
     public class MoreItemPresenter : Presenter {
-        [PresenterProperty(PresenterProperty.PropertyType.ListItem)]
-        public PresenterProperty field;
+        [PresenterProperty(PresenterPropertyAttribute.PropertyType.ListItem)]
+        public PresenterPropertyProperty field;
         public ListPresenter listPresenter;
         public RectTransform scrollRect;
         public RectTransform content;
@@ -51,7 +51,7 @@ namespace Calrorio.DataConnection.Presenter {
         }
 
         public override void AddStateChangedAction() { }
-        public override PresenterProperty GetSourceProperty() {
+        public override PresenterPropertyProperty GetSourceProperty() {
             return field;
         }
 

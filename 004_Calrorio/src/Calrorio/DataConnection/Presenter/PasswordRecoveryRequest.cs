@@ -1,5 +1,4 @@
 using Calrorio.DataConnection.LocalDb;
-using Calrorio.DataConnection.Save;
 using System;
 using static Calrorio.DataConnection.LocalDb.DatabaseTables;
 

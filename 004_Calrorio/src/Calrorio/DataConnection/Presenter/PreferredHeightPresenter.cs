@@ -6,14 +6,14 @@ namespace Calrorio.DataConnection.Presenter {
 	[AddComponentMenu("Presenter/Preferred Height Presenter")]
 	public class PreferredHeightPresenter : Presenter {
 
-		[PresenterProperty(PresenterProperty.PropertyType.Float)]
-		public PresenterProperty heightSource;
+		[PresenterProperty(PresenterPropertyAttribute.PropertyType.Float)]
+		public PresenterPropertyProperty heightSource;
     /// <summary>
     /// Writes the value into both the rect height and the LayoutElement, so both fixed and
     /// layout-driven parents follow it.
     /// </summary>
     public override void AddStateChangedAction() { }
-    public override PresenterProperty GetSourceProperty() {
+    public override PresenterPropertyProperty GetSourceProperty() {
 			return heightSource;
 		}
 		protected override void UIRefreshDerived() {

@@ -12,6 +12,64 @@ using NaughtyAttributes;
 
 namespace Calrorio.DataConnection.Presenter
 {
+    /// <summary>
+    /// Base of every presenter: it reads one property of a query's result (GetSourceProperty) at
+    /// its list position (listIndexes) and shows it in UIRefreshDerived. listDepth is the list
+    /// level of the data it reads: 0 for the query's root, 1 for the items of a top-level list
+    /// (whose ListPresenter has listDepth 1), and so on.
+    /// </summary>
+    public abstract class Presenter : MonoBehaviour
+    {
+        [HideInInspector] public PresenterScreen screen;
+        [HideInInspector] public PresenterTab Tab;
+        [HideInInspector] public ListPresenter parentPresenter;
+        [HideInInspector] public List<int> listIndexes = new List<int>();
+        [HideInInspector] public bool preventUIRefresh = false;
+        public Action StateChangeCallback;
+
+        public abstract PresenterPropertyProperty GetSourceProperty();
+        public abstract void AddStateChangedAction();
+        protected abstract void UIRefreshDerived();
+
+        /// <summary>
+        /// Reads this query at the given list level or below; inclusive asks for exactly that
+        /// level (the lists built at that level).
+        /// </summary>
+        public virtual bool hasQuery(string queryMethodName, int depth, bool inclusive)
+        {
+            PresenterPropertyProperty source = GetSourceProperty();
+            if (source == null || source.queryMethodName != queryMethodName) return false;
+            return inclusive ? source.listDepth == depth : source.listDepth >= depth;
+        }
+
+        public virtual bool hasDepth(int depth)
+        {
+            PresenterPropertyProperty source = GetSourceProperty();
+            return source != null && source.listDepth == depth;
+        }
+
+        public void UIRefresh()
+        {
+            if (preventUIRefresh) return;
+            UIRefreshDerived();
+        }
+
+        public T GetPropertyValue<T>()
+        {
+            PresenterPropertyProperty source = GetSourceProperty();
+            if (source == null) return default;
+            return PresenterSourceManager.GetSourceData<T>(source.queryMethodName, listIndexes, source.fieldName);
+        }
+
+        /// <summary>
+        /// An action to run once the screen is displayed; none by default.
+        /// </summary>
+        public virtual UnityEngine.Events.UnityAction<PresenterScreen> GetScreenDisplayedAction()
+        {
+            return null;
+        }
+    }
+
     
     /// <summary>
     /// Only one palette is reachable through the static accessors: the first instance constructed.

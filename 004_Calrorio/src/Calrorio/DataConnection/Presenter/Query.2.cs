@@ -1,4 +1,3 @@
-using Calrorio.App.OS;
 using Calrorio.DataConnection.Presenter;
 using Calrorio.DataConnection.Presenter.CustomScripts;
 using System;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Calrorio.App.OS.Subscription;
 using Calrorio.DataConnection.Model;
 using Calrorio.DataConnection.LocalDb;
 

@@ -1,9 +1,4 @@
 using System.Collections.Generic ;
-using Calrorio.App.UI.Dialog ;
-using Calrorio.App.UI.Dashboard ;
-using Calrorio.App.UI.Dashboard.Animator ;
-using Calrorio.App.UI.Settings ;
-using Calrorio.App.UI.EditUser ;
 using Calrorio.DataConnection.LocalDb ;
 using Calrorio.DataConnection.Model ;
 using Calrorio.DataConnection.Presenter.CustomScripts ;

@@ -1,4 +1,3 @@
-using Calrorio.DataConnection.Load;
 using System.Collections.Generic;
 
 namespace Calrorio.DataConnection.Presenter

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Calrorio.Runtime.Tools;
-using Calrorio.Runtime.UI.UIView;
 using NativeGalleryNamespace;
 using SimpleFileBrowser;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Calrorio.App.Subscription;
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
 using NaughtyAttributes;

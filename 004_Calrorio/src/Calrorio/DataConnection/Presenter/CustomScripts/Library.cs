@@ -4,7 +4,7 @@ using Calrorio.DataConnection.Model;
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.App.UI.Screens;
 using System;
-using static Helpers;
+using static Calrorio.DataConnection.Presenter.Helpers;
 
 namespace Calrorio.DataConnection.Presenter.CustomScripts
 {
