@@ -91,6 +91,25 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void BookDownloadIsTheBookFolderPackedAsBkr()
+        {
+            byte[] Download()
+            {
+                BkrEndpoint.Remove("b1");
+                BkrEndpoint.StartDownloadBkr("b1");
+                Pump(() => !BkrEndpoint.IsDownloading("b1"));
+                byte[] bytes = null;
+                BkrEndpoint.GetResult("b1", d => bytes = d.data, (m, c) => Assert.Equal(ErrorCode.Unauthorized, c));
+                return bytes;
+            }
+            Assert.Null(Download());
+            Account((ok, fail) => Accounts.LoginWithAccessCode(ok, fail, "CLASS-MIA"));
+            using var unpacked = new System.IO.MemoryStream();
+            new System.IO.Compression.GZipStream(new System.IO.MemoryStream(Download()), System.IO.Compression.CompressionMode.Decompress).CopyTo(unpacked);
+            Assert.Contains("book.xml", System.Text.Encoding.Unicode.GetString(unpacked.ToArray()));
+        }
+
+        [Fact]
         public void ReadingSessionReturnsInTheChildsStatistics()
         {
             RegisterAdult();
