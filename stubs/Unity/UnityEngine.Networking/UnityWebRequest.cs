@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Networking: UnityWebRequest and its handlers over real HTTP
 // (HttpClient). A request completes in a later frame of UnityStub.Host, never inside
-// SendWebRequest; status code, headers, bytes and text as received.
+// SendWebRequest; status code, headers, bytes and text as received. A file: URL reads the file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -130,6 +130,13 @@ namespace UnityEngine.Networking
             var headers = new Dictionary<string, string>();
             try
             {
+                if (url != null && url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+                {
+                    body = await File.ReadAllBytesAsync(new Uri(url).LocalPath, cancel.Token);
+                    Interlocked.Add(ref received, body.Length);
+                    Host.Post(() => Finish(200, headers, body, null));
+                    return;
+                }
                 using var message = new HttpRequestMessage(new HttpMethod(method), url);
                 if (uploadHandler != null && uploadHandler.data != null)
                 {

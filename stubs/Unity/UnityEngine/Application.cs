@@ -10,7 +10,7 @@ using UnityStub;
 namespace UnityEngine
 {
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
+    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer, WSAPlayerX86, WSAPlayerX64, WSAPlayerARM }
     public enum SystemLanguage { English, Spanish, Dutch, German, French, Unknown }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
@@ -59,6 +59,12 @@ namespace UnityEngine
         public static event Action<bool> focusChanged;
         public static event Action quitting;
         public static event Action<string> deepLinkActivated;
+        public delegate void LowMemoryCallback();
+        public static event LowMemoryCallback lowMemory;
+        /// <summary>Set by the host: the permissions the user has granted.</summary>
+        public static UserAuthorization GrantedAuthorization { get; set; }
+        public static bool HasUserAuthorization(UserAuthorization mode) => (GrantedAuthorization & mode) != 0;
+        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { var op = new AsyncOperation(); op.Complete(); return op; }
         public static string absoluteURL => "";
         internal static void RaiseLog(string message, string stack, LogType type)
         {

@@ -27,7 +27,7 @@ namespace UnityEngine
         public Quaternion rotation { get => localRotation; set => localRotation = value; }
         public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 right => Vector3.right;
+        public Vector3 right { get => Vector3.right; set => localRotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
         public Vector3 up => Vector3.up;
         public Vector3 forward => Vector3.forward;
         public bool hasChanged { get; set; }
@@ -87,6 +87,7 @@ namespace UnityEngine
         public void Translate(float x, float y, float z) => localPosition += new Vector3(x, y, z);
         public void Rotate(Vector3 e) => localRotation = Quaternion.Euler(localRotation.eulerAngles + e);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis * angle);
         public void LookAt(Transform t) { }
         public Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) => Vector3.Scale(Inverse(lossyScale), p - position);

@@ -79,6 +79,7 @@ namespace UnityStub
             foreach (var b in behaviours) StepCoroutines(b, false);
             foreach (var b in behaviours) RunInvocations(b);
             foreach (var b in behaviours) if (b.isActiveAndEnabled && b.started) CallMessage(b, "LateUpdate", null);
+            UnityEngine.UI.CanvasUpdateRegistry.PerformUpdate();
             foreach (var b in behaviours) StepCoroutines(b, true);
 
             foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToList())
@@ -94,6 +95,7 @@ namespace UnityStub
                 UnityEngine.SceneManagement.SceneManager.activeScene = scene;
                 if (sceneHandlers.TryGetValue(scene, out var build)) Safe(build);
             }
+            Input.EndFrame();
             Time.time += FrameStep * Time.timeScale;
             Time.unscaledTime += FrameStep;
             Time.deltaTime = FrameStep * Time.timeScale;
