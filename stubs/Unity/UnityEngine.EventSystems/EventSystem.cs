@@ -27,43 +27,25 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public GameObject selectedObject { get => m_EventSystem?.currentSelectedGameObject; set => m_EventSystem?.SetSelectedGameObject(value); }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
-        public InputButton button { get; set; }
-        public bool dragging { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public Vector3 worldPosition { get; set; }
-        public Vector2 screenPosition { get; set; }
-        public bool isValid => gameObject != null;
     }
 
     public static class ExecuteEvents
@@ -78,9 +60,7 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(D<PointerEventData>(d));
         public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(D<PointerEventData>(d));
         public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(D<PointerEventData>(d));
-        public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop(D<PointerEventData>(d));
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
-        public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
         public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
 
         /// <summary>Calls the handler on every active, enabled component of the object that implements T; true if any did.</summary>
@@ -119,7 +99,7 @@ namespace UnityEngine.EventSystems
         }
         public int pixelDragThreshold { get; set; } = 10;
         public GameObject currentSelectedGameObject { get; private set; }
-        public bool alreadySelecting { get; private set; }
+        bool alreadySelecting;
         /// <summary>Set by the host: whether the pointer is over a UI object.</summary>
         public bool PointerOverGameObject { get; set; }
 
@@ -132,7 +112,6 @@ namespace UnityEngine.EventSystems
         {
             if (alreadySelecting || selected == currentSelectedGameObject) return;
             alreadySelecting = true;
-            ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.deselectHandler);
             currentSelectedGameObject = selected;
             ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
             alreadySelecting = false;
@@ -148,7 +127,7 @@ namespace UnityEngine.EventSystems
         {
             foreach (var g in (root == null ? FindObjectsOfType<Graphic>() : root.GetComponentsInChildren<Graphic>()).Reverse())
                 if (g.raycastTarget && g.isActiveAndEnabled && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position))
-                    raycastResults.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = eventData.position, worldPosition = eventData.position });
+                    raycastResults.Add(new RaycastResult { gameObject = g.gameObject });
         }
     }
 }

@@ -6,10 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public interface ILayoutElement { void CalculateLayoutInputHorizontal(); void CalculateLayoutInputVertical(); }
-    public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
-
-    public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutController
+    public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
         [SerializeField] protected TextAnchor m_ChildAlignment;
@@ -74,45 +71,16 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1;
-        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
-        public int layoutPriority { get; set; } = 1;
     }
 
-    public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
-        public void SetLayoutHorizontal() { }
-        public void SetLayoutVertical() { }
-    }
-
-    public class AspectRatioFitter : UIBehaviour
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        public AspectMode aspectMode { get; set; }
-        public float aspectRatio { get; set; } = 1;
-    }
-
-    public class CanvasScaler : UIBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public float matchWidthOrHeight { get; set; }
-        public float scaleFactor { get; set; } = 1;
-    }
+    public class ContentSizeFitter : UIBehaviour { }
 
     public static class LayoutRebuilder
     {
         /// <summary>No layout runs in the stand-in.</summary>
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
     public static class LayoutUtility
@@ -140,8 +108,5 @@ namespace UnityEngine.UI.Extensions
     {
         public float SpacingX { get; set; }
         public float SpacingY { get; set; }
-        public bool ExpandHorizontalSpacing { get; set; }
-        public bool ChildForceExpandWidth { get; set; }
-        public bool ChildForceExpandHeight { get; set; }
     }
 }

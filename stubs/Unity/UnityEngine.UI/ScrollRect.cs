@@ -11,10 +11,10 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true, inertia = true;
+        public bool horizontal = true, vertical = true;
         public MovementType movementType = MovementType.Elastic;
         public float elasticity = 0.1f, decelerationRate = 0.135f, scrollSensitivity = 1f;
-        public Scrollbar horizontalScrollbar, verticalScrollbar;
+        public Scrollbar verticalScrollbar;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public Vector2 velocity { get; set; }
         Vector2 normalized = new Vector2(0, 1);
@@ -23,7 +23,6 @@ namespace UnityEngine.UI
         protected RectTransform viewRect => viewport != null ? viewport : transform as RectTransform;
         float Hidden(int axis) => content == null ? 0 : content.rect.size[axis] - viewRect.rect.size[axis];
 
-        public Vector2 normalizedPosition { get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); } }
         public float horizontalNormalizedPosition { get => Get(0); set => SetNormalizedPosition(value, 0); }
         public float verticalNormalizedPosition { get => Get(1); set => SetNormalizedPosition(value, 1); }
         float Get(int axis)
@@ -47,9 +46,8 @@ namespace UnityEngine.UI
         }
         void UpdateBars()
         {
-            horizontalScrollbar?.SetValueWithoutNotify(horizontalNormalizedPosition);
             verticalScrollbar?.SetValueWithoutNotify(verticalNormalizedPosition);
-            onValueChanged.Invoke(normalizedPosition);
+            onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
         }
         public void StopMovement() => velocity = Vector2.zero;
 

@@ -8,12 +8,12 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
+        [SerializeField] Graphic targetGraphic;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        public Image image => targetGraphic as Image;
         /// <summary>False when it or a parent CanvasGroup is not interactable, as in Unity.</summary>
         public virtual bool IsInteractable()
         {
@@ -21,7 +21,6 @@ namespace UnityEngine.UI
             foreach (var g in GetComponentsInParent<CanvasGroup>())
             {
                 if (g.enabled && !g.interactable) return false;
-                if (g.ignoreParentGroups) break;
             }
             return true;
         }
@@ -31,7 +30,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerEnter(PointerEventData eventData) { }
         public virtual void OnPointerExit(PointerEventData eventData) { }
         public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -39,7 +37,7 @@ namespace UnityEngine.UI
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
         void Press() { if (IsActive() && IsInteractable()) onClick.Invoke(); }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
+        public virtual void OnPointerClick(PointerEventData eventData) => Press();
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
@@ -48,7 +46,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public ToggleGroup group
@@ -65,13 +62,12 @@ namespace UnityEngine.UI
             if (!value && m_Group != null && IsActive() && !m_Group.allowSwitchOff && m_Group.ActiveToggles().All(t => t == this)) return;
             m_IsOn = value;
             if (value && m_Group != null && IsActive()) m_Group.NotifyToggleOn(this, notify);
-            if (graphic != null) graphic.canvasRenderer.SetAlpha(value ? 1 : 0);
             if (notify) onValueChanged.Invoke(value);
         }
         protected override void OnEnable() { if (m_Group != null) { m_Group.RegisterToggle(this); if (m_IsOn) m_Group.NotifyToggleOn(this); } }
         protected override void OnDisable() => m_Group?.UnregisterToggle(this);
         void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
+        public virtual void OnPointerClick(PointerEventData eventData) => InternalToggle();
         public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 
@@ -88,7 +84,6 @@ namespace UnityEngine.UI
                 if (t != toggle) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
         }
         public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
         public void SetAllTogglesOff(bool sendCallback = true)
         {
             bool old = m_AllowSwitchOff;
@@ -102,19 +97,15 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_Value, m_MinValue, m_MaxValue = 1;
-        [SerializeField] bool m_WholeNumbers;
-        public RectTransform fillRect, handleRect;
+        public RectTransform fillRect;
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
         public virtual float value { get => m_Value; set => Set(value, true); }
-        public float normalizedValue { get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (notify) onValueChanged.Invoke(v);
@@ -125,8 +116,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
         [SerializeField] float m_Value, m_Size = 0.2f;
-        public RectTransform handleRect;
-        public int numberOfSteps;
         public ScrollEvent onValueChanged = new ScrollEvent();
         public float value { get => m_Value; set => Set(value, true); }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
@@ -134,7 +123,6 @@ namespace UnityEngine.UI
         void Set(float input, bool notify)
         {
             float v = Mathf.Clamp01(input);
-            if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
             if (m_Value == v) return;
             m_Value = v;
             if (notify) onValueChanged.Invoke(v);
@@ -146,25 +134,19 @@ namespace UnityEngine.UI
         [Serializable] public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
-        [Serializable] public class OptionDataList { public List<OptionData> options = new List<OptionData>(); }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] int m_Value;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         public RectTransform template;
-        public Text captionText, itemText;
-        public Image captionImage;
         public float alphaFadeSpeed = 0.15f;
         public DropdownEvent onValueChanged = new DropdownEvent();
         GameObject mList, mBlocker;
 
-        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
+        public List<OptionData> options { get => m_Options; set => m_Options = value; }
         /// <summary>Setting it raises onValueChanged when it changes, as in Unity.</summary>
         public int value { get => m_Value; set => Set(value, true); }
         public void SetValueWithoutNotify(int input) => Set(input, false);
@@ -173,20 +155,8 @@ namespace UnityEngine.UI
             int v = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
             if (m_Value == v) return;
             m_Value = v;
-            RefreshShownValue();
             if (notify) onValueChanged.Invoke(v);
         }
-        public void RefreshShownValue()
-        {
-            var d = m_Options.Count > 0 && m_Value < m_Options.Count ? m_Options[m_Value] : null;
-            if (captionText != null) captionText.text = d?.text ?? "";
-            if (captionImage != null) captionImage.sprite = d?.image;
-        }
-        public void AddOptions(List<OptionData> list) { m_Options.AddRange(list); RefreshShownValue(); }
-        public void AddOptions(List<string> list) => AddOptions(list.Select(s => new OptionData(s)).ToList());
-        public void AddOptions(List<Sprite> list) => AddOptions(list.Select(s => new OptionData(s)).ToList());
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public bool IsExpanded => mList != null;
 
         /// <summary>Opens the list: a copy of the template with a Toggle per option; choosing one sets value and closes it.</summary>
         public void Show()

@@ -12,29 +12,21 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public bool raycastTarget = true;
         public virtual Material material { get; set; }
-        public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
-        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-        public Canvas canvas => GetComponentInParent<Canvas>();
         UnityAction dirtyVertices, dirtyMaterial;
         public static Material defaultGraphicMaterial { get; } = new Material(Shader.Find("UI/Default"));
         public void RegisterDirtyVerticesCallback(UnityAction action) => dirtyVertices += action;
         public void UnregisterDirtyVerticesCallback(UnityAction action) => dirtyVertices -= action;
         public void RegisterDirtyMaterialCallback(UnityAction action) => dirtyMaterial += action;
         public void UnregisterDirtyMaterialCallback(UnityAction action) => dirtyMaterial -= action;
-        public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetVerticesDirty() => dirtyVertices?.Invoke();
         public virtual void SetMaterialDirty() => dirtyMaterial?.Invoke();
         public Vector2 PixelAdjustPoint(Vector2 point) => point;
-        public virtual void SetLayoutDirty() { }
         protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => canvasRenderer.SetColor(targetColor);
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
     }
 
@@ -100,19 +92,14 @@ namespace UnityEngine.UI
     public class InputField : Selectable, ISubmitHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
         [SerializeField] protected string m_Text = "";
         public Text textComponent;
         public Graphic placeholder;
         public ContentType contentType = ContentType.Standard;
-        public LineType lineType;
-        public int characterLimit;
-        public bool readOnly;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public bool isFocused { get; private set; }
         /// <summary>Setting the text raises onValueChanged when it changes, as in Unity.</summary>
         public string text
         {
@@ -120,7 +107,6 @@ namespace UnityEngine.UI
             set
             {
                 value ??= "";
-                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;
@@ -128,10 +114,8 @@ namespace UnityEngine.UI
             }
         }
         public void SetTextWithoutNotify(string value) => m_Text = value ?? "";
-        public void ActivateInputField() => isFocused = true;
-        /// <summary>Leaving the field raises onEndEdit, as in Unity.</summary>
-        public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_Text); }
-        public void ForceLabelUpdate() { if (textComponent != null) textComponent.text = m_Text; }
-        public virtual void OnSubmit(BaseEventData eventData) { ActivateInputField(); DeactivateInputField(); }
+        public void ActivateInputField() { }
+        /// <summary>Submitting ends the edit: onEndEdit, as in Unity.</summary>
+        public virtual void OnSubmit(BaseEventData eventData) => onEndEdit.Invoke(m_Text);
     }
 }

@@ -7,21 +7,12 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public bool legacy { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
-
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
 
     public struct AnimatorStateInfo
     {
         internal int hash;
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public int shortNameHash => hash;
-        public int fullPathHash => hash;
         public bool IsName(string name) => Animator.StringToHash(name) == hash;
     }
 
@@ -31,26 +22,16 @@ namespace UnityEngine
         public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
         /// <summary>The states asked for with Play, in order.</summary>
         public readonly List<string> PlayedStates = new List<string>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
-        public bool isInitialized => true;
         public bool IsInTransition(int layerIndex) => false;
         public void SetTrigger(string name) => Parameters[name] = true;
         public void ResetTrigger(string name) => Parameters.Remove(name);
         public void SetBool(string name, bool value) => Parameters[name] = value;
         public bool GetBool(string name) => Parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => Parameters[name] = value;
-        public float GetFloat(string name) => Parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => Parameters[name] = value;
-        public int GetInteger(string name) => Parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void Play(string stateName) => PlayedStates.Add(stateName);
-        public void Play(string stateName, int layer) => Play(stateName);
         public void Play(string stateName, int layer, float normalizedTime) => Play(stateName);
-        public void Rebind() { }
-        public void Update(float deltaTime) { }
         /// <summary>The last state played, finished (normalizedTime 1).</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo { hash = PlayedStates.Count == 0 ? 0 : StringToHash(PlayedStates[PlayedStates.Count - 1]), normalizedTime = 1f, length = 0f };
+            => new AnimatorStateInfo { hash = PlayedStates.Count == 0 ? 0 : StringToHash(PlayedStates[PlayedStates.Count - 1]), normalizedTime = 1f };
         public static int StringToHash(string name) => name == null ? 0 : name.GetHashCode();
     }
 
@@ -58,7 +39,6 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class AnimationState
@@ -89,7 +69,6 @@ namespace UnityEngine
         }
         public void Stop() => playing = null;
         public bool IsPlaying(string name) => isPlaying && playing.name == name;
-        public void AddClip(AnimationClip c, string newName) => AddState(c, newName);
         AnimationState AddState(AnimationClip c, string name) { var s = new AnimationState { clip = c, name = name }; states.Add(s); return s; }
         public System.Collections.IEnumerator GetEnumerator() => states.GetEnumerator();
     }

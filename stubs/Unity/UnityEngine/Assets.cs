@@ -10,7 +10,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
 
@@ -26,8 +25,6 @@ namespace UnityEngine
     {
         Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public TextureFormat format => TextureFormat.RGBA32;
         static Texture2D white;
         public static Texture2D whiteTexture => white ??= Filled(4, 4, Color.white);
         static Texture2D Filled(int w, int h, Color c) { var t = new Texture2D(w, h); t.pixels = Enumerable.Repeat(c, w * h).ToArray(); return t; }
@@ -41,24 +38,18 @@ namespace UnityEngine
             return r;
         }
         public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public void SetPixels(Color[] colors) { if (colors.Length != width * height) throw new ArgumentException("Array size must match the texture size"); pixels = (Color[])colors.Clone(); }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = c; }
-        public Color32[] GetPixels32() => Pixels.Select(c => (Color32)c).ToArray();
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
+        public void SetPixels(Color[] colors) { if (colors.Length != width * height) throw new ArgumentException("Array size must match the texture size"); pixels = (Color[])colors.Clone(); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         public bool Resize(int w, int h) { width = w; height = h; pixels = null; return true; }
-        public void Reinitialize(int w, int h) => Resize(w, h);
 
         /// <summary>Reads the width and height from a PNG or JPEG header; the pixels stay blank.</summary>
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (!ImageSize(data, out int w, out int h)) { Resize(8, 8); return false; }
             Resize(w, h);
             return true;
         }
-        public void LoadRawTextureData(byte[] data) { }
 
         internal static bool ImageSize(byte[] d, out int w, out int h)
         {
@@ -90,11 +81,11 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             var raw = new MemoryStream();
-            var px = GetPixels32();
+            var px = Pixels;
             for (int y = height - 1; y >= 0; y--)
             {
                 raw.WriteByte(0);
-                for (int x = 0; x < width; x++) { var c = px[y * width + x]; raw.Write(new[] { c.r, c.g, c.b, c.a }); }
+                for (int x = 0; x < width; x++) { Color32 c = px[y * width + x]; raw.Write(new[] { c.r, c.g, c.b, c.a }); }
             }
             var z = new MemoryStream();
             using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true)) raw.WriteTo(zs);
@@ -105,8 +96,6 @@ namespace UnityEngine
             Chunk(png, "IHDR", ihdr); Chunk(png, "IDAT", z.ToArray()); Chunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
-        public byte[] EncodeToJPG() => EncodeToPNG();
-        public byte[] EncodeToJPG(int quality) => EncodeToPNG();
         static void PutBE(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
         static void Chunk(Stream s, string type, byte[] data)
         {
@@ -126,7 +115,6 @@ namespace UnityEngine
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
-        public bool Create() => true;
         public void Release() { }
     }
 
@@ -136,33 +124,17 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public Vector4 border => Vector4.zero;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
         internal static Sprite Blank(Texture2D t, string name) { var s = Create(t, new Rect(0, 0, t.width, t.height), new Vector2(.5f, .5f)); s.name = name; return s; }
-    }
-
-    public struct Bounds
-    {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 extents => size * 0.5f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
     }
 
     public class Font : Object
     {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname);
     }
 
     public class TextAsset : Object
     {
         readonly byte[] mBytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { mBytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { mBytes = bytes; }
         public string text => Encoding.UTF8.GetString(mBytes);
         public byte[] bytes => mBytes;
@@ -175,18 +147,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        public Shader shader { get; }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var p in source.props) props[p.Key] = p.Value; }
-        public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetColor(string name, Color value) => props[name] = value;
-        public Color GetColor(string name) => props.TryGetValue(name, out var v) ? (Color)v : Color.clear;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        public bool HasProperty(string name) => props.ContainsKey(name);
     }
 
     public class Mesh : Object
@@ -195,7 +157,6 @@ namespace UnityEngine
         public Color32[] colors32 { get; set; } = new Color32[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int[] triangles { get; set; } = new int[0];
-        public int vertexCount => vertices.Length;
         public void Clear() { vertices = new Vector3[0]; colors32 = new Color32[0]; uv = new Vector2[0]; triangles = new int[0]; }
     }
 
@@ -204,9 +165,7 @@ namespace UnityEngine
         readonly byte[] data;
         AssetBundle(byte[] data) { this.data = data; }
         public static AssetBundle LoadFromMemory(byte[] binary) => binary == null || binary.Length == 0 ? null : new AssetBundle(binary);
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
         public T LoadAsset<T>(string name) where T : Object => null;
-        public string[] GetAllAssetNames() => new string[0];
         public bool Contains(string name) => false;
         public void Unload(bool unloadAllLoadedObjects) { }
     }
@@ -243,7 +202,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             Object o = null;
@@ -260,12 +218,6 @@ namespace UnityEngine
             else if (type.IsAssignableFrom(typeof(Video.VideoClip)) && (f = FindFile(path, videoExt)) != null) o = Video.VideoClip.FromFile(f);
             if (o != null) o.name = name;
             return o;
-        }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = UnityStub.ResourceFolder.Path == null ? null : System.IO.Path.Combine(UnityStub.ResourceFolder.Path, path);
-            if (dir == null || !Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Select(f => Load<T>(System.IO.Path.Combine(path, System.IO.Path.GetFileNameWithoutExtension(f)))).Where(x => x != null).Distinct().ToArray();
         }
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency == 0 ? 0 : (float)samples / frequency;
-        public bool LoadAudioData() => true;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
             => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
@@ -58,8 +57,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         /// <summary>True after Play until Stop/Pause or until the clip's length has passed (unless looping).</summary>
         public bool isPlaying => playing && !paused && clip != null && (loop || Time.time - startedAt < clip.length);
         public float time
@@ -68,10 +65,8 @@ namespace UnityEngine
             set => startedAt = Time.time - value;
         }
         public void Play() { playing = true; paused = false; startedAt = Time.time; }
-        public void Play(ulong delay) => Play();
         public void PlayDelayed(float delay) { Play(); startedAt += delay; }
         public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing && !paused) { pausedTime = time; paused = true; } }
         public void UnPause() { if (paused) { paused = false; startedAt = Time.time - pausedTime; } }
@@ -91,6 +86,5 @@ namespace UnityEngine
         }
         public static void End(string deviceName) => recording = null;
         public static bool IsRecording(string deviceName) => recording != null && (string.IsNullOrEmpty(deviceName) || recording == deviceName || recording == "");
-        public static int GetPosition(string deviceName) => 0;
     }
 }

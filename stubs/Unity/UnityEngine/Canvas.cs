@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine's Canvas, CanvasGroup, CanvasRenderer, Camera, RectTransformUtility,
+// Stand-in for the Unity engine's Canvas, CanvasGroup, CanvasRenderer, Camera, GL, RectTransformUtility,
 // Random and ColorUtility. Screen space is world space (an overlay canvas at scale 1).
 using System;
 using System.Globalization;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
@@ -13,12 +12,8 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public float scaleFactor { get; set; } = 1f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
-        public Camera worldCamera { get; set; }
-        public Canvas rootCanvas { get { var c = this; foreach (var p in GetComponentsInParent<Canvas>(true)) c = p; return c; } }
         public static void ForceUpdateCanvases() { }
     }
 
@@ -27,7 +22,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public class CanvasRenderer : Component
@@ -36,18 +30,14 @@ namespace UnityEngine
         public float alpha { get; private set; } = 1f;
         public void SetColor(Color c) => color = c;
         public void SetAlpha(float a) => alpha = a;
-        public float GetAlpha() => alpha;
         public void SetMesh(Mesh mesh) { }
         public void SetMaterial(Material material, Texture texture) { }
         public void Clear() { }
     }
 
-    public class Camera : Behaviour
-    {
-        public static Camera main { get; set; }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
-    }
+    public class Camera : Behaviour { }
+
+    public static class GL { public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { } }
 
     public static class RectTransformUtility
     {
@@ -68,9 +58,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static void InitState(int seed) => rng = new System.Random(seed);
-        public static float value => (float)rng.NextDouble();
+        static readonly System.Random rng = new System.Random();
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
     }
@@ -89,7 +77,6 @@ namespace UnityEngine
             return true;
         }
         public static string ToHtmlStringRGBA(Color c) { Color32 x = c; return $"{x.r:X2}{x.g:X2}{x.b:X2}{x.a:X2}"; }
-        public static string ToHtmlStringRGB(Color c) { Color32 x = c; return $"{x.r:X2}{x.g:X2}{x.b:X2}"; }
     }
 
     [Serializable]
@@ -104,11 +91,10 @@ namespace UnityEngine
 
     public struct UIVertex
     {
-        public Vector3 position, normal;
-        public Vector4 tangent;
+        public Vector3 position;
         public Color32 color;
-        public Vector2 uv0, uv1;
-        public static UIVertex simpleVert => new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back };
+        public Vector2 uv0;
+        public static UIVertex simpleVert => new UIVertex { color = new Color32(255, 255, 255, 255) };
     }
 
     public struct UICharInfo { public Vector2 cursorPos; public float charWidth; }

@@ -7,25 +7,19 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public enum KeyCode { None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, H = 104, T = 116, KeypadEnter = 271, RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304, Mouse0 = 323 }
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     /// <summary>Input as the host or a test sets it: pointer position, buttons and keys held, touches.</summary>
     public static class Input
     {
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static bool touchSupported { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static List<Touch> Touches { get; } = new List<Touch>();
         /// <summary>Mouse buttons held, and those pressed or released this frame (Down/Up are emptied at the end of each frame).</summary>
         public static readonly HashSet<int> ButtonsHeld = new HashSet<int>(), ButtonsDown = new HashSet<int>(), ButtonsUp = new HashSet<int>();
@@ -39,7 +33,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => KeysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => KeysUp.Contains(key);
-        public static bool anyKey => KeysHeld.Count > 0 || ButtonsHeld.Count > 0;
         internal static void EndFrame() { ButtonsDown.Clear(); ButtonsUp.Clear(); KeysDown.Clear(); KeysUp.Clear(); }
     }
 
@@ -53,19 +46,12 @@ namespace UnityEngine
         static Rect? mSafeArea;
         public static Rect safeArea { get => mSafeArea ?? new Rect(0, 0, width, height); set => mSafeArea = value; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
     }
 
     public class TouchScreenKeyboard
     {
         /// <summary>Set by the host: whether the on-screen keyboard shows.</summary>
         public static bool visible { get; set; }
-        public static Rect area { get; set; }
-        public static bool hideInput { get; set; }
     }
 
     public enum UserAuthorization { WebCam = 1, Microphone = 2 }
@@ -73,9 +59,5 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceName { get; set; } = "stand-in";
-        public static string deviceModel { get; set; } = "stand-in";
-        public static string deviceUniqueIdentifier { get; set; } = "00000000-0000-0000-0000-000000000000";
-        public static string operatingSystem => System.Environment.OSVersion.ToString();
-        public static int systemMemorySize => 4096;
     }
 }
