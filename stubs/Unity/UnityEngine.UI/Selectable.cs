@@ -11,7 +11,7 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler
     {
         [SerializeField] bool m_Interactable = true;
-        [SerializeField] Graphic targetGraphic;
+        public Graphic targetGraphic;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Image image => targetGraphic as Image;
         /// <summary>False when it or a parent CanvasGroup is not interactable, as in Unity.</summary>
