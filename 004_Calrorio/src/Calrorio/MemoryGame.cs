@@ -47,9 +47,9 @@ namespace Calrorio
         public AudioEffect mEffectPairFound = null;
         public AudioEffect mEffectFailed = null;
 
-        public override Game.GamePlayResult mGamePlayResult
+        public override GamePlayResult mGamePlayResult
         {
-            get { return new Game.MemoryGameResult(base.mGamePlayResult); }
+            get { return new MemoryGameResult(base.mGamePlayResult); }
         }
 
         public int mScore = 0;

@@ -35,9 +35,9 @@ namespace Calrorio
         public AudioEffect mEffectToggle = null;
         public AudioEffect mEffectPhoto = null;
 
-        public override Game.GamePlayResult mGamePlayResult
+        public override GamePlayResult mGamePlayResult
         {
-            get { return new Game.PhotoAlbumResult(base.mGamePlayResult); }
+            get { return new PhotoAlbumResult(base.mGamePlayResult); }
         }
 
 

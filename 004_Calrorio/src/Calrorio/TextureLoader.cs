@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using LDB = Calrorio.Dataconnection.LocalDb;
+using LDB = Calrorio.DataConnection.LocalDb;
 
 namespace Calrorio
 {

@@ -3,6 +3,17 @@ using UnityEngine;
 namespace Calrorio.Lexile
 {
     /// <summary>
+    /// The kinds of question a form holds, as QAPrototype reads them from the CSV.
+    /// </summary>
+    public enum QAType
+    {
+        Picture,
+        Sent_1,
+        Sent_2,
+        Native
+    }
+
+    /// <summary>
     /// One question parsed from its CSV rows: row 0 holds type and passage, and the last four rows
     /// hold the foils.
     /// </summary>

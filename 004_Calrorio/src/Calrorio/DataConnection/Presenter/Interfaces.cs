@@ -44,14 +44,6 @@ namespace Calrorio.DataConnection.Presenter
     }
 
     /// <summary>
-    /// Raised on components when the layout switches between mobile and tablet.
-    /// </summary>
-    public interface IMobileRefreshEvent
-    {
-        void OnMobileRefresh();
-    }
-
-    /// <summary>
     /// The tables the loader can wait for.
     /// </summary>
     public enum LoaderTableType
