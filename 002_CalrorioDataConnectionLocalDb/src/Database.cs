@@ -96,7 +96,7 @@ namespace Calrorio.DataConnection.LocalDb
         T[] SelectItems<TKey>(Func<T, bool> predictate, Func<T, TKey> orderPredictate);
         // The shorter forms the app calls: no ordering, or the ordering and language by name.
         T SelectItem<TKey>(Func<T, bool> predictate) => SelectItem<TKey>(predictate, null);
-        T SelectItem(Func<T, bool> predictate, Translations.Lang lang = default) => SelectItem<int>(predictate, null, lang);
+        T SelectItem(Func<T, bool> predictate, Func<T, object> sortBy = null, Translations.Lang lang = default) => SelectItem<object>(predictate, sortBy, lang);
         T[] SelectItems(Func<T, bool> predictate, Func<T, object> sortBy = null, Translations.Lang lang = default) => SelectItems<object>(predictate, sortBy, lang);
         /// <summary>
         /// Exists only to be referenced so ahead-of-time builds generate the generic code.

@@ -201,4 +201,15 @@ namespace Calrorio.DataConnection
             return defaultLang;
         }
     }
+
+    /// <summary>
+    /// Lets a text key be translated as "key"._GetTranslation().
+    /// </summary>
+    public static class TranslationExtensions
+    {
+        public static string _GetTranslation(this string textId)
+        {
+            return TranslationManager._GetTranslation(textId);
+        }
+    }
 }

@@ -137,7 +137,7 @@ namespace Calrorio.DataConnection.LocalDb
                 {
                     ValidateRecepit(availableProduct, (state, message) =>
                     {
-                        OnIAPProcessed?.Invoke(state == SubscriptionSentState.ok, message);
+                        OnIAPProcessed?.Invoke(state == SubscriptionSentState.Returned, message);
                     });
                 }
                 catch (IAPSecurityException e)
@@ -170,8 +170,8 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 ValidateRecepit(purchaseEvent.purchasedProduct, (state, message) =>
                 {
-                    OnIAPProcessed?.Invoke(state == SubscriptionSentState.ok, message);
-                    if (state == SubscriptionSentState.ok)
+                    OnIAPProcessed?.Invoke(state == SubscriptionSentState.Returned, message);
+                    if (state == SubscriptionSentState.Returned)
                     {
                         // Confirm only on server success, otherwise the store redelivers the
                         // purchase on a later launch.

@@ -46,7 +46,7 @@ namespace Calrorio.DataConnection.Presenter
         /// </summary>
         public void OnAvatarPick(Calrorio.DataConnection.LocalDb.SavedState savedState, long? errorCode)
         {
-            if (savedState != Calrorio.DataConnection.LocalDb.SavedState.Success)
+            if (savedState != Calrorio.DataConnection.LocalDb.SavedState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessAvatarPick));
             }

@@ -29,7 +29,7 @@ namespace Calrorio.DataConnection.Presenter {
         /// Reports the outcome through processEnded, which may be unset.
         /// </summary>
         public void OnDelete(Calrorio.DataConnection.LocalDb.DeleteState deleteState, long? errorCode) {
-            if (deleteState !=  Calrorio.DataConnection.LocalDb.DeleteState.Success)
+            if (deleteState !=  Calrorio.DataConnection.LocalDb.DeleteState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessDeleteChild));
             }

@@ -44,7 +44,7 @@ namespace Calrorio.DataConnection.Presenter
         /// </summary>
         public void OnLogin(LoginState loginState, long? errorCode)
         {
-            if (loginState != LoginState._NoError)
+            if (loginState != LoginState.Error)
             {
                 // processEnded may be unset, so the null-conditional call skips it quietly.
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessLoginCode));

@@ -43,7 +43,7 @@ namespace Calrorio.DataConnection.Presenter
         /// </summary>
         public void OnLogin(LoginState loginState, long? errorCode)
         {
-            if (loginState != LoginState._NoError)
+            if (loginState != LoginState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessLogin));
                 return;

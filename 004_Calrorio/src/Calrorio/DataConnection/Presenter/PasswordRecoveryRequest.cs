@@ -42,7 +42,7 @@ namespace Calrorio.DataConnection.Presenter
         /// </summary>
         public void OnRecovery(RecoveryState recoveryState, long? errorCode)
         {
-            if (recoveryState != RecoveryState._NoError)
+            if (recoveryState != RecoveryState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessPasswordRecovery));
                 return;

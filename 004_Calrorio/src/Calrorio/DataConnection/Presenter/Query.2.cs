@@ -415,7 +415,7 @@ namespace Calrorio.DataConnection.Presenter
 			_shelf.title = term.title;
 
 			var LocalContent_data = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => {
-				return b.terms != null && b.terms.Exists(t => t.Equals(term_id));
+				return b.terms != null && Array.Exists(b.terms, t => t.Equals(term_id));
 			}, null, TranslationManager.GetLang());
 
 			foreach (var book in LocalContent_data)
@@ -574,13 +574,13 @@ namespace Calrorio.DataConnection.Presenter
 
 			if (DatabaseTables.userProvider.GetActiveUser() is Child child)
 			{
-				var budList = DatabaseTables.bookUserDataTable.SelectItems((bud) => { return bud.child_id == child.id && bud.favourite.GetValueOrDefault(); }, null);
+				var budList = DatabaseTables.bookUserDataTable.SelectItems((bud) => { return bud.userId == child.id && bud.favourite.GetValueOrDefault(); }, null);
 
 				if (budList != null)
 				{
 					// Books come out in book-table order, not in the order the user data was
 					// stored.
-					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return budList.Exists(bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
+					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return Array.Exists(budList, bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
 					{
 						shelf.items.Add(ConvertBookToShelfBook(book));
 					}
@@ -597,11 +597,11 @@ namespace Calrorio.DataConnection.Presenter
 
 			if (DatabaseTables.userProvider.GetActiveUser() is Child child)
 			{
-				var budList = DatabaseTables.bookUserDataTable.SelectItems((bud) => { return bud.child_id == child.id && bud.readLater.GetValueOrDefault(); }, null);
+				var budList = DatabaseTables.bookUserDataTable.SelectItems((bud) => { return bud.userId == child.id && bud.readLater.GetValueOrDefault(); }, null);
 
 				if (budList != null)
 				{
-					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return budList.Exists(bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
+					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return Array.Exists(budList, bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
 					{
 						shelf.items.Add(ConvertBookToShelfBook(book));
 					}
@@ -623,12 +623,12 @@ namespace Calrorio.DataConnection.Presenter
 					// Progress is worked out for every user-data row before the child filter is
 					// applied. That means other children's rows also trigger a book lookup.
 					float progress = DatabaseTables.statisticsProvider.GetBookReadingProgres(DatabaseTables.bookTable.GetById(bud.bookId), bud);
-					return bud.child_id == child.id && progress > 0 && progress < 1;
+					return bud.userId == child.id && progress > 0 && progress < 1;
 				}, null);
 
 				if (budList != null)
 				{
-					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return budList.Exists(bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
+					foreach (var book in DatabaseTables.bookTable.SelectItems((b) => { return Array.Exists(budList, bud => { return bud.bookId == b.id; }); }, null, TranslationManager.GetLang()))
 					{
 						shelf.items.Add(ConvertBookToShelfBook(book));
 					}

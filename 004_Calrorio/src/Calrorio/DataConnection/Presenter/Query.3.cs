@@ -403,8 +403,8 @@ namespace Calrorio.DataConnection.Presenter
             SelectSourceCategories result = new SelectSourceCategories();
             // Taxonomies are sorted by priority, so the first category, and the one that drives
             // the Discover shelves, is the highest-priority taxonomy.
-            var taxonomies = DatabaseTables.taxonomyTable.SelectItems(s => s.displayOnScreen == "discover",
-                lang: TranslationManager.GetLang(), sortBy: x => x.priority);
+            var taxonomies = DatabaseTables.taxonomyTable.SelectItems(s => s.discoverScreenOrder > 0,
+                lang: TranslationManager.GetLang(), sortBy: x => x.discoverScreenOrder);
             //Order by priority
             for (int i = 0; i < taxonomies.Length; i++)
             {

@@ -129,7 +129,7 @@ namespace Calrorio.DataConnection.Presenter
         {
             SelectSourceCategories sourceCategories = new SelectSourceCategories();
             
-            Taxonomy[] taxonomies = DatabaseTables.taxonomyTable.SelectItems(t => t.isFilter, t => t.id, TranslationManager.GetLang());
+            Taxonomy[] taxonomies = DatabaseTables.taxonomyTable.SelectItems(t => t.searchScreenOrder > 0, t => t.id, TranslationManager.GetLang());
             for (int i = 0; i < taxonomies.Length; i++)
             {
                 Taxonomy dbTaxonomy = taxonomies[i];

@@ -313,7 +313,7 @@ namespace Calrorio.DataConnection.Presenter
 			{
 				dataModel.title = mTopic.title;
 				dataModel.topicImage = new DynamicImage( mTopic.imageUrls, false, false );
-				foreach( Book b in DatabaseTables.bookTable.SelectItems<int>( book => book.HasTerm( mTopic ), null, TranslationManager.GetLang() ) )
+				foreach( Book b in DatabaseTables.bookTable.SelectItems<int>( book => book.terms.Contains( mTopic.id ), null, TranslationManager.GetLang() ) )
 				{
 					dataModel.items.Add( ConvertBookToShelfBook( b ) );
 				}
@@ -496,7 +496,7 @@ namespace Calrorio.DataConnection.Presenter
             if ( user is Child )
             {
                 // Only children get a streak badge, and only when the badge has icon URLs.
-                Badge badge = DatabaseTables.statisticsProvider.GetStreakBadge( user.id );
+                Calrorio.DataConnection.Model.Badge badge = DatabaseTables.statisticsProvider.GetStreakBadge( user.id );
                 if ( badge != null && badge.iconUrls != null)
                 {
                     model.isStreak = true;

@@ -499,19 +499,19 @@ namespace Calrorio.DataConnection.Presenter
         [AttrPresenterQuery(acceptedParams = new string[] { "childId", "selectedIds" })]
         public static AvatarPickerRequest AvatarPickerRequest(Dictionary<string, object> queryParams)
         {
-            return AvatarPickerRequestBase(queryParams, Presenter.AvatarPickerRequest.PickerType.Dashboard);
+            return AvatarPickerRequestBase(queryParams, Calrorio.DataConnection.Presenter.AvatarPickerRequest.PickerType.Dashboard);
         }
 
         [AttrPresenterQuery(acceptedParams = new string[] { "childId", "selectedIds" })]
         public static AvatarPickerRequest AvatarPickerOnboardingRequest(Dictionary<string, object> queryParams)
         {
-            return AvatarPickerRequestBase(queryParams, Presenter.AvatarPickerRequest.PickerType.Onboarding);
+            return AvatarPickerRequestBase(queryParams, Calrorio.DataConnection.Presenter.AvatarPickerRequest.PickerType.Onboarding);
         }
 
         /// <summary>
         /// Shared by the dashboard and onboarding avatar pickers, which differ only in pickerType.
         /// </summary>
-        private static AvatarPickerRequest AvatarPickerRequestBase(Dictionary<string, object> queryParams, AvatarPickerRequest.PickerType pickerType)
+        private static AvatarPickerRequest AvatarPickerRequestBase(Dictionary<string, object> queryParams, Calrorio.DataConnection.Presenter.AvatarPickerRequest.PickerType pickerType)
         {
             AvatarPickerRequest response = new AvatarPickerRequest();
             response.pickerType = pickerType;
@@ -626,18 +626,18 @@ namespace Calrorio.DataConnection.Presenter
         [AttrPresenterQuery(acceptedParams = new string[] { "childId", "selectedIds" })]
         public static TopicPickerRequest TopicPickerRequest(Dictionary<string, object> queryParams)
         {
-            return TopicPickerRequestBase(queryParams, Presenter.TopicPickerRequest.PickerType.Dashboard);
+            return TopicPickerRequestBase(queryParams, Calrorio.DataConnection.Presenter.TopicPickerRequest.PickerType.Dashboard);
         }
 
         [AttrPresenterQuery(acceptedParams = new string[] { "childId", "selectedIds" })]
         public static TopicPickerRequest TopicPickerOnboardingRequest(Dictionary<string, object> queryParams)
         {
-            return TopicPickerRequestBase(queryParams, Presenter.TopicPickerRequest.PickerType.Onboarding);
+            return TopicPickerRequestBase(queryParams, Calrorio.DataConnection.Presenter.TopicPickerRequest.PickerType.Onboarding);
         }
         /// <summary>
         /// Shared by the dashboard and onboarding topic pickers, which differ only in pickerType.
         /// </summary>
-        public static TopicPickerRequest TopicPickerRequestBase(Dictionary<string, object> queryParams, TopicPickerRequest.PickerType pickerType)
+        public static TopicPickerRequest TopicPickerRequestBase(Dictionary<string, object> queryParams, Calrorio.DataConnection.Presenter.TopicPickerRequest.PickerType pickerType)
         {
             TopicPickerRequest response = new TopicPickerRequest();
             response.pickerType = pickerType;

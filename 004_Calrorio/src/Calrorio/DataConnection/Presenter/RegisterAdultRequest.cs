@@ -51,7 +51,7 @@ namespace Calrorio.DataConnection.Presenter
         {
             // This path chains straight into a login and does not call processEnded itself.
             // OnLogin reports the outcome instead.
-            if (registeredState != RegisteredState._NoError)
+            if (registeredState != RegisteredState.Error)
             {
                 userProvider.Login(OnLogin, sentUser.username, sentPassword);
                 return;
@@ -63,7 +63,7 @@ namespace Calrorio.DataConnection.Presenter
         
         public void OnLogin(LoginState loginState, long? errorCode)
         {
-            if (loginState != LoginState._NoError)
+            if (loginState != LoginState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessRegAdult));
                 return;

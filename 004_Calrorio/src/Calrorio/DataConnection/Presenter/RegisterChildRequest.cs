@@ -34,7 +34,7 @@ namespace Calrorio.DataConnection.Presenter
 
         public void OnRegister(RegisteredState registeredState, long? errorCode)
         {
-            if (registeredState != RegisteredState._NoError)
+            if (registeredState != RegisteredState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessRegChild));
                 return;

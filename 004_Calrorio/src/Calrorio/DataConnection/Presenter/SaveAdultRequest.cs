@@ -34,7 +34,7 @@ namespace Calrorio.DataConnection.Presenter
 
         public void OnSave(SavedState recoveryState, long? errorCode)
         {
-            if (recoveryState != SavedState._NoError)
+            if (recoveryState != SavedState.Error)
             {
                 if (isPassword)
                 {

@@ -26,7 +26,7 @@ namespace Calrorio.DataConnection.Presenter
 
         public void OnSave(SavedState savedState, long? errorCode)
         {
-            if (savedState != SavedState._NoError)
+            if (savedState != SavedState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessSaveChild));
                 return;

@@ -28,7 +28,7 @@ namespace Calrorio.DataConnection.Presenter
         /// </summary>
         public void OnSaveLexile(SavedState savedState, long? errorCode)
         {
-            if (savedState != SavedState._NoError)
+            if (savedState != SavedState.Error)
             {
                 processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessSendLexileResults));
                 return;

@@ -106,3 +106,23 @@ namespace Calrorio.DataConnection.Presenter {
         }
     }
 }
+
+namespace Calrorio.DataConnection.Presenter.CustomScripts {
+    /// <summary>
+    /// The child whose topics the topic picker shows and saves, as AvatarPicker holds it for the
+    /// avatar picker; none means the active user.
+    /// </summary>
+    public class TopicPicker : UnityEngine.MonoBehaviour {
+        public static User currentChild { get; private set; } = null;
+
+        public void SetCurrentChild(StringPresenter stringParam) {
+            string childUserId = stringParam.GetPropertyValue<string>();
+            if (childUserId != null) {
+                User child = DatabaseTables.userProvider.GetUser(childUserId);
+                if (child is Child) {
+                    TopicPicker.currentChild = child;
+                }
+            }
+        }
+    }
+}

@@ -1,3 +1,4 @@
+using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -161,7 +162,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts {
 
             Child child = (Child)user;
 
-            Topic[] stories = child.interestedTopics;
+            string[] stories = child.interestedTopics;
             bool onboardedStories = false;
             if (stories != null && stories.Length > 0) {
                 onboardedStories = true;
@@ -184,7 +185,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts {
 
             Child child = (Child)user;
 
-            Topic[] stories = child.interestedTopics;
+            string[] stories = child.interestedTopics;
             bool onboardedStories = false;
             if (stories != null && stories.Length > 0) {
                 onboardedStories = true;

@@ -123,7 +123,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             SaveNoChildPref();
         }
 
-        public static Notification GetNoChildNotification(string userId)
+        public static Calrorio.DataConnection.Model.Notification GetNoChildNotification(string userId)
         {
             var user = DatabaseTables.userProvider.GetUser(userId);
             if(!(user is Adult) && !(user is Teacher))
@@ -143,7 +143,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return null;
             }
             DateTime createdTime = DateTime.ParseExact(readNote.createdAt, "yyyy.MM.dd. HH:mm:ss", CultureInfo.InvariantCulture);
-            return new Notification(){
+            return new Calrorio.DataConnection.Model.Notification(){
                 userId = readNote.userId,
                 from = appNotificationNCPrefix,
                 createdAt = createdTime,
@@ -259,7 +259,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             SaveReadStreakPref();
         }
 
-        public static Notification GetReadStreakNotification(string userId)
+        public static Calrorio.DataConnection.Model.Notification GetReadStreakNotification(string userId)
         {
             var user = DatabaseTables.userProvider.GetUser(userId);
             if(!(user is Child))
@@ -286,7 +286,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return null;
             }
             DateTime createdTime = DateTime.ParseExact(readNote.createdAt, "yyyy.MM.dd. HH:mm:ss", CultureInfo.InvariantCulture);
-            return new Notification(){
+            return new Calrorio.DataConnection.Model.Notification(){
                 userId = readNote.userId,
                 from = appNotificationRSPrefix,
                 createdAt = createdTime,
