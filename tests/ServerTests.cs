@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Calrorio.DataConnection.API;
+using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
 using Calrorio.Tests.Helpers;
 using Xunit;
@@ -8,86 +9,86 @@ using static Calrorio.DataConnection.Translations;
 
 namespace Calrorio.Tests
 {
-    /// <summary>The client's account, catalogue and sync calls against the server stand-in.</summary>
+    /// <summary>The app's account, catalogue and sync jobs through DatabaseTables against the server stand-in.</summary>
     public class ServerTests : ServerTest
     {
-        static IAccountEndpoint Accounts => EndpointProvider.AccountEndpoint;
-
         [Fact]
-        public void RegisteredAdultGetsMeAndLogsInOnlyWithItsPassword()
+        public void AdultRegistersAndLogsInOnlyWithItsPassword()
         {
-            var (adult, email) = RegisterAdult("secret1");
-            Assert.IsType<Adult>(adult);
-            Assert.Equal("Pat", Account(Accounts.GetMe).user.name);
-            Assert.Equal(ErrorCode.ConflictError, Fails(fail => Accounts.RegisterAdult((u, c) => { }, fail, new Adult { type = "Adult", username = email, name = "Sam" }, "other1")));
+            string email = RegisterAndLogIn("secret1");
+            Assert.IsType<Adult>(Users.GetLoggedInUser());
+            Assert.Equal("Pat", Users.GetLoggedInUser().name);
+            Assert.Equal((RegisteredState.Error, 409L), Answer<RegisteredState>(cb => Users.RegisterAdult(new Adult { type = "Adult", username = email, name = "Sam" }, "other1", cb)));
 
-            Accounts.SetTokens(null, null);
-            Assert.Equal(ErrorCode.Unauthorized, Fails(fail => Accounts.GetMe((u, c) => { }, fail)));
-            Assert.Equal(ErrorCode.Unauthorized, Fails(fail => Accounts.Login((u, c) => { }, fail, email, "wrong")));
-            Assert.Equal(adult.id, Account((ok, fail) => Accounts.Login(ok, fail, email, "secret1")).user.id);
-            Assert.NotNull(Accounts.GetToken());
+            Assert.Equal((LoginState.Error, 401L), Answer<LoginState>(cb => Users.Login(cb, email, "wrong")));
+            Assert.Equal(LoginState.LoginNeeded, Users.GetLoginState());
+            Assert.Null(Users.GetLoggedInUser());
         }
 
         [Fact]
-        public void RefreshTokenIssuesANewPairOnce()
+        public void StoredLoginRefreshesItsTokenAtTheNextStart()
         {
-            Account((ok, fail) => Accounts.Login(ok, fail, "teacher@school.example", "teach123"));
-            string oldAccess = Accounts.GetToken(), oldRefresh = Accounts.GetRefreshToken();
-            Accounts.SetTokens(null, oldRefresh);
-            Do(Accounts.RefreshToken);
-            Assert.NotEqual(oldAccess, Accounts.GetToken());
-            Assert.IsType<Teacher>(Account(Accounts.GetMe).user);
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, "teacher@school.example", "teach123")).state);
+            string access = EndpointProvider.AccountEndpoint.GetToken(), refresh = EndpointProvider.AccountEndpoint.GetRefreshToken();
+            DatabaseTables.SaveToDisk();
 
-            Accounts.SetTokens(null, oldRefresh);
-            Assert.Equal(ErrorCode.Unauthorized, Fails(fail => Accounts.RefreshToken(() => { }, fail)));
+            Start();
+            Assert.Equal(UsertableInnerState.TokenUpdateSent, Users.InnerState);
+            LoginState? state = null;
+            Users.IsLoggedIn(s => state = s);
+            Pump(() => state != null);
+            Assert.Equal(LoginState.LoggedIn, state);
+            Assert.IsType<Teacher>(Users.GetLoggedInUser());
+            Assert.NotEqual(access, EndpointProvider.AccountEndpoint.GetToken());
+            Assert.NotEqual(refresh, EndpointProvider.AccountEndpoint.GetRefreshToken());
         }
 
         [Fact]
         public void ChildIsAddedEditedAndDeleted()
         {
-            RegisterAdult();
-            string name = "kid" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var child = Get<Child>((ok, fail) => Accounts.ReigsterChild(ok, fail, new Child { type = "Child", username = name, name = "Kim", birthyear = 2017 }, "kidpass"));
-            Assert.Equal(ErrorCode.ConflictError, Fails(fail => Accounts.ReigsterChild(c => { }, fail, new Child { username = name, name = "Kay" }, "x1")));
+            RegisterAndLogIn();
+            var child = new Child { type = "Child", username = NewName(), name = "Kim", birthyear = 2017 };
+            Assert.Equal(RegisteredState.Registered, Answer<RegisteredState>(cb => Users.RegisterChild(child, "kidpass", cb)).state);
+            Assert.Equal((RegisteredState.Error, 409L), Answer<RegisteredState>(cb => Users.RegisterChild(child, "kidpass", cb)));
+            var added = Users.GetMyChildren().Single();
 
-            child.name = "Kimi";
-            Assert.Equal("Kimi", Get<Child>((ok, fail) => Accounts.SaveMyChild(ok, fail, child, null)).name);
-            Assert.Equal("Kimi", Account(Accounts.GetMe).children.Single().name);
+            added.name = "Kimi";
+            Assert.Equal(SavedState.Saved, Answer<SavedState>(cb => Users.SaveChild(added, null, cb)).state);
+            Assert.Equal(TableState.Downloaded, Answer<TableState>(cb => Users.RefreshTable(s => cb(s, null), true)).state);
+            Assert.Equal("Kimi", Users.GetMyChildren().Single().name);
 
-            Do((ok, fail) => Accounts.DeleteChild(ok, fail, child.id));
-            Assert.Empty(Account(Accounts.GetMe).children);
+            Assert.Equal(DeleteState.Deleted, Answer<DeleteState>(cb => Users.DeleteChild(added.id, cb)).state);
+            Assert.Empty(Users.GetMyChildren());
+            Answer<TableState>(cb => Users.RefreshTable(s => cb(s, null), true));
+            Assert.Empty(Users.GetMyChildren());
         }
 
         [Fact]
         public void AccessCodeLogsInTheClassChild()
         {
-            var child = Account((ok, fail) => Accounts.LoginWithAccessCode(ok, fail, "CLASS-MIA")).user;
-            Assert.IsType<Child>(child);
-            Assert.Equal("Mia", child.name);
-            Assert.Equal(child.id, Account(Accounts.GetMe).user.id);
-            Assert.Equal(ErrorCode.Unauthorized, Fails(fail => Accounts.LoginWithAccessCode((u, c) => { }, fail, "NO-SUCH-CODE")));
+            Assert.Equal((LoginState.Error, 401L), Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "NO-SUCH-CODE")));
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA")).state);
+            Assert.IsType<Child>(Users.GetLoggedInUser());
+            Assert.Equal("Mia", Users.GetActiveUser().name);
         }
 
         [Fact]
         public void PasswordRecoveryKnowsOnlyRegisteredAddresses()
         {
-            var (_, email) = RegisterAdult();
-            Do((ok, fail) => Accounts.PasswordRecovery(ok, fail, email));
-            Assert.Equal(405, (int)Fails(fail => Accounts.PasswordRecovery(() => { }, fail, "nobody@home.example")));
+            string email = RegisterAndLogIn();
+            Assert.Equal((RecoveryState.RecoverySent, null), Answer<RecoveryState>(cb => Users.PasswordRecovery(cb, email)));
+            Assert.Equal((RecoveryState.Error, 405L), Answer<RecoveryState>(cb => Users.PasswordRecovery(cb, "nobody@home.example")));
         }
 
         [Fact]
-        public void CatalogueAndPopularIdsArrive()
+        public void CatalogueAndPopularIdsArriveInTheTables()
         {
-            var books = Get<Book[]>((ok, fail) => EndpointProvider.BooksEndpoint.GetItems((list, lang) => ok(list), fail, Lang.en));
+            Pump(() => DatabaseTables.popularBooksTable.GetItems().Length > 0 && DatabaseTables.termTable.GetAll().Length > 0);
+            var books = DatabaseTables.bookTable.GetAll();
             Assert.Contains(books, b => b.isFree);
             Assert.Contains(books, b => !b.isFree);
-            var terms = Get<Term[]>((ok, fail) => EndpointProvider.TermEndpoint.GetItems((list, lang) => ok(list), fail, Lang.en));
-            Assert.All(books.SelectMany(b => b.terms), id => Assert.Contains(terms, t => t.id == id));
-            var popular = Get<string[]>((ok, fail) => EndpointProvider.PopularBooksEndpoint.GetItems((list, lang) => ok(list), fail, Lang.en));
-            Assert.NotEmpty(popular);
-            Assert.All(popular, id => Assert.Contains(books, b => b.id == id));
-            Get<DateTime>(EndpointProvider.BooksEndpoint.GetLatestUpdate);
+            Assert.All(books.SelectMany(b => b.terms), id => Assert.NotNull(DatabaseTables.termTable.GetById(id)));
+            Assert.All(DatabaseTables.popularBooksTable.GetItems(), id => Assert.NotNull(DatabaseTables.bookTable.GetById(id)));
         }
 
         [Fact]
@@ -103,7 +104,7 @@ namespace Calrorio.Tests
                 return bytes;
             }
             Assert.Null(Download());
-            Account((ok, fail) => Accounts.LoginWithAccessCode(ok, fail, "CLASS-MIA"));
+            Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             using var unpacked = new System.IO.MemoryStream();
             new System.IO.Compression.GZipStream(new System.IO.MemoryStream(Download()), System.IO.Compression.CompressionMode.Decompress).CopyTo(unpacked);
             Assert.Contains("book.xml", System.Text.Encoding.Unicode.GetString(unpacked.ToArray()));
@@ -112,12 +113,13 @@ namespace Calrorio.Tests
         [Fact]
         public void ReadingSessionReturnsInTheChildsStatistics()
         {
-            RegisterAdult();
-            var child = Get<Child>((ok, fail) => Accounts.ReigsterChild(ok, fail, new Child { username = "r" + Guid.NewGuid().ToString("N"), name = "Rae" }, "kidpass"));
-            var session = new BookReadingData { bookId = "b1", startedAt = DateTime.Now, duration = 1300, pagesVisited = new[] { 1, 2, 3, 4 }, lastPageVisited = 4 };
-            Do((ok, fail) => EndpointProvider.ReadBookEndpoint.SendData(ok, fail, new[] { session }, child.id));
+            RegisterAndLogIn();
+            Answer<RegisteredState>(cb => Users.RegisterChild(new Child { type = "Child", username = NewName(), name = "Rae" }, "kidpass", cb));
+            string childId = Users.GetMyChildren().Single().id;
+            DatabaseTables.bookReadingDataTable.SendData(new BookReadingData { userId = childId, bookId = "b1", startedAt = DateTime.Now, duration = 1300, pagesVisited = new[] { 1, 2, 3, 4 }, lastPageVisited = 4 });
 
-            var stats = Account(Accounts.GetMe).children.Single().statistics;
+            Pump(() => Users.GetMyChildren().Single().statistics?.totalReadTime > 0);
+            var stats = Users.GetMyChildren().Single().statistics;
             Assert.Equal(1300, stats.totalReadTime);
             Assert.Equal(1300, stats.todayReadTime);
             Assert.Equal(1, stats.currentStreak);
@@ -125,16 +127,22 @@ namespace Calrorio.Tests
         }
 
         [Fact]
-        public void NotificationMarkedReadStaysRead()
+        public void NotificationMarkedReadStaysReadAfterARefresh()
         {
-            var (adult, _) = RegisterAdult();
-            Do((ok, fail) => EndpointProvider.NotificationEndpoint.SendData(ok, fail, new Notification { userId = adult.id, message = "Time to read" }));
-            Notification[] Mine() => Get<Notification[]>((ok, fail) => EndpointProvider.NotificationEndpoint.GetItems((list, lang, user) => ok(list), fail, Lang.en));
+            RegisterAndLogIn();
+            string me = Users.GetLoggedInUser().id;
+            var notifications = DatabaseTables.notificationTable;
+            TableState Refresh() => Answer<TableState>(cb => notifications.RefreshTable(s => cb(s, null), true)).state;
+            notifications.SendNotification(new Notification { userId = me, message = "Time to read" });
+            Pump(() => Refresh() == TableState.Downloaded && notifications.GetUserNotifications(me, Lang.en).Length == 1);
 
-            var sent = Mine().Single();
-            Assert.False(sent.read);
-            Do((ok, fail) => EndpointProvider.NotificationEndpoint.ReadNotifications(ok, fail, new[] { sent.id }, adult.id));
-            Assert.True(Mine().Single().read);
+            string id = notifications.GetUserNotifications(me, Lang.en).Single().id;
+            notifications.Read(id);
+            Assert.Empty(notifications.GetUserNotifications(me, Lang.en));
+            Pump(() => notifications.SelectItems(n => n.id == id, null).Length == 0);
+            Assert.Equal(TableState.Downloaded, Refresh());
+            Assert.True(notifications.SelectItems(n => n.id == id, null).Single().read);
+            Assert.Empty(notifications.GetUserNotifications(me, Lang.en));
         }
     }
 }

@@ -22,6 +22,8 @@ namespace Calrorio.DataConnection.API
                 errorCallback("Not Logged In", ErrorCode.NOT_LOGGED_IN);
                 return;
             }
+            // An account without children still gets its one answer, so a refresh waiting on it ends.
+            if (children.Length == 0) callback(new BookUserData[0], AccountHandler.apiAccountId);
             foreach (var childId in children)
             {
                 APIRequestHandler.SendApiCall(new APIRequest()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityStub;
 using Xunit;
@@ -12,6 +13,7 @@ namespace Calrorio.Tests.Helpers
     public abstract class EngineTest : IDisposable
     {
         protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "calrorio-tests", Guid.NewGuid().ToString("N"));
+        static readonly FieldInfo pendingRequests = typeof(Host).GetField("pendingRequests", BindingFlags.NonPublic | BindingFlags.Static);
 
         protected EngineTest()
         {
@@ -26,8 +28,10 @@ namespace Calrorio.Tests.Helpers
             Assert.True(Host.RunUntil(condition, seconds), "timed out waiting for the frames");
         }
 
+        /// <summary>Lets the requests still in flight answer here, so none lands in the next test.</summary>
         public virtual void Dispose()
         {
+            Host.RunUntil(() => (int)pendingRequests.GetValue(null) == 0, 5);
             Host.Clear();
         }
     }
