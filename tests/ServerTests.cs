@@ -28,7 +28,7 @@ namespace Calrorio.Tests
         [Fact]
         public void StoredLoginRefreshesItsTokenAtTheNextStart()
         {
-            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, "teacher@school.example", "teach123")).state);
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, "teacher@school.example", "Teach123")).state);
             string access = EndpointProvider.AccountEndpoint.GetToken(), refresh = EndpointProvider.AccountEndpoint.GetRefreshToken();
             DatabaseTables.SaveToDisk();
 
