@@ -14,10 +14,11 @@ namespace Calrorio.Tests.Helpers
         readonly string baseBefore = Environment.GetEnvironmentVariable("CALRORIO_API_BASE");
         protected static IUserProvider Users => DatabaseTables.userProvider;
 
-        protected ServerTest()
+        protected ServerTest(bool startTables = true)
         {
             Environment.SetEnvironmentVariable("CALRORIO_API_BASE", Server.BaseUrl + "api/");
-            Start();
+            if (startTables) Start();
+            else Process.Restart();
         }
 
         public override void Dispose()

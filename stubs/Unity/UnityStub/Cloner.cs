@@ -122,13 +122,30 @@ namespace UnityStub
             return value;
         }
 
-        /// <summary>Creates the UnityEvent fields that Unity's serializer would fill in.</summary>
-        internal static void CreateSerializedDefaults(Component c)
+        /// <summary>
+        /// Fills the serialized fields the code leaves null as Unity's serializer does: UnityEvents
+        /// and [Serializable] classes get an instance (their own fields in turn), strings, lists
+        /// and arrays an empty one.
+        /// </summary>
+        internal static void CreateSerializedDefaults(object c, int depth = 0)
         {
-            for (var t = c.GetType(); t != null && !coreTypes.Contains(t); t = t.BaseType)
+            if (depth > 7) return;
+            for (var t = c.GetType(); t != null && !coreTypes.Contains(t) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && Serialized(f) && f.GetValue(c) == null)
-                        f.SetValue(c, Activator.CreateInstance(f.FieldType, true));
+                {
+                    if (!Serialized(f) || f.GetValue(c) != null || f.FieldType.Assembly == typeof(Host).Assembly && !typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                    var type = f.FieldType;
+                    if (type == typeof(string)) f.SetValue(c, "");
+                    else if (type.IsArray) f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(type));
+                    else if (!type.IsAbstract && !type.IsInterface && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+                        && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var value = Activator.CreateInstance(type);
+                        f.SetValue(c, value);
+                        CreateSerializedDefaults(value, depth + 1);
+                    }
+                }
         }
     }
 }

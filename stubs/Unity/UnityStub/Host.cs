@@ -28,6 +28,13 @@ namespace UnityStub
 
         internal class Invocation { public string method; public float at; public float repeat; }
 
+        /// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods of the player's assemblies, as Unity does at start.</summary>
+        public static void RunInitializeOnLoadMethods(params Assembly[] assemblies)
+        {
+            foreach (var m in assemblies.SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+                if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)) m.Invoke(null, null);
+        }
+
         /// <summary>What the host does when the project loads the scene of this name.</summary>
         public static void SetSceneHandler(string scene, Action build) => sceneHandlers[scene] = build;
 
