@@ -1,5 +1,7 @@
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
+using Calrorio;
+using Book = Calrorio.Book;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,3 +1,5 @@
+using Calrorio;
+using Calrorio.App.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

@@ -1,3 +1,4 @@
+using Calrorio;
 using UnityEngine;
 using UnityEngine.UI;
 

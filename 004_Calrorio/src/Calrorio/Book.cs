@@ -432,10 +432,10 @@ namespace Calrorio
 			// Turn direction is chosen by comparing with the old index, so mPageIndex must only be
 			// updated after this call.
 			mCurrentPage = mBookWrapper.GoToPage(t_page, (aIndex > mPageIndex) ?
-					PageTurner.TurnDirection.Next :
+					PageTurner.TurnDirection.forward :
 				(aIndex < mPageIndex ?
-					PageTurner.TurnDirection.Prev :
-					PageTurner.TurnDirection.MANUAL), BookID, aIndex);
+					PageTurner.TurnDirection.backward :
+					PageTurner.TurnDirection.samePlace), BookID, aIndex);
 			mPageIndex = aIndex;
 			mCurrentPage.EventPageFinished += OnPageFinished;
         }

@@ -877,7 +877,7 @@ public abstract class Layer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         {
             // An element's own show or hide actions are skipped while it fires activate or
             // deactivate, because they set Active and would fire those events again.
-            if (action.target == mData.guid && (aType == LayerEventType.OnActivate || aType == LayerEventType.OnDeactivate) && (action.actiontype == (int)LayerActionType.Show || action.actiontype == (int)LayerActionType.Hide))
+            if (action.target == mData.guid && (aType == LayerEventType.OnActivate || aType == LayerEventType.OnDeactivate) && (action.actiontype == (int)LayerActionType.Activate || action.actiontype == (int)LayerActionType.Deactivate))
             {
                 // show/hide actions on this layer itself are skipped on activate/deactivate
                 continue;

@@ -773,7 +773,7 @@ namespace Calrorio
 
             foreach(Layer layer in mLayers)
             {
-                if (layer.InteractionType != Layer.InteractionTypes.None)
+                if (layer.InteractionType != Layer.InteractType.Disabled)
                     layer.InteractionEnabled = true;
             }
 
@@ -823,7 +823,7 @@ namespace Calrorio
 
             foreach (Layer layer in mLayers)
             {
-                if (layer.InteractionType != Layer.InteractionTypes.None)
+                if (layer.InteractionType != Layer.InteractType.Disabled)
                     layer.InteractionEnabled = false;
             }
                 
@@ -864,7 +864,7 @@ namespace Calrorio
 
             foreach(Layer layer in mLayers)
             {
-                if (layer.InteractionType != Layer.InteractionTypes.None)
+                if (layer.InteractionType != Layer.InteractType.Disabled)
                     layer.InteractionEnabled = false;
 
                 if (layer.Type == Layer.LayerType.Text)

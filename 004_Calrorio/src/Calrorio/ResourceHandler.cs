@@ -157,7 +157,7 @@ namespace Calrorio
             Page lActivePage = Book.Instance?.CurrentPage;
             if( lActivePage != null )
             {
-                Layer[] lLayers = lActivePage.GetLayers();
+                List<Layer> lLayers = lActivePage.GetLayers();
                 foreach( Layer lLayer in lLayers )
                 {
                     if( lLayer.Type == Layer.LayerType.Text
@@ -165,7 +165,7 @@ namespace Calrorio
                         continue;
                     lResourcesInUse.AddRange( lLayer.Data.resources );
                 }
-                AudioEffect[] lEffects = lActivePage.GetAudioEffects();
+                List<AudioEffect> lEffects = lActivePage.GetAudioEffects();
                 foreach( AudioEffect lEffect in lEffects )
                 {
                     if( lEffect.HasClip == true )

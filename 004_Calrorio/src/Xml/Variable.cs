@@ -38,7 +38,7 @@ namespace Xml
             value = converted;
         }
 
-        public void Set<T>(T aValue) where T : struct
+        public void Set<T>(T aValue)
         {
             try
             {

@@ -34,6 +34,19 @@ public static class NativeGallery
     public static Permission CheckPermission(PermissionType type) => DevicePermission;
     public static Permission RequestPermission(PermissionType type) => DevicePermission == Permission.ShouldAsk ? Permission.Denied : DevicePermission;
     public static void OpenSettings() { }
+    public delegate void MediaSaveCallback(bool success, string path);
+    /// <summary>With the permission granted, writes the PNG under persistentDataPath/Gallery/album/.</summary>
+    public static Permission SaveImageToGallery(UnityEngine.Texture2D image, string album, string filename, MediaSaveCallback callback = null)
+    {
+        string path = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "Gallery", album, filename);
+        if (DevicePermission == Permission.Granted)
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            System.IO.File.WriteAllBytes(path, image.EncodeToPNG());
+        }
+        callback?.Invoke(DevicePermission == Permission.Granted, path);
+        return DevicePermission;
+    }
 }
 
 namespace NativeGalleryNamespace

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input, Screen, TouchScreenKeyboard and SystemInfo: plain values
+// Stand-in for the Unity engine's Input, Screen, ScreenCapture, TouchScreenKeyboard and SystemInfo: plain values
 // that the host or a test sets and the code reads.
 using System.Collections.Generic;
 
@@ -46,6 +46,12 @@ namespace UnityEngine
         static Rect? mSafeArea;
         public static Rect safeArea { get => mSafeArea ?? new Rect(0, 0, width, height); set => mSafeArea = value; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+
+    /// <summary>Nothing is drawn, so a capture is a blank texture of the screen's size.</summary>
+    public static class ScreenCapture
+    {
+        public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
     }
 
     public class TouchScreenKeyboard
