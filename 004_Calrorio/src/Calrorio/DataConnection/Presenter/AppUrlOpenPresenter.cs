@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 namespace Calrorio.DataConnection.Presenter
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
 	[AddComponentMenu("Presenter/App Url Open Presenter")]
 	public class AppUrlOpenPresenter : Presenter
 	{

@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace Calrorio.DataConnection.Presenter
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     public static partial class Query
     {
         //Search Screen

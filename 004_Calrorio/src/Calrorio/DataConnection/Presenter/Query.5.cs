@@ -8,6 +8,7 @@ using System.Linq ;
 
 namespace Calrorio.DataConnection.Presenter
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     // ##############################################################################
     // #                             Query                                          #
 

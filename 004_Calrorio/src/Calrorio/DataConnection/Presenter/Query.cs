@@ -10,6 +10,7 @@ using Calrorio.DataConnection.Model;
 
 namespace Calrorio.DataConnection.Presenter
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     public static partial class Query
     {
         /// <summary>

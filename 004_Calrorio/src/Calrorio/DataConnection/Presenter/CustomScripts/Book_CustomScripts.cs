@@ -9,6 +9,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 
 namespace Calrorio.DataConnection.Presenter.CustomScripts {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     /// <summary>
     /// Screens the back button may return to; Library is the fallback when none is found in
     /// history.

@@ -13,6 +13,7 @@ using UnityEngine.Networking;
 
 namespace Calrorio.DataConnection.Presenter.CustomScripts
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     /// <summary>
     /// Screen callbacks for the dashboard; currentChild is shared static state, so every instance
     /// reads and writes the same child.

@@ -8,6 +8,7 @@ using static Calrorio.DataConnection.Presenter.Helpers;
 
 namespace Calrorio.DataConnection.Presenter.CustomScripts
 {
+    using Book = Calrorio.DataConnection.Model.Book; // a bare Book here would be the reader (Calrorio.Book)
     /// <summary>
     /// Library screen callbacks: the dashboard tab, the once-a-day welcome record and favourite
     /// toggling.
