@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Calrorio.Tests
 {
+    using Book = Calrorio.DataConnection.Model.Book; // with 004 referenced, a bare Book is the reader
     public class ApiRequestHandlerTests : EngineTest
     {
         static void WithBase(Loopback server, Action test)

@@ -9,6 +9,7 @@ using static Calrorio.DataConnection.Translations;
 
 namespace Calrorio.Tests
 {
+    using BookReadingData = Calrorio.DataConnection.Model.BookReadingData; // with 004 referenced, a bare one is the reader's
     /// <summary>The app's account, catalogue and sync jobs through DatabaseTables against the server stand-in.</summary>
     public class ServerTests : ServerTest
     {

@@ -132,7 +132,7 @@ namespace Calrorio.DataConnection.LocalDb
                     progressEvents.Remove(pEvent);
                 }
 
-                BkrEndpoint.GetResult(pEvent.bookId, handler => { pEvent.callback.Invoke(handler, pEvent.callbackInvoke); }, pEvent.errorCallback);
+                BkrEndpoint.GetResult(pEvent.bookId, handler => { pEvent.callback?.Invoke(handler, pEvent.callbackInvoke); }, pEvent.errorCallback);
             }
         }
 

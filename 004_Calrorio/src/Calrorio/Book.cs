@@ -171,7 +171,9 @@ namespace Calrorio
 
 		public BookReadingData GetReadData()
 		{
-			return mBookProgress.GetReadingData();
+			BookReadingData data = mBookProgress.GetReadingData();
+			data.bookId = BookID;
+			return data;
 		}
 
 		#endregion
@@ -330,6 +332,12 @@ namespace Calrorio
 
         public virtual void BookEnd(bool aFinished)
 		{
+			// The session, finished or left, goes out with the time of the page it ends on.
+			if (mDataLoaded)
+			{
+				mBookProgress.LoadedPage(mPageIndex, mCurrentPage == null ? 0 : mCurrentPage.mCurrentTime);
+				BookStatistics.Instance?.SendReadingData(GetReadData());
+			}
 			if(mResetOnEndEvent)
 			{
 				Reset();

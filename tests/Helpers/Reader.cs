@@ -1,0 +1,98 @@
+using Calrorio;
+using Calrorio.DataConnection.LocalDb;
+using Calrorio.DataConnection.Presenter.Controllers;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Calrorio.Tests.Helpers
+{
+    /// <summary>
+    /// What the app scene and the reader's prefabs hold, built with the project's own components:
+    /// the layer, audio and page prefabs in Config, the book with its page turner, the reader's
+    /// controller, ResourceHandler, BookStatistics, BkrHandler and the book details' BkrController.
+    /// </summary>
+    public sealed class Reader
+    {
+        public BkrController Bkr;
+        public BookAw Book;
+
+        static GameObject Go(string name, Transform parent, params System.Type[] types)
+        {
+            var go = new GameObject(name);
+            go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent, false);
+            foreach (var t in types) go.AddComponent(t);
+            return go;
+        }
+
+        static GameObject LayerPrefab<T>(Transform prefabs, System.Action<T, GameObject> set) where T : Calrorio.Layer
+        {
+            var go = Go(typeof(T).Name, prefabs, typeof(Rotation), typeof(CanvasGroup));
+            set(go.AddComponent<T>(), go);
+            return go;
+        }
+
+        public Reader()
+        {
+            var scene = Go("scene", null);
+            scene.SetActive(false);
+            var prefabs = Go("prefabs", scene.transform).transform;
+            prefabs.gameObject.SetActive(false);
+
+            var config = ScriptableObject.CreateInstance<Config>();
+            config.mLayerPrefabs.Add(null);
+            config.mLayerPrefabs.Add(LayerPrefab<ImageLayer>(prefabs, (l, go) => l.mImage = go.AddComponent<RawImage>()));
+            config.mLayerPrefabs.Add(LayerPrefab<TextLayer>(prefabs, (l, go) =>
+            {
+                l.mImageBackground = go.AddComponent<Image>();
+                l.mTextComponent = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+                l.mHighlight = Go("highlight", go.transform, typeof(CanvasRenderer));
+            }));
+            config.mLayerPrefabs.Add(LayerPrefab<ButtonLayer>(prefabs, (l, go) =>
+            {
+                l.mBackground = go.AddComponent<RawImage>();
+                l.mForeground = Go("foreground", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mText = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+            }));
+            var audio = Go("audio", prefabs, typeof(AudioSource));
+            audio.AddComponent<Calrorio.AudioEffect>().mAudioSource = audio.GetComponent<AudioSource>();
+            config.mAudioPrefab = audio;
+            config.CreateInstance();
+
+            var page = Go("page", prefabs);
+            var p = page.AddComponent<Page>();
+            p.mLayerRoot = Go("layers", page.transform).GetComponent<RectTransform>();
+            p.mAudioRoot = Go("effects", page.transform).transform;
+
+            Go("resources", scene.transform, typeof(ResourceHandler));
+            Go("statistics", scene.transform, typeof(BookStatistics));
+            Go("bkr", scene.transform, typeof(BkrHandler));
+
+            var reader = Go("reader", scene.transform);
+            var wrapper = Go("wrapper", reader.transform);
+            var turner = wrapper.AddComponent<PageTurner>();
+            turner.mPeviousPageView = Go("view a", wrapper.transform, typeof(Animation), typeof(PageView)).GetComponent<PageView>();
+            turner.mNextPageView = Go("view b", wrapper.transform, typeof(Animation), typeof(PageView)).GetComponent<PageView>();
+            var loading = Go("loading", wrapper.transform, typeof(LoadingScreen)).GetComponent<LoadingScreen>();
+            loading.mTransform = loading.GetComponent<RectTransform>();
+            turner.mNextLoadingScreen = loading;
+            turner.mNextButton = Go("next", reader.transform, typeof(Button)).GetComponent<Button>();
+            turner.mPreviousButton = Go("prev", reader.transform, typeof(Button)).GetComponent<Button>();
+            var bookWrapper = wrapper.AddComponent<BookWrapper>();
+            bookWrapper.mHideableObjects = wrapper.transform;
+
+            var book = Go("book", reader.transform);
+            Book = book.AddComponent<BookAw>();
+            Book.mPageRoot = book.GetComponent<RectTransform>();
+            Book.mPagePrefab = page;
+            Book.mBookWrapper = bookWrapper;
+            Go("controls", reader.transform, typeof(BookController)).GetComponent<BookController>().mBook = Book;
+
+            Bkr = Go("details", scene.transform, typeof(BkrController)).GetComponent<BkrController>();
+            Bkr.bookId = "b1";
+            Bkr.reader = reader;
+            reader.SetActive(false);
+            scene.SetActive(true);
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Calrorio.DataConnection.LocalDb;
+using Calrorio.DataConnection.Model;
+using Calrorio.Tests.Helpers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityStub;
+using Xunit;
+
+namespace Calrorio.Tests
+{
+    /// <summary>J23–J25: download, read and resume the server's book b1 as the child Mia. (J26 book rewards waits for the Presenter.)</summary>
+    public class ReaderTests : ServerTest
+    {
+        readonly Reader reader;
+
+        public ReaderTests()
+        {
+            Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
+            Pump(() => DatabaseTables.bookTable.GetById("b1") != null);
+            BookSettings.TurnPage = true;
+            BookSettings.ResumeReading = true;
+            reader = new Reader();
+        }
+
+        Page Open(int expectedPage = 0)
+        {
+            bool downloaded = false;
+            reader.Bkr.EventDownloaded += f => downloaded = true;
+            reader.Bkr.Play();
+            Pump(() => downloaded || reader.Book.CurrentPage?.IsPlaying == true);
+            Pump(() => reader.Book.CurrentPage?.IsPlaying == true);
+            Assert.Equal(expectedPage, reader.Book.mPageIndex);
+            return reader.Book.CurrentPage;
+        }
+
+        [Fact]
+        public void DownloadReportsProgressAndSavesTheBkr()
+        {
+            var progress = new List<float>();
+            string saved = null;
+            reader.Bkr.EventProgress += progress.Add;
+            reader.Bkr.EventDownloaded += f => saved = f;
+            reader.Bkr.Download();
+            Pump(() => saved != null);
+            Assert.Equal(BkrHandler.BkrFileName("b1", "1"), saved);
+            Assert.True(new FileInfo(saved).Length > 0);
+            Assert.Equal(1f, progress.Last());
+        }
+
+        [Fact]
+        public void PlayUnpacksAndReadsPageOneWithNarrationHighlightAndAButton()
+        {
+            Page page = Open();
+            Assert.True(File.Exists(Path.Combine(BkrHandler.BkrFolderName("b1", "1"), "book.xml")));
+            Assert.Equal(3, reader.Book.GetPageCount());
+            Assert.Equal(new[] { typeof(ImageLayer), typeof(TextLayer), typeof(ButtonLayer) }, page.GetLayers().Select(l => l.GetType()));
+            Assert.True(page.IsNarrationPlaying());
+
+            var text = (TextLayer)page.GetLayers()[1];
+            var starts = new List<int>();
+            Pump(() => { if (!starts.Contains(text.mHighlightStart)) starts.Add(text.mHighlightStart); return page.Time > 1.6f; });
+            Assert.Equal(new[] { 0, 4, 8, 11 }, starts);
+
+            var button = page.GetLayers()[2];
+            var click = new PointerEventData(EventSystem.current) { position = button.transform.position };
+            ExecuteEvents.Execute(button.gameObject, click, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(button.gameObject, click, ExecuteEvents.pointerUpHandler);
+            Assert.False(page.GetLayers()[0].gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PageTurnsAtItsEndOnlyWhenTurnPageIsOn()
+        {
+            BookSettings.TurnPage = false;
+            Page page = Open();
+            Pump(() => !page.IsPlaying);
+            Host.RunFrames(30);
+            Assert.Equal(0, reader.Book.mPageIndex);
+
+            BookSettings.TurnPage = true;
+            reader.Book.ShowNextPage();
+            Pump(() => reader.Book.mPageIndex == 1 && reader.Book.CurrentPage.IsPlaying);
+            Pump(() => reader.Book.mPageIndex == 2);
+        }
+
+        [Fact]
+        public void SessionReachesTheServerAndTheNextOpenResumes()
+        {
+            float before = (Users.GetActiveUser() as Child)?.statistics?.totalReadTime ?? 0;
+            bool ended = false;
+            reader.Book.EventBookEnded += finished => ended = finished;
+            Open();
+            Pump(() => ended, 60);
+            Pump(() => ((Users.GetActiveUser() as Child)?.statistics?.totalReadTime ?? 0) > before);
+
+            reader.Book.JumpToPage(1);
+            Pump(() => reader.Book.CurrentPage.IsPlaying && reader.Book.mPageIndex == 1);
+            BookSettings.TurnPage = false;
+            reader.Book.BookEnd(false);
+            Open(expectedPage: 1);
+        }
+
+        [Fact]
+        public void UnpackerRefusesAnEscapingPath()
+        {
+            string bkr = Path.Combine(DataPath, "bad.bkr"), dir = Path.Combine(DataPath, "books", "bad");
+            Directory.CreateDirectory(DataPath);
+            using (var gz = new GZipStream(File.Create(bkr), CompressionMode.Compress))
+                foreach (var name in new[] { "../../escaped.txt", "book.xml" })
+                {
+                    gz.Write(BitConverter.GetBytes(name.Length));
+                    gz.Write(Encoding.Unicode.GetBytes(name));
+                    gz.Write(BitConverter.GetBytes(2));
+                    gz.Write(new byte[] { 1, 2 });
+                }
+            TellarioCompresser.DecompressToDirectory(bkr, dir, null, null);
+            Assert.True(File.Exists(Path.Combine(dir, "book.xml")));
+            Assert.False(File.Exists(Path.Combine(DataPath, "escaped.txt")));
+        }
+    }
+}
