@@ -71,7 +71,7 @@ namespace Calrorio.Tests
             var click = new PointerEventData(EventSystem.current) { position = button.transform.position };
             ExecuteEvents.Execute(button.gameObject, click, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(button.gameObject, click, ExecuteEvents.pointerUpHandler);
-            Assert.False(page.GetLayers()[0].gameObject.activeSelf);
+            Assert.True(page.GetLayers()[0].Active == false, "the click hides the picture");
         }
 
         [Fact]

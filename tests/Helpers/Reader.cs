@@ -46,6 +46,8 @@ namespace Calrorio.Tests.Helpers
             {
                 l.mImageBackground = go.AddComponent<Image>();
                 l.mTextComponent = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+                l.mScrollRect = go.AddComponent<ScrollingExpandable>();
+                l.mScrollRect.content = l.mTextComponent.rectTransform;
                 l.mHighlight = Go("highlight", go.transform, typeof(CanvasRenderer));
             }));
             config.mLayerPrefabs.Add(LayerPrefab<ButtonLayer>(prefabs, (l, go) =>
@@ -75,6 +77,8 @@ namespace Calrorio.Tests.Helpers
             turner.mNextPageView = Go("view b", wrapper.transform, typeof(Animation), typeof(PageView)).GetComponent<PageView>();
             var loading = Go("loading", wrapper.transform, typeof(LoadingScreen)).GetComponent<LoadingScreen>();
             loading.mTransform = loading.GetComponent<RectTransform>();
+            loading.mDefaultScreen = Go("default", loading.transform);
+            loading.mCustomScreen = Go("custom", loading.transform);
             turner.mNextLoadingScreen = loading;
             turner.mNextButton = Go("next", reader.transform, typeof(Button)).GetComponent<Button>();
             turner.mPreviousButton = Go("prev", reader.transform, typeof(Button)).GetComponent<Button>();
