@@ -108,7 +108,7 @@ namespace Calrorio.Tests
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             using var unpacked = new System.IO.MemoryStream();
             new System.IO.Compression.GZipStream(new System.IO.MemoryStream(Download()), System.IO.Compression.CompressionMode.Decompress).CopyTo(unpacked);
-            Assert.Contains("book.xml", System.Text.Encoding.Unicode.GetString(unpacked.ToArray()));
+            Assert.True(unpacked.ToArray().AsSpan().IndexOf(System.Text.Encoding.Unicode.GetBytes("book.xml")) >= 0); // names are UTF-16 among binary files
         }
 
         [Fact]
