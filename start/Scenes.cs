@@ -40,7 +40,7 @@ namespace Calrorio.Start
         }
 
         /// <summary>Scene "splash": the request handler, the book download handler, the loader with its tables and the splash with its windows.</summary>
-        public static SplashScreen BuildSplash(float delay = 0.5f)
+        public static SplashScreen BuildSplash()
         {
             var api = Object("APIRequestHandler");
             api.AddComponent<APIRequestHandler>();
@@ -54,7 +54,6 @@ namespace Calrorio.Start
 
             var splashObject = Object("SplashScreen");
             var splash = splashObject.AddComponent<SplashScreen>();
-            splash.mDelay = delay;
             splash.mLoaderManeger = loader;
             splash.mNoInternetWindow = Object("NoInternetWindow", splashObject.transform);
             splash.mUpdateWindow = Object("UpdateWindow", splashObject.transform);
@@ -70,7 +69,7 @@ namespace Calrorio.Start
         public static PresenterNavigator BuildApp()
         {
             var main = Object("Main");
-            main.AddComponent<Main>().mConfig = ScriptableObject.CreateInstance<Config>();
+            main.AddComponent<Calrorio.App.Main>().mConfig = ScriptableObject.CreateInstance<Config>();
 
             var presenter = Object("Presenter");
             presenter.AddComponent<PresenterSourceManager>().sources.items = new List<PresenterSourceModel>();
@@ -100,7 +99,6 @@ namespace Calrorio.Start
             navigator.loaderScreen = Object("Loader", canvas.transform);
 
             foreach (var go in new[] { main, presenter, canvas, navigatorObject }) go.SetActive(true);
-            foreach (var screen in screens.Values) screen.gameObject.SetActive(true);
             return navigator;
         }
     }

@@ -24,7 +24,7 @@ namespace Calrorio.Tests
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             Pump(() => DatabaseTables.bookTable.GetById("b1") != null);
             BookSettings.TurnPage = true;
-            BookSettings.ResumeReading = true;
+            BookSettings.ResumeReading = false;
             reader = new Reader();
         }
 
@@ -103,6 +103,8 @@ namespace Calrorio.Tests
             Pump(() => reader.Book.CurrentPage.IsPlaying && reader.Book.mPageIndex == 1);
             BookSettings.TurnPage = false;
             reader.Book.BookEnd(false);
+            Pump(() => DatabaseTables.bookUserDataTable.GetAciveUserDataByBookId("b1")?.lastPageVisited == 1);
+            BookSettings.ResumeReading = true;
             Open(expectedPage: 1);
         }
 

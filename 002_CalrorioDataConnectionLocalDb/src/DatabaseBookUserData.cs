@@ -71,7 +71,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.Downloaded)
+            if (state == TableState.Local)
             {
                 SendOneTimeNotification(state);
                 

@@ -66,7 +66,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.Downloaded)
+            if (state == TableState.Local)
             {
                 SendOneTimeNotification(state);
                 return;

@@ -62,7 +62,7 @@ namespace Calrorio.DataConnection.LocalDb
                 state = mState.GetOfflineState();
             }
 
-            if (state == TableState.Downloaded)
+            if (state == TableState.Local)
             {
                 SendOneTimeNotification(state);
                 return;

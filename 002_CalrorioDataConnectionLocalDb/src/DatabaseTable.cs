@@ -78,7 +78,7 @@ namespace Calrorio.DataConnection.LocalDb
             }
 
             //not forced refresh
-            if (offlineState == TableState.Downloaded)
+            if (offlineState == TableState.Local)
             {
                 SendOneTimeNotification(offlineState);
                 return;

@@ -161,7 +161,7 @@ namespace Calrorio.DataConnection.LocalDb
         protected override void NoDataLoaded()
         {
             activeUser.NoDataLoaded();
-            mState.NoDataLoaded();
+            mState.SetStateToUpToDate();
             InnerState = UsertableInnerState.NotLoggedIn;
         }
 
@@ -240,7 +240,7 @@ namespace Calrorio.DataConnection.LocalDb
         {
             var state = GetStateAndLoadOfflineIfNeeded();
 
-            if(activeUser.IsLoggedIn() && state == TableState.Downloaded) // fine as it is
+            if(activeUser.IsLoggedIn() && state == TableState.Local) // fine as it is
             {
                 SendOneTimeNotification(state);
                 return;
@@ -325,6 +325,8 @@ namespace Calrorio.DataConnection.LocalDb
             activeUser.LogOut();
             database.accessToken = null;
             mEndpoint.SetTokens(null, null);
+            // Logged out there is nothing more to load, so the tables waiting on this one go on.
+            mState.SetStateToUpToDate();
             InnerState = UsertableInnerState.NotLoggedIn;
         }
         /// <summary>

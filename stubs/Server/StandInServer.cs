@@ -252,7 +252,19 @@ namespace Calrorio.Server
             {
                 if (!(call.Body?["results"] is JArray results)) return Error(422, "results are required");
                 var sessions = results.ToObject<BookReadingData[]>();
-                foreach (var r in sessions) { r.id = store.NextId(); r.userId = child.user.id; }
+                foreach (var r in sessions.OrderBy(r => r.startedAt))
+                {
+                    r.id = store.NextId(); r.userId = child.user.id;
+                    // The child's data for the book follows its sessions: where it left off, the pages seen, the time spent.
+                    var old = store.BookUserData.FirstOrDefault(d => d.userId == r.userId && d.bookId == r.bookId);
+                    store.BookUserData.Remove(old);
+                    store.BookUserData.Add((old ?? new BookUserData { id = store.NextId(), userId = r.userId, bookId = r.bookId }).MergeValues(new BookUserData
+                    {
+                        lastPageVisited = r.lastPageVisited,
+                        pagesVisited = (old?.pagesVisited ?? new int[0]).Union(r.pagesVisited ?? new int[0]).OrderBy(p => p).ToArray(),
+                        timeSpent = (old?.timeSpent ?? 0) + r.duration
+                    }));
+                }
                 store.Readings.AddRange(sessions);
                 return Ok(sessions.Length);
             }));

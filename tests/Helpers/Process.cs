@@ -7,14 +7,14 @@ using UnityEngine;
 
 namespace Calrorio.Tests.Helpers
 {
-    /// <summary>Starts the app's static state afresh, as a new process would (same persistentDataPath).</summary>
+    /// <summary>Starts the static state of the app's parts (001, 002, 004) afresh, as a new process would (same persistentDataPath).</summary>
     public static class Process
     {
         public static void Restart()
         {
-            Rerun(typeof(APIRequestHandler).Assembly.GetType("Calrorio.DataConnection.API.AccountHandler"));
-            Rerun(typeof(DatabaseTables));
-            typeof(APIRequestHandler).GetField(nameof(APIRequestHandler.OnConnected), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            foreach (var assembly in new[] { typeof(APIRequestHandler).Assembly, typeof(DatabaseTables).Assembly, typeof(Calrorio.DataConnection.Presenter.LoaderManeger).Assembly })
+                foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters && (t.TypeInitializer != null || t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any(f => !f.IsLiteral && !f.IsInitOnly))))
+                    Rerun(type);
         }
 
         /// <summary>
@@ -24,9 +24,10 @@ namespace Calrorio.Tests.Helpers
         /// </summary>
         static unsafe void Rerun(Type type)
         {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
                 f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
+            if (type.TypeInitializer != null) ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
         }
 
         public static void Online(bool online) => Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;

@@ -46,7 +46,8 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : expected > 0 ? (float)Volatile.Read(ref received) / expected : (received > 0 ? 0.5f : -1f);
+        /// <summary>Reaches 1 only once the request is done (the bytes may all be in a frame earlier).</summary>
+        public float downloadProgress => isDone ? 1f : expected > 0 ? Math.Min(0.99f, (float)Volatile.Read(ref received) / expected) : (received > 0 ? 0.5f : -1f);
         public float uploadProgress => isDone ? 1f : 0f;
         public ulong downloadedBytes => (ulong)Volatile.Read(ref received);
         public ulong uploadedBytes => (ulong)(uploadHandler?.data?.Length ?? 0);
@@ -134,6 +135,7 @@ namespace UnityEngine.Networking
                 {
                     body = await File.ReadAllBytesAsync(new Uri(url).LocalPath, cancel.Token);
                     Interlocked.Add(ref received, body.Length);
+                    Interlocked.Decrement(ref Host.pendingRequests);
                     Host.Post(() => Finish(200, headers, body, null));
                     return;
                 }
@@ -170,12 +172,12 @@ namespace UnityEngine.Networking
             {
                 failure = e;
             }
+            Interlocked.Decrement(ref Host.pendingRequests);
             Host.Post(() => Finish(code, headers, body, failure));
         }
 
         void Finish(long code, Dictionary<string, string> headers, byte[] body, Exception failure)
         {
-            Interlocked.Decrement(ref Host.pendingRequests);
             responseCode = code;
             responseHeaders = headers;
             if (failure != null)
