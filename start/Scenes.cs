@@ -65,6 +65,9 @@ namespace Calrorio.Start
             return splash;
         }
 
+        /// <summary>More of scene "app": builds further screens (with their presenters) under the canvas before the scene starts.</summary>
+        public static Action<Transform> MoreScreens;
+
         /// <summary>Scene "app": Main with its Config, the presenter managers, the translations, the user and deep link managers, and the navigator with its screens.</summary>
         public static PresenterNavigator BuildApp()
         {
@@ -91,6 +94,8 @@ namespace Calrorio.Start
             }
             var dispatcher = screens["FirstScreen"].gameObject.AddComponent<FirstScreenDispatcher>();
             screens["FirstScreen"].BeforeLoadScreen.AddListener(state => dispatcher.OnScreenDisplayed());
+
+            MoreScreens?.Invoke(canvas.transform);
 
             var navigatorObject = Object("PresenterNavigator");
             var navigator = navigatorObject.AddComponent<PresenterNavigator>();
