@@ -37,6 +37,20 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void TablesSavedOnQuitLetTheNextStartRunOffline()
+        {
+            Scenes.Start();
+            Assert.Equal("AppIntroSlideshow", FirstScreen());
+            Host.Quit();
+
+            Process.Restart();
+            Process.Online(false);
+            Scenes.Start();
+            Assert.Equal("AppIntroSlideshow", FirstScreen());
+            Assert.NotEmpty(DatabaseTables.bookTable.GetAll());
+        }
+
+        [Fact]
         public void TooOldVersionShowsTheUpdateWindowAndLoadsNoScene()
         {
             var version = Application.version;
