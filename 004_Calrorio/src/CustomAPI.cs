@@ -12,9 +12,10 @@ public class CustomAPI
     /// <summary>
     /// All three endpoints take a JSON body built from the matching log class.
     /// </summary>
-    public static string PurchaseLogUri = "https://api.example/classapi/PurchaseLog/";
-    public static string LexileLogUri = "https://api.example/classapi/LexileLog/";
-    public static string TeacherTrialLogUri = "https://api.example/classapi/TeacherTrialLog/";
+    public static string PurchaseLogUri = ClassApiBase + "PurchaseLog/";
+    public static string LexileLogUri = ClassApiBase + "LexileLog/";
+    public static string TeacherTrialLogUri = ClassApiBase + "TeacherTrialLog/";
+    static string ClassApiBase => Environment.GetEnvironmentVariable("CALRORIO_CLASSAPI_BASE") ?? "https://api.example/classapi/";
 
     /// <summary>
     /// Copied into each log's client_secret before sending.

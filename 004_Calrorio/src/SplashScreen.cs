@@ -41,6 +41,7 @@ public class SplashScreen : MonoBehaviour
         // The tables are started once, before their first use here and in the loader, and
         // saved when the app quits.
         DatabaseTables.Initialize();
+        DatabaseTables.subscriptionPackagesTable.RefreshTable(state => IAPManager.Initialize());
         PresenterNavigator.EventApplicationQuit += DatabaseTables.SaveToDisk;
     }
     // Called by Unity when this is loaded as a part of the main app
