@@ -41,6 +41,7 @@ public class SplashScreen : MonoBehaviour
         // The tables are started once, before their first use here and in the loader, and
         // saved when the app quits.
         DatabaseTables.Initialize();
+        // The store is set up once the packages table is there: its packages are the store's products.
         DatabaseTables.subscriptionPackagesTable.RefreshTable(state => IAPManager.Initialize());
         PresenterNavigator.EventApplicationQuit += DatabaseTables.SaveToDisk;
     }
