@@ -72,8 +72,8 @@ namespace Calrorio
                 {
                     foreach (Xml.LayerAction _action in _layer.mData.actions)
                     {
-                        if (_action.eventtype == (int)Layer.Event.DragStart ||
-                            _action.eventtype == (int)Layer.Event.DragSuccess)
+                        if (_action.eventtype == (int)Xml.LayerEventType.OnDragStart ||
+                            _action.eventtype == (int)Xml.LayerEventType.OnDragSuccess)
                         {
                             AudioEffect _effect = mPage.GetAudioEffect(_action.target);
                             if (_effect != null && _effect.IsPlaying)
@@ -449,12 +449,12 @@ namespace Calrorio
 
         public void OnDragStart(Layer aLayer)
         {
-            OnDragStartAndSuccess(aLayer, (int)Layer.Event.DragStart);
+            OnDragStartAndSuccess(aLayer, (int)Xml.LayerEventType.OnDragStart);
         }
 
         public void OnDragSuccess(Layer aLayer)
         {
-            OnDragStartAndSuccess(aLayer, (int)Layer.Event.DragSuccess);
+            OnDragStartAndSuccess(aLayer, (int)Xml.LayerEventType.OnDragSuccess);
         }
 
         public void OnDragStartAndSuccess(Layer aLayer, int aEventType)

@@ -75,7 +75,7 @@ namespace Calrorio
 				{
 					foreach (Xml.LayerAction action in l.mData.actions)
 					{
-						if (action.eventtype == Layer.Event.OnPointerUp || action.eventtype == Layer.Event.OnPointerDown)
+						if (action.eventtype == (int)Xml.LayerEventType.OnClick || action.eventtype == (int)Xml.LayerEventType.OnHoldStart)
 						{
 							AudioEffect e = mPage.GetAudioEffect(action.target);
 							if (e != null)
