@@ -11,7 +11,8 @@ using UnityEngine.UI;
 /// the in-book setting toggles, the page strip and the game overlay. Hooked to
 /// Book.EventDataLoaded and Book.EventPageLoaded; BookControllerExtended adds the animated
 /// controls. Also hands each reading session (BookStatistics.ReadingDataSent) to the local
-/// reading-data table, which sends it to the server.
+/// reading-data table and each game result (BookStatistics.ResultSent) to the game-result table,
+/// which send them to the server.
 /// </summary>
 public class BookController : MonoBehaviour
 {
@@ -63,6 +64,7 @@ public class BookController : MonoBehaviour
             mBook.EventPageLoaded += OnPageLoaded;
         }
         BookStatistics.ReadingDataSent += OnReadingDataSent;
+        BookStatistics.ResultSent += OnResultSent;
 
         mButtonPrev?.onClick.AddListener(OnPrevClicked);
         mButtonNext?.onClick.AddListener(OnNextClicked);
@@ -83,6 +85,7 @@ public class BookController : MonoBehaviour
             mBook.EventPageLoaded -= OnPageLoaded;
         }
         BookStatistics.ReadingDataSent -= OnReadingDataSent;
+        BookStatistics.ResultSent -= OnResultSent;
         if (Instance == this)
             Instance = null;
     }
@@ -223,5 +226,13 @@ public class BookController : MonoBehaviour
     {
         aData.userId = aData.userId ?? DatabaseTables.userProvider?.GetActiveUser()?.id;
         DatabaseTables.bookReadingDataTable.SendData(ModelConverters.ConvertBookReadingData(aData));
+    }
+
+    /// <summary>A finished game's result goes to the game-result table, which sends it as the active child's
+    /// (Game fills mUserId with a placeholder).</summary>
+    static void OnResultSent(Calrorio.GamePlayResult aResult)
+    {
+        aResult.mUserId = DatabaseTables.userProvider?.GetActiveUser()?.id ?? aResult.mUserId;
+        DatabaseTables.gamePlayResultTableSender.SendData(ModelConverters.ConvertGameplayResult(aResult));
     }
 }

@@ -16,6 +16,9 @@ namespace Calrorio.Tests.Helpers
         public BkrController Bkr;
         public BookAw Book;
 
+        /// <summary>The game prefabs: each is its game's component on a RectTransform.</summary>
+        public static readonly (string, System.Type)[] Games = { ("quiz", typeof(Quiz)) };
+
         static GameObject Go(string name, Transform parent, params System.Type[] types)
         {
             var go = new GameObject(name);
@@ -59,6 +62,8 @@ namespace Calrorio.Tests.Helpers
             var audio = Go("audio", prefabs, typeof(AudioSource));
             audio.AddComponent<Calrorio.AudioEffect>().mAudioSource = audio.GetComponent<AudioSource>();
             config.mAudioPrefab = audio;
+            foreach (var (id, type) in Games)
+                config.mGamePrefabs.Add(new GamePrefab { id = id, mPrefab = Go(id, prefabs, type) });
             config.CreateInstance();
 
             var page = Go("page", prefabs);

@@ -1,0 +1,91 @@
+using System.Linq;
+using Calrorio.DataConnection.LocalDb;
+using Calrorio.DataConnection.Model;
+using Calrorio.Tests.Helpers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using M = Calrorio.DataConnection.Model;
+
+namespace Calrorio.Tests
+{
+    /// <summary>J27–J40: the games of the server's book b2 (one page a game), played as Mia through the pointer events their layers listen to.</summary>
+    public class GameTests : ServerTest
+    {
+        readonly Reader reader;
+
+        public GameTests()
+        {
+            Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
+            Pump(() => DatabaseTables.bookTable.GetById("b2") != null);
+            BookSettings.TurnPage = false;
+            BookSettings.ResumeReading = false;
+            reader = new Reader();
+            reader.Bkr.bookId = "b2";
+        }
+
+        T Open<T>(int page) where T : Calrorio.Game
+        {
+            reader.Bkr.Play();
+            Pump(() => reader.Book.CurrentPage?.IsPlaying == true);
+            if (page != reader.Book.mPageIndex)
+            {
+                reader.Book.JumpToPage(page);
+                Pump(() => reader.Book.mPageIndex == page && reader.Book.CurrentPage.IsPlaying);
+            }
+            var game = Assert.IsType<T>(reader.Book.CurrentPage.Game);
+            Pump(() => game.IsPlaying);
+            return game;
+        }
+
+        Calrorio.Layer L(string guid) => reader.Book.CurrentPage.GetLayer(guid);
+
+        static void Press(Component c)
+        {
+            var e = new PointerEventData(EventSystem.current) { position = c.transform.position };
+            ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerUpHandler);
+        }
+
+        Quiz PlayQuiz()
+        {
+            var quiz = Open<Quiz>(0);
+            bool over = false;
+            quiz.EventGameFinished += () => over = true;
+            Assert.Equal("What shines at night?", ((TextLayer)L("q")).TextComponent.text);
+            Press(L("a1"));
+            Assert.Equal(1, ((QuizResult)quiz.mGamePlayResult).mNumberOfCorrectAttempts);
+            Pump(() => quiz.mQuestionIndex == 1 && L("a1").InteractionEnabled);
+            Assert.Equal("2/2", quiz.GetScoreText());
+            Press(L("a1"));
+            Pump(() => over);
+            return quiz;
+        }
+
+        [Fact]
+        public void QuizCountsARightAndAWrongAnswer()
+        {
+            var quiz = PlayQuiz();
+            var result = (QuizResult)quiz.mGamePlayResult;
+            Assert.Equal((1, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+            Assert.Equal(new[] { true, false }, quiz.mAnswers.Select(a => a.iscorrect));
+            Assert.Equal(Calrorio.Game.Rating.Average, quiz.UserRating);
+        }
+
+        [Fact]
+        public void AFinishedGamesResultReachesTheServerAndComesBack()
+        {
+            PlayQuiz();
+            reader.Book.ShowNextPage();
+            M.GamePlayResult sent = null;
+            Pump(() =>
+            {
+                if (UnityEngine.Time.frameCount % 30 == 0) DatabaseTables.gamePlayResultTable.RefreshTable(state => { }, true);
+                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz");
+                return sent != null;
+            });
+            Assert.Equal((Users.GetActiveUser().id, 0, true), (sent.userId, sent.pageNumber, sent.status));
+            Assert.True(sent.duration > 0);
+        }
+    }
+}
