@@ -1,5 +1,5 @@
 // Stands in for the app's back-end servers: the mobile API (`api/mobile/…`), its OAuth token calls
-// (`api/oauth/token`) and the class API logs (`classapi/…`), on 127.0.0.1 only.
+// (`api/oauth/token`), the class API logs (`classapi/…`) and the flash cards' speech scoring (`speech/score`), on 127.0.0.1 only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -167,6 +167,18 @@ namespace Calrorio.Server
             {
                 var s = store.Refresh(call.Str("refresh_token"));
                 return s == null ? Error(401, "unknown refresh token") : Json(new { access_token = s.access, refresh_token = s.refresh, token_type = "Bearer", user = UserJson(store.Find(s.userId)) });
+            });
+
+            // The flash cards' speech scoring: each word of the text is scored by the share of the recording's 16-bit samples that are not silence.
+            app.MapPost("/speech/score", async (HttpContext ctx) =>
+            {
+                var form = await ctx.Request.ReadFormAsync();
+                using var audio = new MemoryStream();
+                if (form.Files["user_audio_file"] is IFormFile file) await file.CopyToAsync(audio);
+                var samples = audio.ToArray().Skip(44).Chunk(2).Where(b => b.Length == 2).Select(b => BitConverter.ToInt16(b)).ToArray();
+                int score = samples.Length == 0 ? 0 : 100 * samples.Count(v => Math.Abs((int)v) > 300) / samples.Length;
+                string text = form["text"].ToString();
+                return Results.Json(new { status = "success", text_score = new { text, quality_score = score, word_score_list = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => new { word = w, quality_score = score }) } });
             });
 
             // Accounts.

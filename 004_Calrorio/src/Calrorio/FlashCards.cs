@@ -167,7 +167,7 @@ public class FlashCards : Game
 
   private string mTestUrl = "https://content.example/editor/dontdelete.txt";
 
-  private string mBaseURL = "https://api.speechace.co/api/scoring/text/v0.5/json";
+  private string mBaseURL = System.Environment.GetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL") ?? "https://api.speechace.co/api/scoring/text/v0.5/json";
 
   private string mApiKey = "YOUR_SPEECHACE_API_KEY";
 
