@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using Calrorio.DataConnection;
+using Calrorio.DataConnection.LocalDb;
+using Calrorio.DataConnection.Model;
+using Calrorio.DataConnection.Presenter;
+using Calrorio.DataConnection.Presenter.CustomScripts;
+using Calrorio.Start;
+using Calrorio.Tests.Helpers;
+using UnityEngine.UI;
+using UnityStub;
+using Xunit;
+
+namespace Calrorio.Tests
+{
+    /// <summary>J4–J16 accounts: each job from its button's ProcessSubmit through the request query to the server stand-in and the next screen.</summary>
+    public class AccountTests : ServerTest
+    {
+        readonly Accounts ui = new Accounts();
+        public AccountTests() : base(startTables: false) { }
+        public override void Dispose() { Scenes.MoreScreens = null; base.Dispose(); }
+
+        static string Screen => PresenterNavigator.GetActivePresenterScreen()?.name;
+        static void Open(string screen) { PresenterNavigator._OpenScreen(screen); Pump(() => Screen == screen); }
+
+        void StartApp(string first = "AppIntroSlideshow")
+        {
+            Scenes.Start();
+            Pump(() => Screen == first, 30);
+        }
+
+        /// <summary>Clicks the form's button, waits for the result modal and closes it; gives whether the process succeeded.</summary>
+        bool Submit(string method, params (string, string)[] fields)
+        {
+            var submit = Accounts.Form(method, fields);
+            Host.RunFrames(1);
+            bool? ok = null;
+            submit.processSuccess.AddListener(_ => ok = true);
+            submit.processError.AddListener(_ => ok = false);
+            Accounts.Click(submit.GetComponent<Button>());
+            Pump(() => ui.Result.isActiveAndEnabled);
+            Accounts.Click(ui.Result.closeButton);
+            return ok.Value;
+        }
+
+        /// <summary>Opens the profile selector and gives the id presenter of the profile shown for the user.</summary>
+        StringPresenter ProfileId(string userId)
+        {
+            Open("ProfileSelector");
+            Func<StringPresenter> find = () => ui.Profiles.GetComponentsInChildren<StringPresenter>().FirstOrDefault(p => p.GetComponent<Text>().text == userId);
+            Pump(() => find() != null);
+            return find();
+        }
+
+        static string Password => "Secret12";
+        static string Year => (DateTime.Now.Year - 7).ToString();
+
+        string RegisterTeacher()
+        {
+            string email = NewName() + "@school.example";
+            Assert.True(Submit("RegisterAdultReq", ("email", email), ("password", Password), ("passwordAgain", Password), ("name", "Pat Hill"), ("type", "Teacher"), ("school", "Hill Primary")));
+            return email;
+        }
+
+        Child AddChild(string name = null)
+        {
+            name ??= "kid" + NewName();
+            Assert.True(Submit("RegisterChildReq", ("username", name), ("password", Password), ("passwordAgain", Password), ("name", "Sam"), ("birthYear", Year)));
+            return Users.GetMyChildren().OfType<Child>().Single(c => c.username == name);
+        }
+
+        [Fact]
+        public void LogInWithAWrongPasswordStaysAndWithTheRightOneOpensTheProfileSelector()
+        {
+            StartApp();
+            Assert.False(Submit("LoginRequest", ("userName", "teacher@school.example"), ("password", "Wrong123")));
+            Assert.Equal(TranslationManager._GetTranslation("login_error"), ServerError.Get());
+            Assert.Equal("AppIntroSlideshow", Screen);
+            Assert.Null(Users.GetLoggedInUser());
+
+            Assert.True(Submit("LoginRequest", ("userName", "teacher@school.example"), ("password", "Teach123")));
+            Pump(() => Screen == "ProfileSelector");
+            Assert.Equal("teacher@school.example", Users.GetLoggedInUser().username);
+        }
+
+        [Fact]
+        public void ClassCodeLogsTheChildInAndLogOutLeavesNoUser()
+        {
+            StartApp();
+            Assert.False(Submit("LoginCodeRequest", ("accessCode", "CLASS-NONE")));
+            Assert.Equal(TranslationManager._GetTranslation("student_code_not_correct"), ServerError.Get());
+            Assert.True(Submit("LoginCodeRequest", ("accessCode", "CLASS-MIA")));
+            Pump(() => Screen == "ProfileSelector");
+            Assert.Equal("miareads", Users.GetLoggedInUser().username);
+
+            Open("LoginScreen");
+            Assert.Null(Users.GetLoggedInUser());
+        }
+
+        [Fact]
+        public void PasswordRecoveryOfAKnownAddressReturnsToLoginAndOfAnUnknownOneShowsWhy()
+        {
+            StartApp();
+            string email = RegisterAndLogIn();
+            Assert.True(Submit("PasswordRecoveryRequest", ("email", email)));
+            Pump(() => Screen == "Login");
+            Assert.False(Submit("PasswordRecoveryRequest", ("email", "nobody@nowhere.example")));
+            Assert.Equal(TranslationManager._GetTranslation("pwd_recovery_failed"), ServerError.Get());
+            Assert.Equal("Login", Screen);
+        }
+
+        [Fact]
+        public void RegisteredTeacherLandsLoggedInAndAddsAChildUnderAFreeName()
+        {
+            StartApp();
+            string email = RegisterTeacher();
+            Pump(() => Screen == "AddChild");
+            Assert.IsType<Teacher>(Users.GetLoggedInUser());
+            Assert.Equal(email, Users.GetLoggedInUser().username);
+
+            Assert.False(Submit("RegisterChildReq", ("username", "miareads"), ("password", Password), ("passwordAgain", Password), ("name", "Mia"), ("birthYear", Year)));
+            Assert.Equal(TranslationManager._GetTranslation("reg_child_already_exists"), ServerError.Get());
+            Assert.Empty(Users.GetMyChildren());
+            AddChild();
+            Assert.Equal("AddChild", Screen);
+        }
+
+        [Fact]
+        public void AdultPasswordChangesOnlyWithTheRightOldPassword()
+        {
+            StartApp();
+            string email = RegisterTeacher();
+            Assert.False(Submit("SaveAdultRequest", ("targetData", "newPassword"), ("oldPassword", "Wrong123"), ("newPassword", "Newer123")));
+            Assert.True(Submit("SaveAdultRequest", ("targetData", "newPassword"), ("oldPassword", Password), ("newPassword", "Newer123")));
+            Pump(() => Screen == "Dashboard");
+            Users.LogOut();
+            Assert.Equal(LoginState.Error, Answer<LoginState>(cb => Users.Login(cb, email, Password)).state);
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, email, "Newer123")).state);
+        }
+
+        [Fact]
+        public void ChildIsEditedThenDeleted()
+        {
+            StartApp();
+            RegisterTeacher();
+            var child = AddChild();
+            Assert.True(Submit("SaveChildRequest", ("targetUserId", child.id), ("name", "Samira"), ("username", child.username), ("birthYear", Year), ("newPassword", "")));
+            Pump(() => Screen == "Dashboard");
+            Assert.Equal("Samira", Users.GetUser(child.id).name);
+
+            new UnityEngine.GameObject("delete").AddComponent<DeleteChild>().SetCurrentChild(ProfileId(child.id));
+            Assert.True(Submit("DeleteChildRequest"));
+            Assert.Null(Users.GetUser(child.id));
+            Assert.Empty(Users.GetMyChildren());
+        }
+    }
+}
