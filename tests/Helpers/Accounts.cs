@@ -58,10 +58,11 @@ namespace Calrorio.Tests.Helpers
                 process.SetActive(true);
 
                 Presenter<StringPresenter>(Go("logout", screens["LoginScreen"].transform), "LoginScreen").gameObject.SetActive(true);
-                Profiles = Presenter<ListPresenter>(Go("profiles", canvas.Find("ProfileSelector"), typeof(DropdownProfile)), "ProfileSelector", "items");
+                Profiles = Presenter<ListPresenter>(Go("profiles", canvas.Find("ProfileSelector"), typeof(DropdownProfile)), "ProfileSelector", "items", 1);
                 var item = Go("profile", null);
                 Presenter<ListItemPresenter>(item, "ProfileSelector", "items", 1);
                 Presenter<StringPresenter>(Go("id", item.transform, typeof(Text)), "ProfileSelector", "id", 1).gameObject.SetActive(true);
+                item.SetActive(true);
                 Profiles.listItemPrefab = item;
                 Profiles.gameObject.SetActive(true);
 
