@@ -153,5 +153,66 @@ namespace Calrorio.Tests
             Assert.Null(Users.GetUser(child.id));
             Assert.Empty(Users.GetMyChildren());
         }
+
+        [Fact]
+        public void ProfileSelectorSwitchesToAChildWhoGoesOnToTheAvatarPicker()
+        {
+            StartApp();
+            RegisterTeacher();
+            var child = AddChild();
+            ui.Profiles.GetComponent<DropdownProfile>().SwitchUser(ProfileId(child.id));
+            Pump(() => Screen == "AvatarPickerReg");
+            Assert.Equal(child.id, Users.GetActiveUser().id);
+        }
+
+        [Fact]
+        public void ParentalGateRefusesAWrongSumAndAPassLeadsThroughThePrivacyPolicy()
+        {
+            StartApp();
+            Open("Login");
+            PresenterNavigator.GetPresenterScreen("Login").GetComponent<Calrorio.App.UI.Screens.Login>().RegisterParentalEventFinished();
+            PresenterNavigator._OpenScreen("ParentalGate");
+            Pump(() => ui.Gate.isActiveAndEnabled);
+            Host.RunFrames(1);
+            Func<int> sum = () => ui.Gate.mTextQuestion.text.Split(' ').Where(t => int.TryParse(t, out _)).Sum(int.Parse);
+            ui.Gate.mInputAnswer.text = (sum() + 1).ToString();
+            Accounts.Click(ui.Gate.mButtonSubmit);
+            Pump(() => ui.Gate.mModalError.activeSelf);
+            Assert.True(ui.Gate.isActiveAndEnabled);
+            Assert.Equal("Login", Screen);
+
+            ui.Gate.mInputAnswer.text = sum().ToString();
+            Accounts.Click(ui.Gate.mButtonSubmit);
+            Pump(() => Screen == "PrivacyPolicy");
+            Host.RunFrames(1);
+            ui.Policy.mToggleAcceptPolicy.isOn = true;
+            Accounts.Click(ui.Policy.mButtonSubmit);
+            Host.RunFrames(5);
+            Assert.Equal("PrivacyPolicy", Screen);
+            ui.Policy.mToggleAcceptTerms.isOn = true;
+            Accounts.Click(ui.Policy.mButtonSubmit);
+            Pump(() => Screen == "UserType");
+        }
+
+        [Fact]
+        public void ValidatorFollowsTheFieldRules()
+        {
+            foreach (var (rule, good, bad) in new (Func<string, bool>, string[], string[])[]
+            {
+                (Validator.ValidatePassword, new[] { "Secret12" }, new[] { "secret12", "SECRET12", "Secretxx", "Se1", null }),
+                (Validator.ValidateName, new[] { "Pat Hill", "Jo" }, new[] { "P", "Pat1", "" }),
+                (Validator.ValidateUsername, new[] { "miareads", "mia123" }, new[] { "mia", "mia.reads" }),
+                (Validator.ValidateEmail, new[] { "a@b.example" }, new[] { "ab.example", "a@b" }),
+                (Validator.ValidateEmailOrUsername, new[] { "a@b.example", "miareads" }, new[] { "a@b", "mia" }),
+                (Validator.ValidateSchool, new[] { "Hill Primary" }, new[] { "Hill" }),
+                (Validator.ValidateBirthYear, new[] { Year }, new[] { (DateTime.Now.Year + 1).ToString(), (DateTime.Now.Year - 19).ToString(), "abc" }),
+                (Validator.ValidateAccessCode, new[] { "CLASS-MIA" }, new[] { "ABC" }),
+                (Validator.ValidateAge, new[] { "7" }, new[] { "0", "19", "x" }),
+            })
+            {
+                Assert.All(good, v => Assert.True(rule(v), v));
+                Assert.All(bad, v => Assert.False(rule(v), v));
+            }
+        }
     }
 }
