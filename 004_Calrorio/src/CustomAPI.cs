@@ -9,12 +9,13 @@ using Newtonsoft.Json.Linq;
 
 public class CustomAPI
 {
+    static string ClassApi => Environment.GetEnvironmentVariable("CALRORIO_CLASSAPI_BASE") ?? "https://api.example/classapi/";
     /// <summary>
     /// All three endpoints take a JSON body built from the matching log class.
     /// </summary>
-    public static string PurchaseLogUri = "https://api.example/classapi/PurchaseLog/";
-    public static string LexileLogUri = "https://api.example/classapi/LexileLog/";
-    public static string TeacherTrialLogUri = "https://api.example/classapi/TeacherTrialLog/";
+    public static string PurchaseLogUri => ClassApi + "PurchaseLog/";
+    public static string LexileLogUri => ClassApi + "LexileLog/";
+    public static string TeacherTrialLogUri => ClassApi + "TeacherTrialLog/";
 
     /// <summary>
     /// Copied into each log's client_secret before sending.

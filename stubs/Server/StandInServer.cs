@@ -17,7 +17,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Calrorio.Server
 {
-    public sealed class StandInServer : IDisposable
+    public sealed partial class StandInServer : IDisposable
     {
         /// <summary>Billing answers refused unless a test sets this; no setting, date or option grants.</summary>
         public static bool BillingGrants;
@@ -47,6 +47,7 @@ namespace Calrorio.Server
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
             app = builder.Build();
             MapRoutes();
+            MapScoring();
             app.Start();
             Port = new Uri(app.Urls.First()).Port;
         }

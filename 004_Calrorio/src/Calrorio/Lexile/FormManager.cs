@@ -387,6 +387,7 @@ namespace Calrorio.Lexile
 
             // Cleared so ReceiveResults cannot show an old score if this request fails.
             WebProvider.standardScore = null;
+            if (WebProvider.authToken == null) { ReceiveResults(); return; }
 
             var logData = new CustomAPI.LexileLog() {
                 client_secret = CustomAPI.ClientSecret,

@@ -17,7 +17,7 @@ namespace Calrorio.Lexile
     {
         private static readonly string clientID = "YOUR_LEXILE_CLIENT_ID";
         private static readonly string clientSecret = "YOUR_LEXILE_CLIENT_SECRET";
-        private static readonly string baseURL = "https://scoring.lexile.com/";
+        private static string baseURL => System.Environment.GetEnvironmentVariable("CALRORIO_SCORING_BASE") ?? "https://scoring.lexile.com/";
 
         public static AuthToken authToken;
         public static AuthTokenError authTokenError;

@@ -6,7 +6,7 @@ namespace Calrorio.DataConnection.Presenter
     /// <summary>
     /// Reports the result of sending lexile test results.
     /// </summary>
-    public class SendLexileResultsRequest : UIModel
+    public class SendLexileResultsRequest : UIModel, IProcess
     {
         public Action<UIModel, ProcessResponseCode> processEnded
         {
