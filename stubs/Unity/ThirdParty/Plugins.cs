@@ -83,7 +83,7 @@ namespace ImaginationOverflow.UniversalDeepLinking
             if (handlers == null) pending = a;
             else foreach (LinkActivationHandler h in handlers.GetInvocationList()) { try { h(a); } catch (Exception e) { UnityStub.Host.Report(e); } }
         }
-        internal void Clear() => pending = null;
+        internal void Clear() { pending = null; handlers = null; }
     }
 }
 

@@ -270,6 +270,7 @@ namespace UnityStub
             pendingScene = null;
             LoadedScenes.Clear();
             lock (Exceptions) Exceptions.Clear();
+            ImaginationOverflow.UniversalDeepLinking.DeepLinkManager.Instance.Clear();
             QuitRequested = false;
         }
     }
