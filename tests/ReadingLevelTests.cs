@@ -64,7 +64,7 @@ namespace Calrorio.Tests
         /// <summary>The test's screen as its prefab holds it: welcome, question and well-done panels, the containers, four foils and the submit with its params.</summary>
         void BuildTestScreen(Transform canvas)
         {
-            var screen = Scenes.Object("LexileTest", canvas);
+            var screen = Scenes.Object("ReadingTest", canvas);
             screen.AddComponent<RectTransform>();
             screen.AddComponent<PresenterScreen>().presenterTabs = new List<PresenterTab>();
             form = screen.AddComponent<FormManager>();
@@ -139,7 +139,7 @@ namespace Calrorio.Tests
         /// <summary>Opens the test and answers every question, the first wrong when asked.</summary>
         void TakeTest(bool firstWrong)
         {
-            PresenterNavigator._OpenScreen("LexileTest");
+            PresenterNavigator._OpenScreen("ReadingTest");
             Pump(() => start.isActiveAndEnabled);
             Host.RunFrames(1);
             Click(start);

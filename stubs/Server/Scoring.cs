@@ -1,4 +1,4 @@
-// Stands in for the reading-level scoring service that `Lexile/WebProvider.cs` calls (`authToken`,
+// Stands in for the reading-level scoring service that the app's `WebProvider.cs` calls (`authToken`,
 // `api/score/form/id/standard`, `api/score/form/id/bayes`), under `/scoring/` on this server.
 using System;
 using System.Collections.Generic;
