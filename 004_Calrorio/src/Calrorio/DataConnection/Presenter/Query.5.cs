@@ -415,7 +415,7 @@ namespace Calrorio.DataConnection.Presenter
 			Term[] levels = DatabaseTables.termTable.SelectItems( t => t.taxonomyId == levelTaxonomyId.value, o => o.title, TranslationManager.GetLang() );
 			// The selection is compared to the literal "All", while the default at 381 stores the
 			// translated "all". The two match only when that translation is "All".
-			if( LibraryLevels.selectedLevel == "All" )
+			if( LibraryLevels.selectedLevel == TranslationManager._GetTranslation( "all" ) )
 			{
 				model.selectedLevelTitle = TranslationManager._GetTranslation( "all" );
                 model.selectedLevelId = "All";
