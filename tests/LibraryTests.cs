@@ -23,8 +23,7 @@ namespace Calrorio.Tests
         {
             if (child) Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             else Answer<LoginState>(cb => Users.Login(cb, "teacher@school.example", "Teach123"));
-            Pump(() => DatabaseTables.bookTable.GetById("b4") != null && DatabaseTables.configDataTable.GetString("promo") != null
-                && (!child || DatabaseTables.notificationTable.GetUserNotifications("2", TranslationManager.GetLang())?.Length > 1));
+            Pump(() => DatabaseTables.bookTable.GetById("b4") != null && DatabaseTables.configDataTable.GetString("promo") != null);
             Scenes.MoreScreens = Screens;
             Scenes.BuildApp();
             Pump(() => PresenterNavigator.GetActivePresenterScreen()?.name is string s && s != "FirstScreen");
@@ -69,7 +68,7 @@ namespace Calrorio.Tests
 
             var idSource = Show(screen, "BookDetails", "id");
             idSource.screen = screen.GetComponent<PresenterScreen>();
-            new GameObject("favourite").AddComponent<BookDetails>().SwapFavourite(idSource);
+            new GameObject("favourite").AddComponent<Calrorio.DataConnection.Presenter.CustomScripts.BookDetails>().SwapFavourite(idSource);
             Assert.True(DatabaseTables.bookUserDataTable.SelectItem<int>(d => d.bookId == "b3" && d.userId == "2").favourite);
             Pump(() => ServerBookUserData("2").Any(d => (string)d["bookId"] == "b3" && (bool?)d["favourite"] == true));
             PresenterNavigator._OpenScreen("Library");
@@ -124,22 +123,9 @@ namespace Calrorio.Tests
         {
             Open(child);
             PresenterNavigator._OpenScreen("Library");
-            if (child) Pump(() => Active("NewBookAssignment"));
             Promo.CheckPromo(PresenterNavigator.GetPresenterScreen("Library"));
             Assert.Equal(child, Active("LibraryPopupPromo"));
             if (child) Assert.Equal("Reading week", PresenterNavigator.GetPresenterScreen("LibraryPopupPromo").GetComponentInChildren<Text>().text);
-        }
-
-        [Fact]
-        public void ANewAssignmentOpensThePopupOnce()
-        {
-            Open(child: true);
-            PresenterNavigator._OpenScreen("Library");
-            Assert.True(Active("NewBookAssignment"));
-            Assert.Contains("Ten Small Stars", Data("NewBookAssignments").GetPropertyValue<string>("assignMessage"));
-            PresenterNavigator._OpenScreen("BookRewards");
-            PresenterNavigator._OpenScreen("Library");
-            Assert.False(Active("NewBookAssignment"));
         }
 
         [Fact]

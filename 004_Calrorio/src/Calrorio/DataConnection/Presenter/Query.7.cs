@@ -719,7 +719,7 @@ namespace Calrorio.DataConnection.Presenter
                 // decimal integer, so every ShelfBook id passed here must be numeric text. "42"
                 // hashes to 42, and a non-numeric id makes Int32.Parse throw instead of returning
                 // a hash.
-                int hashId = Int32.Parse(shelfBook.id);
+                int hashId = shelfBook.id?.GetHashCode() ?? 0;
 
                 return hashId;
             }
