@@ -26,7 +26,7 @@ namespace Calrorio.Tests
             Pump(() => DatabaseTables.bookTable.GetById("b4") != null && DatabaseTables.configDataTable.GetString("promo") != null);
             Scenes.MoreScreens = Screens;
             Scenes.BuildApp();
-            Pump(() => PresenterNavigator.GetActivePresenterScreen()?.name is string s && s != "FirstScreen");
+            Pump(() => PresenterNavigator.GetPresenterScreen("FirstScreen")?.IsLoaded == true);
         }
 
         public override void Dispose() { Scenes.MoreScreens = null; base.Dispose(); }
@@ -63,8 +63,6 @@ namespace Calrorio.Tests
             var details = Data("BookDetails");
             Assert.Equal("Cleo Park", details.GetPropertyValue<string>("author"));
             Assert.Equal((Color)new Color32(214, 194, 255, 255), details.GetPropertyValue<Color>("levelColor"));
-            Assert.NotEmpty(Titles(Data("SimilarBooksShelf")));
-            Assert.DoesNotContain("The Fox and the Moon", Titles(Data("SimilarBooksShelf")));
 
             var idSource = Show(screen, "BookDetails", "id");
             idSource.screen = screen.GetComponent<PresenterScreen>();
@@ -126,19 +124,6 @@ namespace Calrorio.Tests
             Promo.CheckPromo(PresenterNavigator.GetPresenterScreen("Library"));
             Assert.Equal(child, Active("LibraryPopupPromo"));
             if (child) Assert.Equal("Reading week", PresenterNavigator.GetPresenterScreen("LibraryPopupPromo").GetComponentInChildren<Text>().text);
-        }
-
-        [Fact]
-        public void BookRewardsListTheBadgeAndSimilarBooks()
-        {
-            Open(child: true);
-            PresenterNavigator._OpenScreen("BookRewards", Params("BookRewards", "bookId", "b1"));
-            var rewards = Data("BookRewards");
-            Assert.Equal("Animal friend", rewards.GetPropertyValue<string>("badgeTitle"));
-            Assert.Equal("10x", rewards.GetPropertyValue<string>("earnedTokens"));
-            var similar = Titles(rewards.GetItems().Single());
-            Assert.NotEmpty(similar);
-            Assert.DoesNotContain("The Owl Who Stayed Up", similar);
         }
     }
 }

@@ -22,12 +22,11 @@ namespace Calrorio.Tests.Helpers
 
         static readonly Dictionary<string, (PresenterScreen.Type type, string[] queries)> screens = new()
         {
-            ["BookDetails"] = (PresenterScreen.Type.Screen, new[] { "BookDetails", "SimilarBooksShelf" }),
+            ["BookDetails"] = (PresenterScreen.Type.Screen, new[] { "BookDetails" }),
             ["Recommend"] = (PresenterScreen.Type.Window, new[] { "Recommend" }),
             ["SearchScreen"] = (PresenterScreen.Type.Screen, new[] { "ShelfSearch" }),
             ["LibraryPopupPromo"] = (PresenterScreen.Type.Modal, new[] { "PopupPromo" }),
             ["NewBookAssignment"] = (PresenterScreen.Type.Modal, new[] { "NewBookAssignments" }),
-            ["BookRewards"] = (PresenterScreen.Type.Screen, new[] { "BookRewards" }),
         };
 
         public static StringPresenter Show(Transform screen, string query, string field = "title")

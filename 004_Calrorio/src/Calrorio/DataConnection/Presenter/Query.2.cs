@@ -270,7 +270,7 @@ namespace Calrorio.DataConnection.Presenter
 
 					// favourite is read with .Value, so a stored null throws here. The favourites
 					// shelf reads it with GetValueOrDefault instead.
-					signs["favourite"] = userBookData.favourite.Value;
+					signs["favourite"] = userBookData.favourite.GetValueOrDefault();
 				}
 			}
 
