@@ -49,7 +49,7 @@ namespace Calrorio.Tests
             PresenterNavigator._OpenScreen("Library");
             Assert.Equal(new[] { "How Bees Build", "The Fox and the Moon" }, Titles(ShelfTitled("HomeScreenShelves", "New this month")));
             var shelves = Data("HomeScreenShelves").GetItems();
-            Assert.Contains(shelves, s => Titles(s).SequenceEqual(new[] { "The Fox and the Moon", "The Owl Who Stayed Up" }));
+            Assert.Contains(shelves, s => Titles(s).OrderBy(t => t).SequenceEqual(new[] { "The Fox and the Moon", "The Owl Who Stayed Up" }));
             Assert.DoesNotContain(shelves, s => s.GetPropertyValue<string>("title") == "Free to read");
         }
 

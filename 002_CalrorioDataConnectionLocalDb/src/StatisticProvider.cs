@@ -130,7 +130,7 @@ namespace Calrorio.DataConnection.LocalDb
             if (data.read) return 1;
 
             // A book with zero pages counts as fully paged, which avoids dividing by zero.
-            var pageProgress = book.numberOfPages == 0 ? 1f : (float) data.pagesVisited.Length / book.numberOfPages;
+            var pageProgress = book.numberOfPages == 0 ? 1f : (float) (data.pagesVisited?.Length ?? 0) / book.numberOfPages;
             // Listening to 60% of the narration counts as complete; e.g. 300 s narration needs 180
             // s, so 90 s gives 0.5.
             var narrationProgress = book.NarrationTime == 0 ? 1 : Math.Min(data.timeSpent / (book.NarrationTime * 0.6f), 1f);
