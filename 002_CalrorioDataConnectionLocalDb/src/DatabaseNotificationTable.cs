@@ -130,8 +130,8 @@ namespace Calrorio.DataConnection.LocalDb
             }
 
             // This runs after a send, so ids added to the list while the send was in flight are
-            // cleared too, without being sent.
-            database.mNotificationIds[userId].Clear();
+            // cleared too, without being sent; an error meanwhile may have dropped the list.
+            database.mNotificationIds.GetValueOrDefault(userId)?.Clear();
         }
 
         private void DataArrived(Notification[] datas, Lang language, string userId)
@@ -200,9 +200,10 @@ namespace Calrorio.DataConnection.LocalDb
                 // they have permission.
                 if (mUserProvider.IsUserHavePermission(userId) && database.mNotificationIds[userId].Count > 0)
                 {
+                    var ids = database.mNotificationIds[userId];
                     mEndpoint.ReadNotifications(
-                        () => OnNotificationReadReturned(database.mNotificationIds[userId], userId), OnErrorRecived,
-                        database.mNotificationIds[userId].ToArray(), userId);
+                        () => OnNotificationReadReturned(ids, userId), OnErrorRecived,
+                        ids.ToArray(), userId);
                 }
             }
 
@@ -219,8 +220,10 @@ namespace Calrorio.DataConnection.LocalDb
 
         public void Read(string notificationId)
         {
-            // With no logged-in user the key is null, and Dictionary throws on a null key.
+            // With no logged-in user there is no one to send the receipt for.
             string loggedInUserId = mUserProvider.GetLoggedInUser()?.id;
+            if (loggedInUserId == null)
+                return;
             if (!database.mNotificationIds.ContainsKey(loggedInUserId))
                 database.mNotificationIds.Add(loggedInUserId, new List<string>());
 

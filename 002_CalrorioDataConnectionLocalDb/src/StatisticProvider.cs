@@ -212,7 +212,7 @@ namespace Calrorio.DataConnection.LocalDb
                     // the week rollover are measured from it.
                     var lastDateTime = result.date;
                     result = AddReleventData(result, relevantData);
-                    result.currentStreak = (int) TodayStreakProgress();
+                    result.currentStreak = (int) GetStreakProgress(me);
 
                     // Exactly one week after the last stored date, this week's tokens become last
                     // week's; a gap longer than a week skips this shift.

@@ -310,15 +310,15 @@ namespace Calrorio.DataConnection.Presenter {
             r.dailyGoalPercentage = 0f;
             r.tokens = 0;
             r.dayStreak = 0;
-            r.canRestore = r.canRestore && !HasAppSubscription(user) && IAPManager.HasIAPSubscription;
+            r.canRestore = !HasAppSubscription(user) && IAPManager.HasIAPSubscription;
 
             if (user is Child) {
                 var statistics = DatabaseTables.statisticsProvider.GetStatistics(user.id);
                 if (statistics != null) {
                     r.tokens = statistics.totalTokenCount;
                     r.rewardTokens = statistics.rewardTokens;
-                    r.dailyGoalPercentage = DatabaseTables.statisticsProvider.TodayStreakProgress(user.id);
-                    r.dayStreak = statistics.currentStreak = (int) r.dailyGoalPercentage;
+                    r.dailyGoalPercentage = Mathf.Clamp01(statistics.todayReadTime / StatisticProvider.StreakTime);
+                    r.dayStreak = statistics.currentStreak;
                 }
             }            
             
