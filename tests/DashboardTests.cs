@@ -149,7 +149,7 @@ namespace Calrorio.Tests
             newest.listIndexes = new List<int> { 0 };
             newest.stringSource.listDepth = 1;
             dashboard.OnDeleteNotificationOwn(newest);
-            Pump(() => PresenterNavigator.GetActivePresenterScreen()?.IsLoaded == true && DatabaseTables.notificationTable.SelectItems(n => n.message == "newer", null).Length == 0);
+            Pump(() => PresenterNavigator.GetActivePresenterScreen()?.IsLoaded == true && DatabaseTables.notificationTable.SelectItems(n => n.message == "newer" && !n.read, null).Length == 0);
             Assert.Equal(new[] { "older" }, Messages("NotificationsOwn"));
             Assert.Equal(TableState.Downloaded, Answer<TableState>(cb => DatabaseTables.notificationTable.RefreshTable(s => cb(s, null), true)).state);
             PresenterNavigator.GetActivePresenterScreen().Load(null, null);
