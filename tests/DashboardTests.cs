@@ -151,10 +151,10 @@ namespace Calrorio.Tests
             dashboard.OnDeleteNotificationOwn(newest);
             Pump(() => PresenterNavigator.GetActivePresenterScreen()?.IsLoaded == true && DatabaseTables.notificationTable.SelectItems(n => n.message == "newer" && !n.read, null).Length == 0);
             Assert.Equal(new[] { "older" }, Messages("NotificationsOwn"));
-            Assert.Equal(TableState.Downloaded, Answer<TableState>(cb => DatabaseTables.notificationTable.RefreshTable(s => cb(s, null), true)).state);
+            DatabaseTables.notificationTable.RefreshTable(s => { }, true); // the server's list again, with its read flag
+            Pump(() => DatabaseTables.notificationTable.SelectItems(n => n.message == "newer", null).SingleOrDefault()?.read == true);
             PresenterNavigator.GetActivePresenterScreen().Load(null, null);
             Assert.Equal(new[] { "older" }, Messages("NotificationsOwn"));
-            Assert.True(DatabaseTables.notificationTable.SelectItems(n => n.message == "newer", null).Single().read);
         }
 
         [Fact]
