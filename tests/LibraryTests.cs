@@ -49,7 +49,9 @@ namespace Calrorio.Tests
             PresenterNavigator._OpenScreen("Library");
             Assert.Equal(new[] { "How Bees Build", "The Fox and the Moon" }, Titles(ShelfTitled("HomeScreenShelves", "New this month")));
             var shelves = Data("HomeScreenShelves").GetItems();
-            Assert.Contains(shelves, s => Titles(s).OrderBy(t => t).SequenceEqual(new[] { "The Fox and the Moon", "The Owl Who Stayed Up" }));
+            var popular = DatabaseTables.popularBooksTable.GetItems().Select(id => DatabaseTables.bookTable.GetById(id).title).ToArray();
+            Assert.Equal(2, popular.Length);
+            Assert.Contains(shelves, s => Titles(s).SequenceEqual(popular));
             Assert.DoesNotContain(shelves, s => s.GetPropertyValue<string>("title") == "Free to read");
         }
 
