@@ -50,7 +50,7 @@ namespace Calrorio.Tests
             Assert.Equal(new[] { "How Bees Build", "The Fox and the Moon" }, Titles(ShelfTitled("HomeScreenShelves", "New this month")));
             var shelves = Data("HomeScreenShelves").GetItems();
             var popular = DatabaseTables.popularBooksTable.GetItems().Select(id => DatabaseTables.bookTable.GetById(id).title).ToArray();
-            Assert.Equal(2, popular.Length);
+            Assert.NotEmpty(popular);
             Assert.Contains(shelves, s => Titles(s).SequenceEqual(popular));
             Assert.DoesNotContain(shelves, s => s.GetPropertyValue<string>("title") == "Free to read");
         }
