@@ -29,10 +29,11 @@ namespace Calrorio.Tests
             Pump(() => Screen == first, 30);
         }
 
-        /// <summary>Clicks the form's button, waits for the result modal and closes it; gives whether the process succeeded.</summary>
-        bool Submit(string method, params (string, string)[] fields)
+        bool Submit(string method, params (string, string)[] fields) => Press(Accounts.Form(method, fields));
+
+        /// <summary>Clicks the button, waits for the result modal and closes it; gives whether the process succeeded.</summary>
+        bool Press(ProcessSubmit submit)
         {
-            var submit = Accounts.Form(method, fields);
             Host.RunFrames(1);
             bool? ok = null;
             submit.processSuccess.AddListener(_ => ok = true);
@@ -154,14 +155,21 @@ namespace Calrorio.Tests
             Assert.Empty(Users.GetMyChildren());
         }
 
-        [Fact]
-        public void ProfileSelectorSwitchesToAChildWhoGoesOnToTheAvatarPicker()
+        /// <summary>A teacher registers, adds a child and switches to it in the profile selector: the child is sent to the avatar picker.</summary>
+        Child NewChildOnTheAvatarPicker()
         {
             StartApp();
             RegisterTeacher();
             var child = AddChild();
             ui.Profiles.GetComponent<DropdownProfile>().SwitchUser(ProfileId(child.id));
             Pump(() => Screen == "AvatarPickerReg");
+            return child;
+        }
+
+        [Fact]
+        public void ProfileSelectorSwitchesToAChildWhoGoesOnToTheAvatarPicker()
+        {
+            var child = NewChildOnTheAvatarPicker();
             Assert.Equal(child.id, Users.GetActiveUser().id);
         }
 
@@ -213,6 +221,30 @@ namespace Calrorio.Tests
                 Assert.All(good, v => Assert.True(rule(v), v));
                 Assert.All(bad, v => Assert.False(rule(v), v));
             }
+        }
+
+        /// <summary>Turns on the picker's toggles of the ids and presses its button, which succeeds.</summary>
+        void Pick(ProcessSubmit picker, params string[] ids)
+        {
+            Pump(() => Accounts.Toggles(picker, ids).Length == ids.Length);
+            foreach (var t in Accounts.Toggles(picker, ids)) t.isOn = true;
+            Assert.True(Press(picker));
+        }
+
+        [Fact]
+        public void NewChildPicksAnAvatarThenTopicsAndReachesTheLibrary()
+        {
+            var child = NewChildOnTheAvatarPicker();
+            Pick(ui.AvatarPick, "a2");
+            Pump(() => Screen == "TopicPickerReg");
+            Pick(ui.TopicPick, "t-animals", "t-space");
+            Pump(() => Screen == "Library");
+
+            Users.LogOut();
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, child.username, Password)).state);
+            var saved = (Child)Users.GetLoggedInUser();
+            Assert.Equal("a2", saved.avatar.id);
+            Assert.Equal(new[] { "t-animals", "t-space" }, saved.interestedTopics.OrderBy(t => t));
         }
     }
 }

@@ -23,6 +23,7 @@ namespace Calrorio.Tests.Helpers
         public ListPresenter Profiles;
         public ParentalGate Gate;
         public PrivacyPolicy Policy;
+        public ProcessSubmit AvatarPick, TopicPick;
 
         static GameObject Go(string name, Transform parent, params System.Type[] types)
         {
@@ -38,6 +39,8 @@ namespace Calrorio.Tests.Helpers
             if (p is ListPresenter l) l.field = source;
             else if (p is ListItemPresenter i) i.field = source;
             else if (p is StringPresenter s) s.stringSource = source;
+            else if (p is ToggleIdPresenter t) t.idSource = source;
+            else if (p is StringParamPresenter sp) sp.stringSource = source;
             return p;
         }
 
@@ -65,6 +68,8 @@ namespace Calrorio.Tests.Helpers
                 item.SetActive(true);
                 Profiles.listItemPrefab = item;
                 Profiles.gameObject.SetActive(true);
+                AvatarPick = Picker(screens["AvatarPickerReg"], "AvatarPicker", "AvatarPickerOnboardingRequest");
+                TopicPick = Picker(screens["TopicPickerReg"], "TopicPicker", "TopicPickerOnboardingRequest");
 
                 var gate = screens["ParentalGate"];
                 gate.GetComponent<PresenterScreen>().type = PresenterScreen.Type.Window;
@@ -92,6 +97,31 @@ namespace Calrorio.Tests.Helpers
             go.SetActive(true);
             return go.GetComponent<T>();
         }
+
+        /// <summary>A picker screen as its query feeds it: a toggle with its id for each item, the child's id, and the button whose ProcessSubmit sends both.</summary>
+        static ProcessSubmit Picker(GameObject screen, string query, string request)
+        {
+            var list = Presenter<ListPresenter>(Go("items", screen.transform), query, "items", 1);
+            list.gameObject.AddComponent<ToggleGroupController>().param = new PresenterParamProperty { queryMethodName = request, paramName = "selectedIds" };
+            var item = Go("item", null);
+            Presenter<ListItemPresenter>(item, query, "items", 1);
+            Presenter<ToggleIdPresenter>(Go("toggle", item.transform, typeof(Toggle)), query, "id", 1).gameObject.SetActive(true);
+            item.SetActive(true);
+            list.listItemPrefab = item;
+            list.gameObject.SetActive(true);
+            var childId = Presenter<StringParamPresenter>(Go("childId", screen.transform), query, "targetUserId");
+            childId.param = new PresenterParamProperty { queryMethodName = request, paramName = "childId" };
+            childId.gameObject.SetActive(true);
+            var submit = Go("submit", screen.transform, typeof(Button)).AddComponent<ProcessSubmit>();
+            submit.requestQuery = new PresenterQueryProperty { method = request };
+            submit.paramSources = new List<GameObject> { list.gameObject, childId.gameObject };
+            submit.gameObject.SetActive(true);
+            return submit;
+        }
+
+        /// <summary>The picker's toggles for the given ids, once its list shows them all.</summary>
+        public static Toggle[] Toggles(ProcessSubmit picker, params string[] ids) =>
+            picker.paramSources[0].GetComponentsInChildren<ToggleIdPresenter>().Where(t => ids.Contains(t.GetPropertyValue<string>())).Select(t => t.GetComponent<Toggle>()).ToArray();
 
         /// <summary>A form: input fields giving the query's params, and a button whose ProcessSubmit runs the query.</summary>
         public static ProcessSubmit Form(string method, params (string param, string value)[] fields)
