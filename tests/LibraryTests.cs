@@ -125,5 +125,17 @@ namespace Calrorio.Tests
             Assert.Equal(child, Active("LibraryPopupPromo"));
             if (child) Assert.Equal("Reading week", PresenterNavigator.GetPresenterScreen("LibraryPopupPromo").GetComponentInChildren<Text>().text);
         }
+
+        [Fact]
+        public void BookRewardsListTheBadgeAndSimilarBooks()
+        {
+            Open(child: true);
+            PresenterNavigator._OpenScreen("BookRewards", Params("BookRewards", "bookId", "b1"));
+            var rewards = Data("BookRewards");
+            Assert.Equal("Animal friend", rewards.GetPropertyValue<string>("badgeTitle"));
+            var similar = Titles(rewards.GetItems().Single());
+            Assert.NotEmpty(similar);
+            Assert.DoesNotContain("The Owl Who Stayed Up", similar);
+        }
     }
 }

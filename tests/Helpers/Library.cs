@@ -27,6 +27,7 @@ namespace Calrorio.Tests.Helpers
             ["SearchScreen"] = (PresenterScreen.Type.Screen, new[] { "ShelfSearch" }),
             ["LibraryPopupPromo"] = (PresenterScreen.Type.Modal, new[] { "PopupPromo" }),
             ["NewBookAssignment"] = (PresenterScreen.Type.Modal, new[] { "NewBookAssignments" }),
+            ["BookRewards"] = (PresenterScreen.Type.Screen, new[] { "BookRewards" }),
         };
 
         public static StringPresenter Show(Transform screen, string query, string field = "title")
