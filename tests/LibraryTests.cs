@@ -137,5 +137,19 @@ namespace Calrorio.Tests
             Assert.NotEmpty(similar);
             Assert.DoesNotContain("The Owl Who Stayed Up", similar);
         }
+
+        [Fact]
+        public void NewAssignmentOpensThePopupOnce()
+        {
+            Open(child: true);
+            Answer<TableState>(cb => DatabaseTables.notificationTable.RefreshTable(s => cb(s, null), true));
+            Pump(() => DatabaseTables.notificationTable.SelectItems(n => n.userId == "2" && n.type == "assign", null).Any());
+            PresenterNavigator._OpenScreen("Library");
+            Assert.True(Active("NewBookAssignment"));
+            Assert.Equal("Ten Small Stars", Titles(Data("NewBookAssignments")).Single());
+            PresenterNavigator._OpenScreen("BookDetails", Params("BookDetails", "bookId", "b2"));
+            PresenterNavigator._OpenScreen("Library");
+            Assert.False(Active("NewBookAssignment"));
+        }
     }
 }
