@@ -75,7 +75,7 @@ namespace Calrorio.Start
             main.AddComponent<Calrorio.App.Main>().mConfig = ScriptableObject.CreateInstance<Config>();
 
             var presenter = Object("Presenter");
-            presenter.AddComponent<PresenterSourceManager>().sources.items = new List<PresenterSourceModel>();
+            presenter.AddComponent<PresenterSourceManager>().sources.items = new List<PresenterSourceModel> { new PresenterSourceModel { queryMethodName = "BookDetails", persistent = true } };
             var presenterConfig = presenter.AddComponent<PresenterConfig>();
             presenterConfig.colorPalette = ScriptableObject.CreateInstance<ColorPalette>();
             presenterConfig.processResponses = ScriptableObject.CreateInstance<ProcessResponses>();

@@ -63,6 +63,8 @@ namespace Calrorio.Tests
             var details = Data("BookDetails");
             Assert.Equal("Cleo Park", details.GetPropertyValue<string>("author"));
             Assert.Equal((Color)new Color32(214, 194, 255, 255), details.GetPropertyValue<Color>("levelColor"));
+            Assert.NotEmpty(Titles(Data("SimilarBooksShelf")));
+            Assert.DoesNotContain("The Fox and the Moon", Titles(Data("SimilarBooksShelf")));
 
             var idSource = Show(screen, "BookDetails", "id");
             idSource.screen = screen.GetComponent<PresenterScreen>();
@@ -142,7 +144,6 @@ namespace Calrorio.Tests
         public void NewAssignmentOpensThePopupOnce()
         {
             Open(child: true);
-            Answer<TableState>(cb => DatabaseTables.notificationTable.RefreshTable(s => cb(s, null), true));
             Pump(() => DatabaseTables.notificationTable.SelectItems(n => n.userId == "2" && n.type == "assign", null).Any());
             PresenterNavigator._OpenScreen("Library");
             Assert.True(Active("NewBookAssignment"));

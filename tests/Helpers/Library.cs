@@ -22,7 +22,7 @@ namespace Calrorio.Tests.Helpers
 
         static readonly Dictionary<string, (PresenterScreen.Type type, string[] queries)> screens = new()
         {
-            ["BookDetails"] = (PresenterScreen.Type.Screen, new[] { "BookDetails" }),
+            ["BookDetails"] = (PresenterScreen.Type.Screen, new[] { "BookDetails", "SimilarBooksShelf" }),
             ["Recommend"] = (PresenterScreen.Type.Window, new[] { "Recommend" }),
             ["SearchScreen"] = (PresenterScreen.Type.Screen, new[] { "ShelfSearch" }),
             ["LibraryPopupPromo"] = (PresenterScreen.Type.Modal, new[] { "PopupPromo" }),
