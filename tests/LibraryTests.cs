@@ -65,6 +65,8 @@ namespace Calrorio.Tests
             var details = Data("BookDetails");
             Assert.Equal("Cleo Park", details.GetPropertyValue<string>("author"));
             Assert.Equal((Color)new Color32(214, 194, 255, 255), details.GetPropertyValue<Color>("levelColor"));
+            Assert.NotEmpty(Titles(Data("SimilarBooksShelf")));
+            Assert.DoesNotContain("The Fox and the Moon", Titles(Data("SimilarBooksShelf")));
 
             var idSource = Show(screen, "BookDetails", "id");
             idSource.screen = screen.GetComponent<PresenterScreen>();
@@ -126,6 +128,31 @@ namespace Calrorio.Tests
             Promo.CheckPromo(PresenterNavigator.GetPresenterScreen("Library"));
             Assert.Equal(child, Active("LibraryPopupPromo"));
             if (child) Assert.Equal("Reading week", PresenterNavigator.GetPresenterScreen("LibraryPopupPromo").GetComponentInChildren<Text>().text);
+        }
+
+        [Fact]
+        public void BookRewardsListTheBadgeAndSimilarBooks()
+        {
+            Open(child: true);
+            PresenterNavigator._OpenScreen("BookRewards", Params("BookRewards", "bookId", "b1"));
+            var rewards = Data("BookRewards");
+            Assert.Equal("Animal friend", rewards.GetPropertyValue<string>("badgeTitle"));
+            var similar = Titles(rewards.GetItems().Single());
+            Assert.NotEmpty(similar);
+            Assert.DoesNotContain("The Owl Who Stayed Up", similar);
+        }
+
+        [Fact]
+        public void NewAssignmentOpensThePopupOnce()
+        {
+            Open(child: true);
+            Pump(() => DatabaseTables.notificationTable.SelectItems(n => n.userId == "2" && n.type == "assign", null).Any());
+            PresenterNavigator._OpenScreen("Library");
+            Assert.True(Active("NewBookAssignment"));
+            Assert.Equal("Ten Small Stars", Titles(Data("NewBookAssignments")).Single());
+            PresenterNavigator._OpenScreen("BookDetails", Params("BookDetails", "bookId", "b2"));
+            PresenterNavigator._OpenScreen("Library");
+            Assert.False(Active("NewBookAssignment"));
         }
     }
 }
