@@ -272,6 +272,8 @@ namespace UnityStub
             lock (Exceptions) Exceptions.Clear();
             ImaginationOverflow.UniversalDeepLinking.DeepLinkManager.Instance.Clear();
             QuitRequested = false;
+            Time.time = Time.unscaledTime = 0;
+            Time.frameCount = 0;
         }
     }
 }
