@@ -75,17 +75,34 @@ namespace Calrorio.Tests
         [Fact]
         public void AFinishedGamesResultReachesTheServerAndComesBack()
         {
+            var since = System.DateTime.Now; // other tests leave the quiz they jump past on the server
             PlayQuiz();
             reader.Book.ShowNextPage();
             M.GamePlayResult sent = null;
             Pump(() =>
             {
                 if (UnityEngine.Time.frameCount % 30 == 0) DatabaseTables.gamePlayResultTable.RefreshTable(state => { }, true);
-                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz");
+                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz" && r.beginsAt >= since);
                 return sent != null;
             });
             Assert.Equal((Users.GetActiveUser().id, 0, true), (sent.userId, sent.pageNumber, sent.status));
             Assert.True(sent.duration > 0);
+        }
+
+        [Fact]
+        public void TheMazeFigureFollowsThePathToTheEndCell()
+        {
+            var maze = Open<Maze>(1);
+            foreach (var n in maze.mNodes) n.transform.position = new Vector3(n.mCol * 100, -n.mRow * 100, 0); // where the layout puts the cells
+            maze.Play();
+            ExecuteEvents.Execute(L("pl").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Input.mousePosition = new Vector3(50, 80, 0); // off the path: the figure stays on it
+            Pump(() => L("pl").transform.position == new Vector3(50, 0, 0));
+            Assert.Equal(0, maze.mCurrentNode);
+            Input.mousePosition = new Vector3(200, 0, 0);
+            Pump(() => maze.mIsFinished);
+            Assert.True(maze.WasVictorious);
+            Assert.IsType<MazeResult>(maze.mGamePlayResult);
         }
     }
 }

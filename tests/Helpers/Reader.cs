@@ -16,8 +16,12 @@ namespace Calrorio.Tests.Helpers
         public BkrController Bkr;
         public BookAw Book;
 
-        /// <summary>The game prefabs: each is its game's component on a RectTransform.</summary>
-        public static readonly (string, System.Type)[] Games = { ("quiz", typeof(Quiz)) };
+        /// <summary>The game prefabs: each is its game's component on a RectTransform, with the parts its prefab holds.</summary>
+        public static readonly (string, System.Type, System.Action<Game, Transform>)[] Games =
+        {
+            ("quiz", typeof(Quiz), null),
+            ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
+        };
 
         static GameObject Go(string name, Transform parent, params System.Type[] types)
         {
@@ -62,8 +66,12 @@ namespace Calrorio.Tests.Helpers
             var audio = Go("audio", prefabs, typeof(AudioSource));
             audio.AddComponent<Calrorio.AudioEffect>().mAudioSource = audio.GetComponent<AudioSource>();
             config.mAudioPrefab = audio;
-            foreach (var (id, type) in Games)
-                config.mGamePrefabs.Add(new GamePrefab { id = id, mPrefab = Go(id, prefabs, type) });
+            foreach (var (id, type, set) in Games)
+            {
+                var game = Go(id, prefabs, type);
+                set?.Invoke(game.GetComponent<Game>(), prefabs);
+                config.mGamePrefabs.Add(new GamePrefab { id = id, mPrefab = game });
+            }
             config.CreateInstance();
 
             var page = Go("page", prefabs);
