@@ -104,5 +104,25 @@ namespace Calrorio.Tests
             Assert.True(maze.WasVictorious);
             Assert.IsType<MazeResult>(maze.mGamePlayResult);
         }
+
+        [Fact]
+        public void TheMemoryGameMissesAPairAndMatchesOne()
+        {
+            var memory = Open<MemoryGame>(2);
+            CardLayer C(string guid) => (CardLayer)L(guid);
+            Press(C("c1"));
+            Pump(() => C("c1").IsFrontVisible);
+            Press(C("c3"));
+            Pump(() => C("c3").IsFrontVisible);
+            Assert.False(C("c1").IsInteractSuccessful);
+            Pump(() => memory.mInteractedLayers.Count == 0 && !C("c1").mIsFlipping && !C("c3").mIsFlipping && C("c1").IsBackVisible); // flipped back after the delay
+            Assert.Equal("0/2", memory.GetScoreText());
+            Press(C("c1"));
+            Pump(() => C("c1").IsFrontVisible);
+            Press(C("c2"));
+            Pump(() => memory.mScore == 1);
+            Assert.True(C("c1").IsInteractSuccessful && C("c2").IsInteractSuccessful);
+            Assert.Equal("1/2", memory.GetScoreText());
+        }
     }
 }

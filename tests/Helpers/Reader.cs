@@ -11,6 +11,20 @@ namespace Calrorio.Tests.Helpers
     /// the layer, audio and page prefabs in Config, the book with its page turner, the reader's
     /// controller, ResourceHandler, BookStatistics, BkrHandler and the book details' BkrController.
     /// </summary>
+    /// <summary>What the card prefab's flip clips do to the sides: the shown one goes, the other comes.</summary>
+    public sealed class FlipClip : MonoBehaviour
+    {
+        void Awake()
+        {
+            var card = GetComponent<CardLayer>();
+            card.EventFlipStart += c =>
+            {
+                card.mFront.gameObject.SetActive(!card.mFront.gameObject.activeSelf);
+                card.mBack.gameObject.SetActive(!card.mFront.gameObject.activeSelf);
+            };
+        }
+    }
+
     public sealed class Reader
     {
         public BkrController Bkr;
@@ -20,6 +34,7 @@ namespace Calrorio.Tests.Helpers
         public static readonly (string, System.Type, System.Action<Game, Transform>)[] Games =
         {
             ("quiz", typeof(Quiz), null),
+            ("memorygame", typeof(MemoryGame), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
@@ -62,6 +77,15 @@ namespace Calrorio.Tests.Helpers
                 l.mBackground = go.AddComponent<RawImage>();
                 l.mForeground = Go("foreground", go.transform, typeof(RawImage)).GetComponent<RawImage>();
                 l.mText = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+            }));
+            config.mLayerPrefabs.Add(LayerPrefab<CardLayer>(prefabs, (l, go) =>
+            {
+                l.mBack = Go("back", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mFront = Go("front", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mImage = Go("image", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mText = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+                l.mAnimComponent = go.AddComponent<Animation>();
+                go.AddComponent<FlipClip>();
             }));
             var audio = Go("audio", prefabs, typeof(AudioSource));
             audio.AddComponent<Calrorio.AudioEffect>().mAudioSource = audio.GetComponent<AudioSource>();
