@@ -124,5 +124,27 @@ namespace Calrorio.Tests
             Assert.True(C("c1").IsInteractSuccessful && C("c2").IsInteractSuccessful);
             Assert.Equal("1/2", memory.GetScoreText());
         }
+
+        [Fact]
+        public void TheWordFinderFindsAWordAlongALine()
+        {
+            var finder = Open<WordFinder>(3);
+            void Select(int from, int to)
+            {
+                var e = new PointerEventData(EventSystem.current);
+                ExecuteEvents.Execute(finder.mNodes[from].gameObject, e, ExecuteEvents.pointerDownHandler);
+                Input.ButtonsHeld.Add(0);
+                ExecuteEvents.Execute(finder.mNodes[to].gameObject, e, ExecuteEvents.pointerEnterHandler);
+                Input.ButtonsHeld.Remove(0);
+                ExecuteEvents.Execute(finder.mNodes[from].gameObject, e, ExecuteEvents.pointerUpHandler);
+            }
+            Assert.False(L("sun").Active);
+            Select(0, 1); // not a word
+            Assert.False(finder.mWords[0].mIsFound);
+            Select(0, 2);
+            Assert.True(finder.mWords[0].mIsFound && L("sun").Active && finder.WasVictorious);
+            var result = (WordFinderResult)finder.mGamePlayResult;
+            Assert.Equal((1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfElements));
+        }
     }
 }

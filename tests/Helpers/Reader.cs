@@ -35,6 +35,13 @@ namespace Calrorio.Tests.Helpers
         {
             ("quiz", typeof(Quiz), null),
             ("memorygame", typeof(MemoryGame), null),
+            ("wordfinder", typeof(WordFinder), (g, p) =>
+            {
+                var w = (WordFinder)g;
+                w.mNodePrefab = Go("letter", p, typeof(ItemWordNode));
+                w.mRowRoot = Go("rows", g.transform).GetComponent<RectTransform>();
+                w.mSelection = Go("selection", g.transform, typeof(Image)).GetComponent<RectTransform>();
+            }),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
