@@ -47,6 +47,17 @@ namespace Calrorio.Tests
             ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerUpHandler);
         }
 
+        /// <summary>Drags the layer onto the other one's place, and waits for the drag to end.</summary>
+        static void Drag(Calrorio.Layer layer, Calrorio.Layer onto)
+        {
+            var e = new PointerEventData(EventSystem.current) { position = layer.transform.position };
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.beginDragHandler);
+            e.position = onto.transform.position;
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.endDragHandler);
+            Pump(() => !layer.mIsInteracing);
+        }
+
         Quiz PlayQuiz()
         {
             var quiz = Open<Quiz>(0);
@@ -145,6 +156,22 @@ namespace Calrorio.Tests
             Assert.True(finder.mWords[0].mIsFound && L("sun").Active && finder.WasVictorious);
             var result = (WordFinderResult)finder.mGamePlayResult;
             Assert.Equal((1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void WordOrderingRefusesTheWrongOrderAndAcceptsTheRightOne()
+        {
+            var ordering = Open<WordOrdering>(4);
+            Drag(L("w2"), L("line"));
+            Drag(L("w1"), L("line"));
+            Assert.Empty(ordering.mLayersInPlace); // wrong order: both go back
+            Assert.Equal(new Vector3(-300, -300, 0), L("w1").transform.position);
+            Assert.False(ordering.WasVictorious);
+            Drag(L("w1"), L("line"));
+            Drag(L("w2"), L("line"));
+            Assert.True(ordering.WasVictorious);
+            var result = (WordOrderingResult)ordering.mGamePlayResult;
+            Assert.Equal((4, 2), (result.mNumberOfAttempts, result.mNumberOfElements));
         }
     }
 }

@@ -42,6 +42,12 @@ namespace Calrorio.Tests.Helpers
                 w.mRowRoot = Go("rows", g.transform).GetComponent<RectTransform>();
                 w.mSelection = Go("selection", g.transform, typeof(Image)).GetComponent<RectTransform>();
             }),
+            ("wordordering", typeof(WordOrdering), (g, p) =>
+            {
+                var w = (WordOrdering)g;
+                w.mLayout = Go("flow", g.transform, typeof(UnityEngine.UI.Extensions.FlowLayoutGroup)).GetComponent<UnityEngine.UI.Extensions.FlowLayoutGroup>();
+                w.mLayoutRect = w.mLayout.GetComponent<RectTransform>();
+            }),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
