@@ -173,5 +173,19 @@ namespace Calrorio.Tests
             var result = (WordOrderingResult)ordering.mGamePlayResult;
             Assert.Equal((4, 2), (result.mNumberOfAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void DragAndDropRefusesTheWrongPlaceAndAcceptsTheRightOnes()
+        {
+            var drop = Open<DragAndDrop>(5);
+            Drag(L("s1"), L("t2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, drop.GetScoreText()));
+            Drag(L("s1"), L("t1"));
+            Drag(L("s2"), L("t2"));
+            Assert.Equal("2/2", drop.GetScoreText());
+            Pump(() => drop.WasVictorious);
+            var result = (DragAndDropResult)drop.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }

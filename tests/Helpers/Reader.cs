@@ -48,6 +48,7 @@ namespace Calrorio.Tests.Helpers
                 w.mLayout = Go("flow", g.transform, typeof(UnityEngine.UI.Extensions.FlowLayoutGroup)).GetComponent<UnityEngine.UI.Extensions.FlowLayoutGroup>();
                 w.mLayoutRect = w.mLayout.GetComponent<RectTransform>();
             }),
+            ("draganddrop", typeof(DragAndDrop), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
