@@ -187,5 +187,18 @@ namespace Calrorio.Tests
             var result = (DragAndDropResult)drop.mGamePlayResult;
             Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void LabellingShowsTheLabelOfEachPressedPart()
+        {
+            var labelling = Open<Labelling>(6);
+            Assert.False(L("l1").Active);
+            Press(L("n1"));
+            Press(L("n1"));
+            Assert.Equal((true, "1/2", false), (L("l1").Active, labelling.GetScoreText(), labelling.WasVictorious));
+            Press(L("n2"));
+            Assert.Equal((true, false, "2/2"), (L("l2").Active, L("l1").Active, labelling.GetScoreText()));
+            Assert.True(labelling.WasVictorious);
+        }
     }
 }

@@ -49,6 +49,7 @@ namespace Calrorio.Tests.Helpers
                 w.mLayoutRect = w.mLayout.GetComponent<RectTransform>();
             }),
             ("draganddrop", typeof(DragAndDrop), null),
+            ("labelling", typeof(Labelling), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
