@@ -200,5 +200,17 @@ namespace Calrorio.Tests
             Assert.Equal((true, false, "2/2"), (L("l2").Active, L("l1").Active, labelling.GetScoreText()));
             Assert.True(labelling.WasVictorious);
         }
+
+        [Fact]
+        public void LabellingWithWrongCountsTheWrongPart()
+        {
+            var labelling = Open<LabellingWithWrong>(7);
+            Press(L("n2"));
+            Assert.Equal(("0/1", false), (labelling.GetScoreText(), labelling.WasVictorious));
+            Press(L("n1"));
+            Assert.True(labelling.WasVictorious);
+            var result = (LabellingWithWrongResult)labelling.mGamePlayResult;
+            Assert.Equal((1, 1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }
