@@ -47,6 +47,17 @@ namespace Calrorio.Tests
             ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerUpHandler);
         }
 
+        /// <summary>Drags the layer onto the other one's place, and waits for the drag to end.</summary>
+        static void Drag(Calrorio.Layer layer, Calrorio.Layer onto)
+        {
+            var e = new PointerEventData(EventSystem.current) { position = layer.transform.position };
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.beginDragHandler);
+            e.position = onto.transform.position;
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(layer.gameObject, e, ExecuteEvents.endDragHandler);
+            Pump(() => !layer.mIsInteracing);
+        }
+
         Quiz PlayQuiz()
         {
             var quiz = Open<Quiz>(0);
@@ -75,17 +86,131 @@ namespace Calrorio.Tests
         [Fact]
         public void AFinishedGamesResultReachesTheServerAndComesBack()
         {
+            var since = System.DateTime.Now; // other tests leave the quiz they jump past on the server
             PlayQuiz();
             reader.Book.ShowNextPage();
             M.GamePlayResult sent = null;
             Pump(() =>
             {
                 if (UnityEngine.Time.frameCount % 30 == 0) DatabaseTables.gamePlayResultTable.RefreshTable(state => { }, true);
-                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz");
+                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz" && r.beginsAt >= since);
                 return sent != null;
             });
             Assert.Equal((Users.GetActiveUser().id, 0, true), (sent.userId, sent.pageNumber, sent.status));
             Assert.True(sent.duration > 0);
+        }
+
+        [Fact]
+        public void TheMazeFigureFollowsThePathToTheEndCell()
+        {
+            var maze = Open<Maze>(1);
+            foreach (var n in maze.mNodes) n.transform.position = new Vector3(n.mCol * 100, -n.mRow * 100, 0); // where the layout puts the cells
+            maze.Play();
+            ExecuteEvents.Execute(L("pl").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            Input.mousePosition = new Vector3(50, 80, 0); // off the path: the figure stays on it
+            Pump(() => L("pl").transform.position == new Vector3(50, 0, 0));
+            Assert.Equal(0, maze.mCurrentNode);
+            Input.mousePosition = new Vector3(200, 0, 0);
+            Pump(() => maze.mIsFinished);
+            Assert.True(maze.WasVictorious);
+            Assert.IsType<MazeResult>(maze.mGamePlayResult);
+        }
+
+        [Fact]
+        public void TheMemoryGameMissesAPairAndMatchesOne()
+        {
+            var memory = Open<MemoryGame>(2);
+            CardLayer C(string guid) => (CardLayer)L(guid);
+            Press(C("c1"));
+            Pump(() => C("c1").IsFrontVisible);
+            Press(C("c3"));
+            Pump(() => C("c3").IsFrontVisible);
+            Assert.False(C("c1").IsInteractSuccessful);
+            Pump(() => memory.mInteractedLayers.Count == 0 && !C("c1").mIsFlipping && !C("c3").mIsFlipping && C("c1").IsBackVisible); // flipped back after the delay
+            Assert.Equal("0/2", memory.GetScoreText());
+            Press(C("c1"));
+            Pump(() => C("c1").IsFrontVisible);
+            Press(C("c2"));
+            Pump(() => memory.mScore == 1);
+            Assert.True(C("c1").IsInteractSuccessful && C("c2").IsInteractSuccessful);
+            Assert.Equal("1/2", memory.GetScoreText());
+        }
+
+        [Fact]
+        public void TheWordFinderFindsAWordAlongALine()
+        {
+            var finder = Open<WordFinder>(3);
+            void Select(int from, int to)
+            {
+                var e = new PointerEventData(EventSystem.current);
+                ExecuteEvents.Execute(finder.mNodes[from].gameObject, e, ExecuteEvents.pointerDownHandler);
+                Input.ButtonsHeld.Add(0);
+                ExecuteEvents.Execute(finder.mNodes[to].gameObject, e, ExecuteEvents.pointerEnterHandler);
+                Input.ButtonsHeld.Remove(0);
+                ExecuteEvents.Execute(finder.mNodes[from].gameObject, e, ExecuteEvents.pointerUpHandler);
+            }
+            Assert.False(L("sun").Active);
+            Select(0, 1); // not a word
+            Assert.False(finder.mWords[0].mIsFound);
+            Select(0, 2);
+            Assert.True(finder.mWords[0].mIsFound && L("sun").Active && finder.WasVictorious);
+            var result = (WordFinderResult)finder.mGamePlayResult;
+            Assert.Equal((1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void WordOrderingRefusesTheWrongOrderAndAcceptsTheRightOne()
+        {
+            var ordering = Open<WordOrdering>(4);
+            Drag(L("w2"), L("line"));
+            Drag(L("w1"), L("line"));
+            Assert.Empty(ordering.mLayersInPlace); // wrong order: both go back
+            Assert.Equal(new Vector3(-300, -300, 0), L("w1").transform.position);
+            Assert.False(ordering.WasVictorious);
+            Drag(L("w1"), L("line"));
+            Drag(L("w2"), L("line"));
+            Assert.True(ordering.WasVictorious);
+            var result = (WordOrderingResult)ordering.mGamePlayResult;
+            Assert.Equal((4, 2), (result.mNumberOfAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void DragAndDropRefusesTheWrongPlaceAndAcceptsTheRightOnes()
+        {
+            var drop = Open<DragAndDrop>(5);
+            Drag(L("s1"), L("t2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, drop.GetScoreText()));
+            Drag(L("s1"), L("t1"));
+            Drag(L("s2"), L("t2"));
+            Assert.Equal("2/2", drop.GetScoreText());
+            Pump(() => drop.WasVictorious);
+            var result = (DragAndDropResult)drop.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void LabellingShowsTheLabelOfEachPressedPart()
+        {
+            var labelling = Open<Labelling>(6);
+            Assert.False(L("l1").Active);
+            Press(L("n1"));
+            Press(L("n1"));
+            Assert.Equal((true, "1/2", false), (L("l1").Active, labelling.GetScoreText(), labelling.WasVictorious));
+            Press(L("n2"));
+            Assert.Equal((true, false, "2/2"), (L("l2").Active, L("l1").Active, labelling.GetScoreText()));
+            Assert.True(labelling.WasVictorious);
+        }
+
+        [Fact]
+        public void LabellingWithWrongCountsTheWrongPart()
+        {
+            var labelling = Open<LabellingWithWrong>(7);
+            Press(L("n2"));
+            Assert.Equal(("0/1", false), (labelling.GetScoreText(), labelling.WasVictorious));
+            Press(L("n1"));
+            Assert.True(labelling.WasVictorious);
+            var result = (LabellingWithWrongResult)labelling.mGamePlayResult;
+            Assert.Equal((1, 1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
     }
 }

@@ -11,13 +11,48 @@ namespace Calrorio.Tests.Helpers
     /// the layer, audio and page prefabs in Config, the book with its page turner, the reader's
     /// controller, ResourceHandler, BookStatistics, BkrHandler and the book details' BkrController.
     /// </summary>
+    /// <summary>What the card prefab's flip clips do to the sides: the shown one goes, the other comes.</summary>
+    public sealed class FlipClip : MonoBehaviour
+    {
+        void Awake()
+        {
+            var card = GetComponent<CardLayer>();
+            card.EventFlipStart += c =>
+            {
+                card.mFront.gameObject.SetActive(!card.mFront.gameObject.activeSelf);
+                card.mBack.gameObject.SetActive(!card.mFront.gameObject.activeSelf);
+            };
+        }
+    }
+
     public sealed class Reader
     {
         public BkrController Bkr;
         public BookAw Book;
 
-        /// <summary>The game prefabs: each is its game's component on a RectTransform.</summary>
-        public static readonly (string, System.Type)[] Games = { ("quiz", typeof(Quiz)) };
+        /// <summary>The game prefabs: each is its game's component on a RectTransform, with the parts its prefab holds.</summary>
+        public static readonly (string, System.Type, System.Action<Game, Transform>)[] Games =
+        {
+            ("quiz", typeof(Quiz), null),
+            ("memorygame", typeof(MemoryGame), null),
+            ("wordfinder", typeof(WordFinder), (g, p) =>
+            {
+                var w = (WordFinder)g;
+                w.mNodePrefab = Go("letter", p, typeof(ItemWordNode));
+                w.mRowRoot = Go("rows", g.transform).GetComponent<RectTransform>();
+                w.mSelection = Go("selection", g.transform, typeof(Image)).GetComponent<RectTransform>();
+            }),
+            ("wordordering", typeof(WordOrdering), (g, p) =>
+            {
+                var w = (WordOrdering)g;
+                w.mLayout = Go("flow", g.transform, typeof(UnityEngine.UI.Extensions.FlowLayoutGroup)).GetComponent<UnityEngine.UI.Extensions.FlowLayoutGroup>();
+                w.mLayoutRect = w.mLayout.GetComponent<RectTransform>();
+            }),
+            ("draganddrop", typeof(DragAndDrop), null),
+            ("labelling", typeof(Labelling), null),
+            ("labellingwithwrong", typeof(LabellingWithWrong), null),
+            ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
+        };
 
         static GameObject Go(string name, Transform parent, params System.Type[] types)
         {
@@ -59,11 +94,24 @@ namespace Calrorio.Tests.Helpers
                 l.mForeground = Go("foreground", go.transform, typeof(RawImage)).GetComponent<RawImage>();
                 l.mText = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
             }));
+            config.mLayerPrefabs.Add(LayerPrefab<CardLayer>(prefabs, (l, go) =>
+            {
+                l.mBack = Go("back", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mFront = Go("front", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mImage = Go("image", go.transform, typeof(RawImage)).GetComponent<RawImage>();
+                l.mText = Go("text", go.transform, typeof(Text)).GetComponent<Text>();
+                l.mAnimComponent = go.AddComponent<Animation>();
+                go.AddComponent<FlipClip>();
+            }));
             var audio = Go("audio", prefabs, typeof(AudioSource));
             audio.AddComponent<Calrorio.AudioEffect>().mAudioSource = audio.GetComponent<AudioSource>();
             config.mAudioPrefab = audio;
-            foreach (var (id, type) in Games)
-                config.mGamePrefabs.Add(new GamePrefab { id = id, mPrefab = Go(id, prefabs, type) });
+            foreach (var (id, type, set) in Games)
+            {
+                var game = Go(id, prefabs, type);
+                set?.Invoke(game.GetComponent<Game>(), prefabs);
+                config.mGamePrefabs.Add(new GamePrefab { id = id, mPrefab = game });
+            }
             config.CreateInstance();
 
             var page = Go("page", prefabs);
