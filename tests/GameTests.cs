@@ -212,5 +212,19 @@ namespace Calrorio.Tests
             var result = (LabellingWithWrongResult)labelling.mGamePlayResult;
             Assert.Equal((1, 1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void TextCompletionRefusesTheWrongGapAndFillsTheRightOnes()
+        {
+            var completion = Open<TextCompletion>(8);
+            Drag(L("s1"), L("t2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, completion.GetScoreText()));
+            Drag(L("s1"), L("t1"));
+            Drag(L("s2"), L("t2"));
+            Assert.Equal("2/2", completion.GetScoreText());
+            Pump(() => completion.WasVictorious);
+            var result = (TextCompletionResult)completion.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }

@@ -51,6 +51,7 @@ namespace Calrorio.Tests.Helpers
             ("draganddrop", typeof(DragAndDrop), null),
             ("labelling", typeof(Labelling), null),
             ("labellingwithwrong", typeof(LabellingWithWrong), null),
+            ("textcompletion", typeof(TextCompletion), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
