@@ -226,5 +226,20 @@ namespace Calrorio.Tests
             var result = (TextCompletionResult)completion.mGamePlayResult;
             Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void DragAndGroupRefusesTheWrongGroupAndSortsIntoTheRightOnes()
+        {
+            var group = Open<DragAndGroup>(9);
+            Drag(L("s1"), L("g2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, group.GetScoreText()));
+            Drag(L("s1"), L("g1"));
+            Assert.Equal((group.mGroup1, "1/2"), (L("s1").transform.parent, group.GetScoreText()));
+            Drag(L("s2"), L("g2"));
+            Assert.Equal((group.mGroup2, "2/2"), (L("s2").transform.parent, group.GetScoreText()));
+            Pump(() => group.WasVictorious);
+            var result = (DragAndGroupResult)group.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }

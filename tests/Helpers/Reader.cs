@@ -52,6 +52,12 @@ namespace Calrorio.Tests.Helpers
             ("labelling", typeof(Labelling), null),
             ("labellingwithwrong", typeof(LabellingWithWrong), null),
             ("textcompletion", typeof(TextCompletion), null),
+            ("dragtogroup", typeof(DragAndGroup), (g, p) =>
+            {
+                var d = (DragAndGroup)g;
+                d.mGroup1 = Go("group 1", g.transform).GetComponent<RectTransform>();
+                d.mGroup2 = Go("group 2", g.transform).GetComponent<RectTransform>();
+            }),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
