@@ -241,5 +241,25 @@ namespace Calrorio.Tests
             var result = (DragAndGroupResult)group.mGamePlayResult;
             Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void ListeningCountsAWrongPictureAndARightOne()
+        {
+            var listening = Open<Listening>(10);
+            bool over = false;
+            listening.EventGameFinished += () => over = true;
+            Assert.Equal((true, false, false), (L("sym1").Active, L("sym2").Active, L("r2").Active));
+            Press(L("o2")); // the first sound wants the star
+            Assert.Equal((true, "0/2"), (L("r2").Active, listening.GetScoreText()));
+            Pump(() => listening.mCurrentIndex == 1 && L("sym2").Active);
+            Assert.False(L("sym1").Active || L("r2").Active);
+            Press(L("o2"));
+            Assert.Equal("1/2", listening.GetScoreText());
+            Pump(() => over);
+            Assert.Equal(new[] { false, true }, listening.mAnswers.Select(a => a.iscorrect));
+            Assert.Equal((true, Calrorio.Game.Rating.Average), (listening.WasVictorious, listening.UserRating));
+            var result = (ListeningResult)listening.mGamePlayResult;
+            Assert.Equal((1, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }

@@ -58,6 +58,7 @@ namespace Calrorio.Tests.Helpers
                 d.mGroup1 = Go("group 1", g.transform).GetComponent<RectTransform>();
                 d.mGroup2 = Go("group 2", g.transform).GetComponent<RectTransform>();
             }),
+            ("listening", typeof(Listening), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
