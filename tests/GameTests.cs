@@ -212,5 +212,54 @@ namespace Calrorio.Tests
             var result = (LabellingWithWrongResult)labelling.mGamePlayResult;
             Assert.Equal((1, 1, 1), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        [Fact]
+        public void TextCompletionRefusesTheWrongGapAndFillsTheRightOnes()
+        {
+            var completion = Open<TextCompletion>(8);
+            Drag(L("s1"), L("t2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, completion.GetScoreText()));
+            Drag(L("s1"), L("t1"));
+            Drag(L("s2"), L("t2"));
+            Assert.Equal("2/2", completion.GetScoreText());
+            Pump(() => completion.WasVictorious);
+            var result = (TextCompletionResult)completion.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void DragAndGroupRefusesTheWrongGroupAndSortsIntoTheRightOnes()
+        {
+            var group = Open<DragAndGroup>(9);
+            Drag(L("s1"), L("g2"));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, group.GetScoreText()));
+            Drag(L("s1"), L("g1"));
+            Assert.Equal((group.mGroup1, "1/2"), (L("s1").transform.parent, group.GetScoreText()));
+            Drag(L("s2"), L("g2"));
+            Assert.Equal((group.mGroup2, "2/2"), (L("s2").transform.parent, group.GetScoreText()));
+            Pump(() => group.WasVictorious);
+            var result = (DragAndGroupResult)group.mGamePlayResult;
+            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
+
+        [Fact]
+        public void ListeningCountsAWrongPictureAndARightOne()
+        {
+            var listening = Open<Listening>(10);
+            bool over = false;
+            listening.EventGameFinished += () => over = true;
+            Assert.Equal((true, false, false), (L("sym1").Active, L("sym2").Active, L("r2").Active));
+            Press(L("o2")); // the first sound wants the star
+            Assert.Equal((true, "0/2"), (L("r2").Active, listening.GetScoreText()));
+            Pump(() => listening.mCurrentIndex == 1 && L("sym2").Active);
+            Assert.False(L("sym1").Active || L("r2").Active);
+            Press(L("o2"));
+            Assert.Equal("1/2", listening.GetScoreText());
+            Pump(() => over);
+            Assert.Equal(new[] { false, true }, listening.mAnswers.Select(a => a.iscorrect));
+            Assert.Equal((true, Calrorio.Game.Rating.Average), (listening.WasVictorious, listening.UserRating));
+            var result = (ListeningResult)listening.mGamePlayResult;
+            Assert.Equal((1, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+        }
     }
 }

@@ -51,6 +51,14 @@ namespace Calrorio.Tests.Helpers
             ("draganddrop", typeof(DragAndDrop), null),
             ("labelling", typeof(Labelling), null),
             ("labellingwithwrong", typeof(LabellingWithWrong), null),
+            ("textcompletion", typeof(TextCompletion), null),
+            ("dragtogroup", typeof(DragAndGroup), (g, p) =>
+            {
+                var d = (DragAndGroup)g;
+                d.mGroup1 = Go("group 1", g.transform).GetComponent<RectTransform>();
+                d.mGroup2 = Go("group 2", g.transform).GetComponent<RectTransform>();
+            }),
+            ("listening", typeof(Listening), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
         };
 
