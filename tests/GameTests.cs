@@ -261,5 +261,33 @@ namespace Calrorio.Tests
             var result = (ListeningResult)listening.mGamePlayResult;
             Assert.Equal((1, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
         }
+
+        /// <summary>Leaves the page and waits for its game's result to be sent.</summary>
+        T LeaveAndAwaitResult<T>(int page) where T : Calrorio.GamePlayResult
+        {
+            T sent = null;
+            System.Action<Calrorio.GamePlayResult> on = r => { if (r is T t && t.mPageNumber == page) sent = t; };
+            BookStatistics.ResultSent += on;
+            try
+            {
+                reader.Book.ShowNextPage();
+                Pump(() => sent != null);
+            }
+            finally { BookStatistics.ResultSent -= on; }
+            return sent;
+        }
+
+        [Fact]
+        public void ThePhotoAlbumOpensShowsItsPhotosInOrderAndRecordsItsResult()
+        {
+            var album = Open<PhotoAlbum>(11);
+            Assert.False(L("p2").InteractionEnabled); // in order: only the first photo
+            Press(L("tg"));
+            Assert.Equal((true, true, true), (album.mIsEnabled, L("p1").Active, L("p2").Active));
+            Press(L("p1"));
+            Assert.Equal((false, 1), (L("p1").Active, album.mItemsPressed.Count));
+            var result = LeaveAndAwaitResult<PhotoAlbumResult>(11);
+            Assert.Equal(("photo_album", "b2"), (result.mGameTypeId, result.mBookId));
+        }
     }
 }
