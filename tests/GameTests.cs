@@ -289,5 +289,16 @@ namespace Calrorio.Tests
             var result = LeaveAndAwaitResult<PhotoAlbumResult>(11);
             Assert.Equal(("photo_album", "b2"), (result.mGameTypeId, result.mBookId));
         }
+
+        [Fact]
+        public void TheColouringBookRecordsItsResult()
+        {
+            var colouring = Open<ColoringBook>(12);
+            Assert.Equal(new[] { "pic" }, colouring.mLayers.Select(l => l.Guid));
+            colouring.SetColor(0);
+            Assert.Equal(new Color(1f, 0.8f, 0f, 1f), colouring.mCurrentColor);
+            var result = LeaveAndAwaitResult<ColoringBookResult>(12);
+            Assert.Equal(("coloring_book", "b2"), (result.mGameTypeId, result.mBookId));
+        }
     }
 }

@@ -61,6 +61,7 @@ namespace Calrorio.Tests.Helpers
             ("listening", typeof(Listening), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
             ("photo_album", typeof(PhotoAlbum), null),
+            ("coloring_book", typeof(ColoringBook), null),
         };
 
         static GameObject Go(string name, Transform parent, params System.Type[] types)
