@@ -13,15 +13,23 @@ namespace Calrorio.Tests
     public class GameTests : ServerTest
     {
         readonly Reader reader;
+        readonly string scoringBefore = System.Environment.GetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL");
 
         public GameTests()
         {
+            System.Environment.SetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL", Server.BaseUrl + "speech/score");
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             Pump(() => DatabaseTables.bookTable.GetById("b2") != null);
             BookSettings.TurnPage = false;
             BookSettings.ResumeReading = false;
             reader = new Reader();
             reader.Bkr.bookId = "b2";
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            System.Environment.SetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL", scoringBefore);
         }
 
         T Open<T>(int page) where T : Calrorio.Game
@@ -299,6 +307,34 @@ namespace Calrorio.Tests
             Assert.Equal(new Color(1f, 0.8f, 0f, 1f), colouring.mCurrentColor);
             var result = LeaveAndAwaitResult<ColoringBookResult>(12);
             Assert.Equal(("coloring_book", "b2"), (result.mGameTypeId, result.mBookId));
+        }
+
+        [Fact]
+        public void FlashCardsSendTheRecordingAndGetItsScore()
+        {
+            var cards = Open<FlashCards>(13);
+            cards.mTestTime = 1e6f; // the connection probe goes to a fixed address outside: it stays down here,
+            Pump(() => !cards.mIsTesting);
+            cards.mIsConnected = true; // so the test stands in for its answer
+            FlashCards.SpeachaceResponse shown = null;
+            bool analysed = false;
+            cards.EventSpeechAnalyzed += r => { shown = r; analysed = true; };
+            Press(L("c1"));
+            Pump(() => ((CardLayer)L("c1")).IsFrontVisible && L("v1").Active && L("v1").InteractionEnabled);
+            Assert.True(cards.mTappedCardLeft);
+            var e = new PointerEventData(EventSystem.current) { position = L("v1").transform.position };
+            ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerDownHandler);
+            Assert.Equal(FlashCards.VoiceStatus.RecordingCard1, cards.mVoiceStatus);
+            int until = UnityEngine.Time.frameCount + 30;
+            Pump(() => UnityEngine.Time.frameCount >= until); // half a second of silence
+            ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerUpHandler);
+            Pump(() => analysed);
+            Assert.Equal(FlashCards.VoiceStatus.Idle, cards.mVoiceStatus);
+            var wav = (System.IO.MemoryStream)typeof(FlashCards).GetField("mRecordedAudio", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cards);
+            Assert.True(wav.Length > 44); // a WAV header and samples were sent, not an empty file
+            Assert.Same(cards.mResponse, shown);
+            Assert.Equal(("success", "star", 0), (shown.status, shown.text_score.text, shown.text_score.quality_score)); // silence scores 0
+            Assert.Equal(new[] { ("star", 0) }, shown.text_score.word_score_list.Select(w => (w.word, w.quality_score)));
         }
     }
 }

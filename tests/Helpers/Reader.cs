@@ -62,6 +62,7 @@ namespace Calrorio.Tests.Helpers
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
             ("photo_album", typeof(PhotoAlbum), null),
             ("coloring_book", typeof(ColoringBook), null),
+            ("flashcards", typeof(FlashCards), (g, p) => ((FlashCards)g).mAudioSource = g.gameObject.AddComponent<AudioSource>()),
         };
 
         static GameObject Go(string name, Transform parent, params System.Type[] types)
