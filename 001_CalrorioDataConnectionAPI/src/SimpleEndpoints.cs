@@ -28,7 +28,7 @@ namespace Calrorio.DataConnection.API
         void Endpoint<TutorialSlide>.GetLatestUpdate(Action<DateTime> callback, ErrorMessage errorCallback) => GetLatestUpdate("tutorialSlides", callback, errorCallback);
         void Endpoint<ConfigData>.GetLatestUpdate(Action<DateTime> callback, ErrorMessage errorCallback) => GetLatestUpdate("config", callback, errorCallback);
 
-        static void GetItems<T>(string path, Action<T[], Translations.Lang> callback, ErrorMessage errorCallback, Translations.Lang language)
+        internal static void GetItems<T>(string path, Action<T[], Translations.Lang> callback, ErrorMessage errorCallback, Translations.Lang language)
         {
             APIRequestHandler.SendApiCall(new APIRequest()
             {

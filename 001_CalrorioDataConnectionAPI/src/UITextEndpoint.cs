@@ -1,5 +1,4 @@
 using Calrorio.DataConnection.Model;
-using Newtonsoft.Json;
 using System;
 
 namespace Calrorio.DataConnection.API
@@ -11,13 +10,7 @@ namespace Calrorio.DataConnection.API
     {
         public void GetItems(Action<UIText[], Translations.Lang> callback, ErrorMessage errorCallback, Translations.Lang language)
         {
-            APIRequestHandler.SendApiCall(new APIRequest()
-            {
-                path = "uiTexts",
-                query = APIRequest.LANGUEGEQUERY + "=" + language,
-                apiCallback = (apiResponseBody) => callback(JsonConvert.DeserializeObject<UIText[]>(apiResponseBody), language),
-                errorCallback = errorCallback
-            });
+            SimpleEndpoints.GetItems("uiTexts", callback, errorCallback, language);
         }
 
         public void GetLatestUpdate(Action<DateTime> callback, ErrorMessage errorCallback)
