@@ -185,15 +185,21 @@ namespace Calrorio.Tests
         [Fact]
         public void DragAndDropRefusesTheWrongPlaceAndAcceptsTheRightOnes()
         {
-            var drop = Open<DragAndDrop>(5);
+            Assert.IsType<DragAndDropResult>(DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Open<DragAndDrop>(5)));
+        }
+
+        /// <summary>Words s1, s2 dragged first onto the wrong target t2, then onto t1 and t2: refused, then 2/2 and won with one wrong attempt.</summary>
+        GamePlayResult DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Game game)
+        {
             Drag(L("s1"), L("t2"));
-            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, drop.GetScoreText()));
+            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, game.GetScoreText()));
             Drag(L("s1"), L("t1"));
             Drag(L("s2"), L("t2"));
-            Assert.Equal("2/2", drop.GetScoreText());
-            Pump(() => drop.WasVictorious);
-            var result = (DragAndDropResult)drop.mGamePlayResult;
+            Assert.Equal("2/2", game.GetScoreText());
+            Pump(() => game.WasVictorious);
+            var result = (CorrectAndWrongResult)game.mGamePlayResult;
             Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+            return result;
         }
 
         [Fact]
@@ -224,15 +230,7 @@ namespace Calrorio.Tests
         [Fact]
         public void TextCompletionRefusesTheWrongGapAndFillsTheRightOnes()
         {
-            var completion = Open<TextCompletion>(8);
-            Drag(L("s1"), L("t2"));
-            Assert.Equal((new Vector3(-300, -300, 0), "0/2"), (L("s1").transform.position, completion.GetScoreText()));
-            Drag(L("s1"), L("t1"));
-            Drag(L("s2"), L("t2"));
-            Assert.Equal("2/2", completion.GetScoreText());
-            Pump(() => completion.WasVictorious);
-            var result = (TextCompletionResult)completion.mGamePlayResult;
-            Assert.Equal((2, 1, 2), (result.mNumberOfCorrectAttempts, result.mNumberOfWrongAttempts, result.mNumberOfElements));
+            Assert.IsType<TextCompletionResult>(DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Open<TextCompletion>(8)));
         }
 
         [Fact]
