@@ -18,6 +18,7 @@ namespace Calrorio.Tests
         public GameTests()
         {
             System.Environment.SetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL", Server.BaseUrl + "speech/score");
+            System.Environment.SetEnvironmentVariable("CALRORIO_CONNECTION_TEST_URL", Server.BaseUrl + "api/mobile/books/latestUpdate");
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             Pump(() => DatabaseTables.bookTable.GetById("b2") != null);
             BookSettings.TurnPage = false;
@@ -30,6 +31,7 @@ namespace Calrorio.Tests
         {
             base.Dispose();
             System.Environment.SetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL", scoringBefore);
+            System.Environment.SetEnvironmentVariable("CALRORIO_CONNECTION_TEST_URL", null);
         }
 
         T Open<T>(int page) where T : Calrorio.Game
@@ -188,6 +190,14 @@ namespace Calrorio.Tests
             Assert.IsType<DragAndDropResult>(DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Open<DragAndDrop>(5)));
         }
 
+        [Fact]
+        public void WordPairingAcceptsTheRightPairsAndCountsThemAsItsOwnResult()
+        {
+            // Config's prefab list says which game a game id plays; here drag and drop's page plays word pairing.
+            Config.Instance.GetGamePrefabs().Find(g => g.id == M.GamePlayResult.Draganddrop).mPrefab = new GameObject("wordpairing", typeof(RectTransform), typeof(WordPairing));
+            Assert.IsType<WordPairingResult>(DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Open<WordPairing>(5)));
+        }
+
         /// <summary>Words s1, s2 dragged first onto the wrong target t2, then onto t1 and t2: refused, then 2/2 and won with one wrong attempt.</summary>
         GamePlayResult DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Game game)
         {
@@ -296,24 +306,70 @@ namespace Calrorio.Tests
             Assert.Equal(("photo_album", "b2"), (result.mGameTypeId, result.mBookId));
         }
 
-        [Fact]
-        public void TheColouringBookRecordsItsResult()
+        /// <summary>The reader's game overlay with the window or overlay set, loaded for the current page as BookControllerExtended loads a game page.</summary>
+        App.UI.GameOverlay Overlay(System.Action<App.UI.GameOverlay> set)
         {
-            var colouring = Open<ColoringBook>(12);
-            Assert.Equal(new[] { "pic" }, colouring.mLayers.Select(l => l.Guid));
-            colouring.SetColor(0);
-            Assert.Equal(new Color(1f, 0.8f, 0f, 1f), colouring.mCurrentColor);
-            var result = LeaveAndAwaitResult<ColoringBookResult>(12);
-            Assert.Equal(("coloring_book", "b2"), (result.mGameTypeId, result.mBookId));
+            var overlay = new GameObject("overlay", typeof(App.UI.GameOverlay)).GetComponent<App.UI.GameOverlay>();
+            (overlay.mTextInfo, overlay.mTextScore) = (new GameObject("info", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>(), new GameObject("score", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+            (overlay.mRootScore, overlay.mInteractBlocker, overlay.mInfoClosed, overlay.mInfoOpen) = (new GameObject("score"), new GameObject("blocker"), new GameObject("closed"), new GameObject("open"));
+            set(overlay);
+            overlay.Load(reader.Book.CurrentPage);
+            return overlay;
         }
 
         [Fact]
-        public void FlashCardsSendTheRecordingAndGetItsScore()
+        public void TheColouringBookPaintsWithTheChosenColourSavesOnlyWithThePermissionAndRecordsItsResult()
+        {
+            var colouring = Open<ColoringBook>(12);
+            Assert.Equal(new[] { "pic" }, colouring.mLayers.Select(l => l.Guid));
+            ColoringBookOverlay tools = null;
+            Overlay(o =>
+            {
+                tools = o.mColoringBookOverlay = new GameObject("colouring tools", typeof(ColoringBookOverlay)).GetComponent<ColoringBookOverlay>();
+                tools.mColorPrefab = new GameObject("swatch", typeof(ColorSelector));
+                var t = Enumerable.Range(0, 5).Select(i => new GameObject("toggle", typeof(UnityEngine.UI.Toggle)).GetComponent<UnityEngine.UI.Toggle>()).ToArray();
+                (tools.mToggleFill, tools.mToggleErase, tools.mToggleBrush1, tools.mToggleBrush2, tools.mToggleBrush3) = (t[0], t[1], t[2], t[3], t[4]);
+                (tools.mButtonReset, tools.mButtonScreenshot) = (new GameObject("reset", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>(), new GameObject("save", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
+            });
+            var yellow = new Color(1f, 0.8f, 0f, 1f);
+            Assert.Equal((yellow, true), (colouring.mCurrentColor, tools.mButtonScreenshot.interactable)); // the book's one colour is chosen
+            var pic = (ImageLayer)L("pic");
+            Input.mousePosition = pic.transform.position;
+            Input.ButtonsDown.Add(0);
+            Input.ButtonsHeld.Add(0);
+            Pump(() => colouring.IsInteracting());
+            Assert.Equal((yellow, Color.white), (pic.Texture.GetPixel(2, 2), pic.TextureClone.GetPixel(2, 2)));
+            Input.ButtonsHeld.Clear();
+            Input.ButtonsUp.Add(0);
+            Pump(() => !colouring.IsInteracting());
+
+            string gallery = System.IO.Path.Combine(Application.persistentDataPath, "Gallery", "My Paintings");
+            tools.OnTakeScreenshotClicked(); // a device without the permission: nothing is saved
+            Pump(() => UnityEngine.Time.frameCount % 10 == 0);
+            Assert.False(System.IO.Directory.Exists(gallery));
+            NativeGallery.DevicePermission = NativeGallery.Permission.Granted;
+            try
+            {
+                tools.OnTakeScreenshotClicked();
+                Pump(() => System.IO.Directory.Exists(gallery) && System.IO.Directory.GetFiles(gallery, "Painting_*.jpg").Length == 1);
+            }
+            finally { NativeGallery.DevicePermission = NativeGallery.Permission.Denied; }
+            var result = LeaveAndAwaitResult<ColoringBookResult>(12);
+            Assert.Equal(("coloring_book", "b2", true), (result.mGameTypeId, result.mBookId, result.mStatus));
+        }
+
+        [Fact]
+        public void FlashCardsSendTheRecordingAndTheOverlayShowsTheAnswer()
         {
             var cards = Open<FlashCards>(13);
-            cards.mTestTime = 1e6f; // the connection probe goes to a fixed address outside: it stays down here,
-            Pump(() => !cards.mIsTesting);
-            cards.mIsConnected = true; // so the test stands in for its answer
+            Pump(() => cards.mIsConnected); // the connection check reached the stand-in
+            App.UI.FlashCardInfo window = null;
+            Overlay(o =>
+            {
+                window = o.mWindowFlashCard = new GameObject("flash card window", typeof(App.UI.FlashCardInfo)).GetComponent<App.UI.FlashCardInfo>();
+                window.mTextFailedReason = new GameObject("reason", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+                (window.mRootWorking, window.mRootResult, window.mRootFailed) = (new GameObject("working"), new GameObject("result"), new GameObject("failed"));
+            });
             FlashCards.SpeachaceResponse shown = null;
             bool analysed = false;
             cards.EventSpeechAnalyzed += r => { shown = r; analysed = true; };
@@ -326,6 +382,7 @@ namespace Calrorio.Tests
             int until = UnityEngine.Time.frameCount + 30;
             Pump(() => UnityEngine.Time.frameCount >= until); // half a second of silence
             ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerUpHandler);
+            Assert.True(window.mRootWorking.activeSelf);
             Pump(() => analysed);
             Assert.Equal(FlashCards.VoiceStatus.Idle, cards.mVoiceStatus);
             var wav = (System.IO.MemoryStream)typeof(FlashCards).GetField("mRecordedAudio", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cards);
@@ -333,6 +390,7 @@ namespace Calrorio.Tests
             Assert.Same(cards.mResponse, shown);
             Assert.Equal(("success", "star", 0), (shown.status, shown.text_score.text, shown.text_score.quality_score)); // silence scores 0
             Assert.Equal(new[] { ("star", 0) }, shown.text_score.word_score_list.Select(w => (w.word, w.quality_score)));
+            Assert.Equal((true, false, App.UI.FlashCardInfo.errorStrings[App.UI.FlashCardInfo.ErrorType.NoSpeech]), (window.mRootFailed.activeSelf, window.mRootWorking.activeSelf, window.mTextFailedReason.text));
         }
     }
 }

@@ -170,7 +170,7 @@ namespace Calrorio.Server
                 return s == null ? Error(401, "unknown refresh token") : Json(new { access_token = s.access, refresh_token = s.refresh, token_type = "Bearer", user = UserJson(store.Find(s.userId)) });
             });
 
-            // The flash cards' speech scoring: each word of the text is scored by the share of the recording's 16-bit samples that are not silence.
+            // The flash cards' speech scoring: each word of the text is scored by the share of the recording's 16-bit samples that are not silence; none is NO_SPEECH.
             app.MapPost("/speech/score", async (HttpContext ctx) =>
             {
                 var form = await ctx.Request.ReadFormAsync();
@@ -179,7 +179,7 @@ namespace Calrorio.Server
                 var samples = audio.ToArray().Skip(44).Chunk(2).Where(b => b.Length == 2).Select(b => BitConverter.ToInt16(b)).ToArray();
                 int score = samples.Length == 0 ? 0 : 100 * samples.Count(v => Math.Abs((int)v) > 300) / samples.Length;
                 string text = form["text"].ToString();
-                return Results.Json(new { status = "success", text_score = new { text, quality_score = score, word_score_list = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => new { word = w, quality_score = score }) } });
+                return Results.Json(new { status = "success", text_score = new { text, quality_score = score, fidelity_class = score == 0 ? "NO_SPEECH" : "CORRECT", word_score_list = text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => new { word = w, quality_score = score }) } });
             });
 
             // Accounts.

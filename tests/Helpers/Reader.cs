@@ -61,7 +61,7 @@ namespace Calrorio.Tests.Helpers
             ("listening", typeof(Listening), null),
             ("maze", typeof(Maze), (g, p) => ((Maze)g).mNodePrefab = Go("node", p, typeof(ItemMazeNode))),
             ("photo_album", typeof(PhotoAlbum), null),
-            ("coloring_book", typeof(ColoringBook), null),
+            ("coloring_book", typeof(ColoringBook), (g, p) => ((ColoringBook)g).mBrushTexture = Texture2D.whiteTexture),
             ("flashcards", typeof(FlashCards), (g, p) => ((FlashCards)g).mAudioSource = g.gameObject.AddComponent<AudioSource>()),
         };
 
@@ -134,7 +134,7 @@ namespace Calrorio.Tests.Helpers
             Go("statistics", scene.transform, typeof(BookStatistics));
             Go("bkr", scene.transform, typeof(BkrHandler));
 
-            var reader = Go("reader", scene.transform);
+            var reader = Go("reader", scene.transform, typeof(GraphicRaycaster));
             var wrapper = Go("wrapper", reader.transform);
             var turner = wrapper.AddComponent<PageTurner>();
             turner.mPeviousPageView = Go("view a", wrapper.transform, typeof(Animation), typeof(PageView)).GetComponent<PageView>();

@@ -165,7 +165,7 @@ public class FlashCards : Game
     EvaluatingCard2
   }
 
-  private string mTestUrl = "https://content.example/editor/dontdelete.txt";
+  private string mTestUrl = System.Environment.GetEnvironmentVariable("CALRORIO_CONNECTION_TEST_URL") ?? "https://content.example/editor/dontdelete.txt";
 
   private string mBaseURL = System.Environment.GetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL") ?? "https://api.speechace.co/api/scoring/text/v0.5/json";
 

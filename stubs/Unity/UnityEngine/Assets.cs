@@ -43,39 +43,21 @@ namespace UnityEngine
         public void Apply() { }
         public bool Resize(int w, int h) { width = w; height = h; pixels = null; return true; }
 
-        /// <summary>Reads the width and height from a PNG or JPEG header; the pixels stay blank.</summary>
+        /// <summary>Decodes a PNG or JPEG (StbImageSharp) into the pixels, bottom row first as Unity keeps them; other data gives a blank 8×8.</summary>
         public bool LoadImage(byte[] data)
         {
-            if (!ImageSize(data, out int w, out int h)) { Resize(8, 8); return false; }
-            Resize(w, h);
+            StbImageSharp.ImageResult image;
+            try { image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception) { Resize(8, 8); return false; }
+            Resize(image.Width, image.Height);
+            var px = Pixels;
+            for (int i = 0; i < px.Length; i++)
+            {
+                int row = height - 1 - i / width, at = 4 * (row * width + i % width);
+                px[i] = new Color32(image.Data[at], image.Data[at + 1], image.Data[at + 2], image.Data[at + 3]);
+            }
             return true;
         }
-
-        internal static bool ImageSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d == null || d.Length < 24) return false;
-            if (d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
-            {
-                w = BE(d, 16); h = BE(d, 20);
-                return w > 0 && h > 0;
-            }
-            if (d[0] != 0xFF || d[1] != 0xD8) return false;
-            for (int i = 2; i + 9 < d.Length;)
-            {
-                if (d[i] != 0xFF) { i++; continue; }
-                byte m = d[i + 1];
-                int len = d[i + 2] << 8 | d[i + 3];
-                if (m >= 0xC0 && m <= 0xCF && m != 0xC4 && m != 0xC8 && m != 0xCC)
-                {
-                    h = d[i + 5] << 8 | d[i + 6]; w = d[i + 7] << 8 | d[i + 8];
-                    return w > 0 && h > 0;
-                }
-                i += 2 + (m == 0xD8 || (m >= 0xD0 && m <= 0xD7) ? 0 : len);
-            }
-            return false;
-        }
-        static int BE(byte[] d, int i) => d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3];
 
         /// <summary>A valid RGBA PNG of the texture's pixels.</summary>
         public byte[] EncodeToPNG()
