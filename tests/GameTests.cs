@@ -213,9 +213,17 @@ namespace Calrorio.Tests
         }
 
         [Fact]
-        public void LabellingShowsTheLabelOfEachPressedPart()
+        public void LabellingShowsTheLabelOfEachPressedPartAndTheOverlayItsScore()
         {
             var labelling = Open<Labelling>(6);
+            App.UI.GameResult window = null;
+            Overlay(o =>
+            {
+                window = o.mWindowResult = new GameObject("result window", typeof(Animator), typeof(App.UI.GameResult)).GetComponent<App.UI.GameResult>();
+                (window.mAnimator, window.mTextResult) = (window.GetComponent<Animator>(), new GameObject("score", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+                window.mObjectsGood.Add(new GameObject("stars"));
+                window.gameObject.SetActive(false);
+            });
             Assert.False(L("l1").Active);
             Press(L("n1"));
             Press(L("n1"));
@@ -223,6 +231,8 @@ namespace Calrorio.Tests
             Press(L("n2"));
             Assert.Equal((true, false, "2/2"), (L("l2").Active, L("l1").Active, labelling.GetScoreText()));
             Assert.True(labelling.WasVictorious);
+            Pump(() => window.gameObject.activeSelf); // after the game's end delay
+            Assert.Equal(("2/2", true, true), (window.mTextResult.text, window.mObjectsGood[0].activeSelf, reader.Book.CurrentPage.IsPaused));
         }
 
         [Fact]
