@@ -194,7 +194,7 @@ namespace Calrorio.Tests
         public void WordPairingAcceptsTheRightPairsAndCountsThemAsItsOwnResult()
         {
             // Config's prefab list says which game a game id plays; here drag and drop's page plays word pairing.
-            Config.Instance.GetGamePrefabs().Find(g => g.id == M.GamePlayResult.Draganddrop).mPrefab = new GameObject("wordpairing", typeof(RectTransform), typeof(WordPairing));
+            Config.Instance.GetGamePrefabs().Find(g => g.id == M.GamePlayResult.Draganddrop).mPrefab = Reader.Go("wordpairing", null, typeof(WordPairing));
             Assert.IsType<WordPairingResult>(DropsOnTheWrongTargetGoBackAndOnTheRightOnesWin(Open<WordPairing>(5)));
         }
 
@@ -219,8 +219,8 @@ namespace Calrorio.Tests
             App.UI.GameResult window = null;
             Overlay(o =>
             {
-                window = o.mWindowResult = new GameObject("result window", typeof(Animator), typeof(App.UI.GameResult)).GetComponent<App.UI.GameResult>();
-                (window.mAnimator, window.mTextResult) = (window.GetComponent<Animator>(), new GameObject("score", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+                window = o.mWindowResult = Reader.Part<App.UI.GameResult>(o.transform, "result window");
+                (window.mAnimator, window.mTextResult) = (window.gameObject.AddComponent<Animator>(), Reader.Part<UnityEngine.UI.Text>(window.transform, "score"));
                 window.mObjectsGood.Add(new GameObject("stars"));
                 window.gameObject.SetActive(false);
             });
@@ -319,8 +319,8 @@ namespace Calrorio.Tests
         /// <summary>The reader's game overlay with the window or overlay set, loaded for the current page as BookControllerExtended loads a game page.</summary>
         App.UI.GameOverlay Overlay(System.Action<App.UI.GameOverlay> set)
         {
-            var overlay = new GameObject("overlay", typeof(App.UI.GameOverlay)).GetComponent<App.UI.GameOverlay>();
-            (overlay.mTextInfo, overlay.mTextScore) = (new GameObject("info", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>(), new GameObject("score", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>());
+            var overlay = Reader.Part<App.UI.GameOverlay>(null, "overlay");
+            (overlay.mTextInfo, overlay.mTextScore) = (Reader.Part<UnityEngine.UI.Text>(overlay.transform, "info"), Reader.Part<UnityEngine.UI.Text>(overlay.transform, "score"));
             (overlay.mRootScore, overlay.mInteractBlocker, overlay.mInfoClosed, overlay.mInfoOpen) = (new GameObject("score"), new GameObject("blocker"), new GameObject("closed"), new GameObject("open"));
             set(overlay);
             overlay.Load(reader.Book.CurrentPage);
@@ -335,11 +335,11 @@ namespace Calrorio.Tests
             ColoringBookOverlay tools = null;
             Overlay(o =>
             {
-                tools = o.mColoringBookOverlay = new GameObject("colouring tools", typeof(ColoringBookOverlay)).GetComponent<ColoringBookOverlay>();
+                tools = o.mColoringBookOverlay = Reader.Part<ColoringBookOverlay>(o.transform, "colouring tools");
                 tools.mColorPrefab = new GameObject("swatch", typeof(ColorSelector));
-                var t = Enumerable.Range(0, 5).Select(i => new GameObject("toggle", typeof(UnityEngine.UI.Toggle)).GetComponent<UnityEngine.UI.Toggle>()).ToArray();
+                var t = Enumerable.Range(0, 5).Select(i => Reader.Part<UnityEngine.UI.Toggle>(tools.transform, "toggle")).ToArray();
                 (tools.mToggleFill, tools.mToggleErase, tools.mToggleBrush1, tools.mToggleBrush2, tools.mToggleBrush3) = (t[0], t[1], t[2], t[3], t[4]);
-                (tools.mButtonReset, tools.mButtonScreenshot) = (new GameObject("reset", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>(), new GameObject("save", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
+                (tools.mButtonReset, tools.mButtonScreenshot) = (Reader.Part<UnityEngine.UI.Button>(tools.transform, "reset"), Reader.Part<UnityEngine.UI.Button>(tools.transform, "save"));
             });
             var yellow = new Color(1f, 0.8f, 0f, 1f);
             Assert.Equal((yellow, true), (colouring.mCurrentColor, tools.mButtonScreenshot.interactable)); // the book's one colour is chosen
@@ -376,8 +376,8 @@ namespace Calrorio.Tests
             App.UI.FlashCardInfo window = null;
             Overlay(o =>
             {
-                window = o.mWindowFlashCard = new GameObject("flash card window", typeof(App.UI.FlashCardInfo)).GetComponent<App.UI.FlashCardInfo>();
-                window.mTextFailedReason = new GameObject("reason", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+                window = o.mWindowFlashCard = Reader.Part<App.UI.FlashCardInfo>(o.transform, "flash card window");
+                window.mTextFailedReason = Reader.Part<UnityEngine.UI.Text>(window.transform, "reason");
                 (window.mRootWorking, window.mRootResult, window.mRootFailed) = (new GameObject("working"), new GameObject("result"), new GameObject("failed"));
             });
             FlashCards.SpeachaceResponse shown = null;

@@ -50,17 +50,6 @@ namespace Calrorio.Tests
         static void Set(object o, string field, object value) =>
             o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
 
-        static GameObject Ui(string name, Transform parent, params Type[] types)
-        {
-            var go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            go.transform.SetParent(parent, false);
-            foreach (var t in types) go.AddComponent(t);
-            return go;
-        }
-
-        static T Param<T>(Transform parent, string name) where T : Component => Ui(name, parent, typeof(T)).GetComponent<T>();
-
         /// <summary>The test's screen as its prefab holds it: welcome, question and well-done panels, the containers, four foils and the submit with its params.</summary>
         void BuildTestScreen(Transform canvas)
         {
@@ -68,49 +57,49 @@ namespace Calrorio.Tests
             screen.AddComponent<RectTransform>();
             screen.AddComponent<PresenterScreen>().presenterTabs = new List<PresenterTab>();
             form = screen.AddComponent<FormManager>();
-            var welcome = Ui("Welcome", screen.transform);
-            var question = Ui("Question", screen.transform);
-            var done = Ui("WellDone", screen.transform);
-            start = Param<Button>(welcome.transform, "Start");
-            next = Param<Button>(question.transform, "Next");
-            toLibrary = Param<Button>(done.transform, "GoToLibrary");
-            result = Param<Text>(done.transform, "Result");
-            progress = Param<Text>(question.transform, "Progress");
-            var picture = Ui("Picture", question.transform);
-            Ui("Image", picture.transform, typeof(Image));
-            var sent = Ui("Sent", question.transform);
-            var native = Ui("Native", question.transform);
+            var welcome = Reader.Go("Welcome", screen.transform);
+            var question = Reader.Go("Question", screen.transform);
+            var done = Reader.Go("WellDone", screen.transform);
+            start = Reader.Part<Button>(welcome.transform, "Start");
+            next = Reader.Part<Button>(question.transform, "Next");
+            toLibrary = Reader.Part<Button>(done.transform, "GoToLibrary");
+            result = Reader.Part<Text>(done.transform, "Result");
+            progress = Reader.Part<Text>(question.transform, "Progress");
+            var picture = Reader.Go("Picture", question.transform);
+            Reader.Go("Image", picture.transform, typeof(Image));
+            var sent = Reader.Go("Sent", question.transform);
+            var native = Reader.Go("Native", question.transform);
             foreach (var c in new[] { sent, native })
-                foreach (var t in new[] { "PassageText", "StemText" }) Ui(t, c.transform, typeof(Text));
-            var group = Param<ToggleGroup>(question.transform, "Foils");
+                foreach (var t in new[] { "PassageText", "StemText" }) Reader.Go(t, c.transform, typeof(Text));
+            var group = Reader.Part<ToggleGroup>(question.transform, "Foils");
             group.allowSwitchOff = true;
             foreach (var letter in new[] { "A", "B", "C", "D" })
             {
-                var option = Ui(letter, group.transform, typeof(Toggle), typeof(LexileOptionButton));
+                var option = Reader.Go(letter, group.transform, typeof(Toggle), typeof(LexileOptionButton));
                 var toggle = option.GetComponent<Toggle>();
                 toggle.group = group;
                 var button = option.GetComponent<LexileOptionButton>();
                 Set(button, "toggle", toggle);
-                Set(button, "textUI", Param<Text>(option.transform, "Label"));
+                Set(button, "textUI", Reader.Part<Text>(option.transform, "Label"));
                 Set(form, letter.ToLower() + "Button", button);
                 foils[letter] = toggle;
             }
             foreach (var (field, value) in new (string, object)[] { ("welcomeUI", welcome), ("questionUI", question), ("wellDoneUI", done),
                 ("startTestButton", start), ("nextButton", next), ("goToLibraryButton", toLibrary), ("resultText", result), ("progressText", progress),
-                ("headerText", Param<Text>(question.transform, "Header")), ("pictureContainer", picture), ("sentContainer", sent), ("nativeContainer", native), ("toggleGroup", group) })
+                ("headerText", Reader.Part<Text>(question.transform, "Header")), ("pictureContainer", picture), ("sentContainer", sent), ("nativeContainer", native), ("toggleGroup", group) })
                 Set(form, field, value);
-            form.mProgressFill = Param<Image>(question.transform, "Fill");
+            form.mProgressFill = Reader.Part<Image>(question.transform, "Fill");
 
-            submit = Ui("Submit", done.transform, typeof(ProcessSubmit)).GetComponent<ProcessSubmit>();
+            submit = Reader.Go("Submit", done.transform, typeof(ProcessSubmit)).GetComponent<ProcessSubmit>();
             submit.requestQuery = new PresenterQueryProperty { method = "SendLexileResultsReq" };
             form.submit = submit;
-            form.idParamPresenter = Param<StringParamPresenter>(screen.transform, "Id");
+            form.idParamPresenter = Reader.Part<StringParamPresenter>(screen.transform, "Id");
             form.idParamPresenter.stringSource = new PresenterPropertyProperty { queryMethodName = "ActiveUser", fieldName = "id" };
             form.idParamPresenter.param = new PresenterParamProperty { queryMethodName = "SendLexileResultsReq", paramName = "id" };
             submit.paramSources.Add(form.idParamPresenter.gameObject);
             StringController Send(string param)
             {
-                var c = Param<StringController>(done.transform, param);
+                var c = Reader.Part<StringController>(done.transform, param);
                 c.param = new PresenterParamProperty { queryMethodName = "SendLexileResultsReq", paramName = param };
                 submit.paramSources.Add(c.gameObject);
                 return c;

@@ -65,7 +65,8 @@ namespace Calrorio.Tests.Helpers
             ("flashcards", typeof(FlashCards), (g, p) => ((FlashCards)g).mAudioSource = g.gameObject.AddComponent<AudioSource>()),
         };
 
-        static GameObject Go(string name, Transform parent, params System.Type[] types)
+        /// <summary>A UI object (with its RectTransform) under parent, with the components given.</summary>
+        internal static GameObject Go(string name, Transform parent, params System.Type[] types)
         {
             var go = new GameObject(name);
             go.AddComponent<RectTransform>();
@@ -73,6 +74,9 @@ namespace Calrorio.Tests.Helpers
             foreach (var t in types) go.AddComponent(t);
             return go;
         }
+
+        /// <summary>A UI object under parent holding one component, which is returned.</summary>
+        internal static T Part<T>(Transform parent, string name) where T : Component => Go(name, parent, typeof(T)).GetComponent<T>();
 
         static GameObject LayerPrefab<T>(Transform prefabs, System.Action<T, GameObject> set) where T : Calrorio.Layer
         {
