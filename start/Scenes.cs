@@ -68,7 +68,7 @@ namespace Calrorio.Start
         /// <summary>More of scene "app": builds further screens (with their presenters) under the canvas before the scene starts.</summary>
         public static Action<Transform> MoreScreens;
 
-        /// <summary>Scene "app": Main with its Config, the presenter managers, the translations, the user and deep link managers, and the navigator with its screens.</summary>
+        /// <summary>Scene "app": Main with its Config, the presenter managers, the translations, the user and deep link managers, the book download handler, and the navigator with its screens.</summary>
         public static PresenterNavigator BuildApp()
         {
             var main = Object("Main");
@@ -82,6 +82,8 @@ namespace Calrorio.Start
             presenter.AddComponent<TranslationManager>();
             presenter.AddComponent<UserManager>();
             presenter.AddComponent<ProcessDeeplinkManager>();
+            var bkr = Object("BkrHandler");
+            bkr.AddComponent<BkrHandler>();
 
             var canvas = Object("Canvas");
             var screens = new Dictionary<string, PresenterScreen>();
@@ -103,7 +105,7 @@ namespace Calrorio.Start
             navigator.firstScreen = screens["FirstScreen"];
             navigator.loaderScreen = Object("Loader", canvas.transform);
 
-            foreach (var go in new[] { main, presenter, canvas, navigatorObject }) go.SetActive(true);
+            foreach (var go in new[] { main, presenter, bkr, canvas, navigatorObject }) go.SetActive(true);
             return navigator;
         }
     }

@@ -96,7 +96,7 @@ namespace Calrorio.Tests
                 Pump(() => Users.GetMyChildren().Single().statistics?.totalReadTime == 1300 * sessions.Length);
         }
 
-        static readonly (int, string, int[])[] threeDays = { (2, "b1", new[] { 1, 2 }), (1, "b1", new[] { 3, 4 }), (0, "b2", new[] { 1, 2, 3, 4, 5, 6 }) };
+        static readonly (int, string, int[])[] threeDays = { (2, "b1", new[] { 0, 1 }), (1, "b1", new[] { 2 }), (0, "b2", Enumerable.Range(0, 15).ToArray()) };
 
         [Fact]
         public void StatisticsOfTheChildReflectTheSessionsSent()
@@ -195,7 +195,7 @@ namespace Calrorio.Tests
             Assert.False(DatabaseTables.settingsDatabase.UiSounds);
             Assert.False(Calrorio.App.Main.Instance.SoundsEnabled);
             Click(settings.AutoNarrationToogle.gameObject);
-            Assert.False(BookSettings.Narration);
+            Assert.Equal((false, false, false), (BookSettings.Narration, BookSettings.TextHighlight, BookSettings.TurnPage));
             Assert.False(settings.TextHighlightToogle.Interactable);
 
             DatabaseTables.SaveToDisk();
@@ -203,7 +203,9 @@ namespace Calrorio.Tests
             Start();
             Assert.False(DatabaseTables.settingsDatabase.UiSounds);
             OpenDashboard();
-            Assert.False(settings.UISoundsToogle.Value);
+            Assert.Equal((false, false, false), (settings.UISoundsToogle.Value, settings.AutoNarrationToogle.Value, BookSettings.TurnPage));
+            Click(settings.AutoNarrationToogle.gameObject); // narration back on brings back the stored choices
+            Assert.Equal((true, true, true), (BookSettings.TextHighlight, BookSettings.TurnPage, BookSettings.ResumeReading));
         }
     }
 }

@@ -21,10 +21,10 @@ namespace Calrorio.Tests
             System.Environment.SetEnvironmentVariable("CALRORIO_CONNECTION_TEST_URL", Server.BaseUrl + "api/mobile/books/latestUpdate");
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             Pump(() => DatabaseTables.bookTable.GetById("b2") != null);
-            BookSettings.TurnPage = false;
-            BookSettings.ResumeReading = false;
             reader = new Reader();
             reader.Bkr.bookId = "b2";
+            BookSettings.TurnPage = false;
+            BookSettings.ResumeReading = false;
         }
 
         public override void Dispose()
@@ -94,20 +94,34 @@ namespace Calrorio.Tests
         }
 
         [Fact]
-        public void AFinishedGamesResultReachesTheServerAndComesBack()
+        public void FinishedGamesResultsAndTheBooksFlashCardsSumReachTheServerAndComeBack()
         {
             var since = System.DateTime.Now; // other tests leave the quiz they jump past on the server
+            M.GamePlayResult Sent(string gameType)
+            {
+                M.GamePlayResult sent = null;
+                Pump(() =>
+                {
+                    if (UnityEngine.Time.frameCount % 30 == 0) DatabaseTables.gamePlayResultTable.RefreshTable(state => { }, true);
+                    sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == gameType && r.beginsAt >= since);
+                    return sent != null;
+                });
+                return sent;
+            }
             PlayQuiz();
             reader.Book.ShowNextPage();
-            M.GamePlayResult sent = null;
-            Pump(() =>
-            {
-                if (UnityEngine.Time.frameCount % 30 == 0) DatabaseTables.gamePlayResultTable.RefreshTable(state => { }, true);
-                sent = DatabaseTables.gamePlayResultTable.SelectItem(r => r.bookId == "b2" && r.gameTypeId == "quiz" && r.beginsAt >= since);
-                return sent != null;
-            });
-            Assert.Equal((Users.GetActiveUser().id, 0, true), (sent.userId, sent.pageNumber, sent.status));
-            Assert.True(sent.duration > 0);
+            var quiz = Sent("quiz");
+            Assert.Equal((Users.GetActiveUser().id, 0, true), (quiz.userId, quiz.pageNumber, quiz.status));
+            Assert.True(quiz.duration > 0);
+
+            var cards = Open<FlashCards>(13); // a book-wide result: it goes out in the book's sum when the book ends
+            Press(L("c1"));
+            Pump(() => cards.mTappedCardLeft);
+            reader.Book.ShowNextPage();
+            Pump(() => reader.Book.mPageIndex == 14 && reader.Book.CurrentPage.IsPlaying);
+            reader.Book.BookEnd(false);
+            var sum = Assert.IsType<M.LabellingResult>(Sent("flashcards"));
+            Assert.Equal((1, 2, false), (sum.numberOfAttempts, sum.numberOfElements, sum.status));
         }
 
         [Fact]
@@ -311,7 +325,9 @@ namespace Calrorio.Tests
             Press(L("tg"));
             Assert.Equal((true, true, true), (album.mIsEnabled, L("p1").Active, L("p2").Active));
             Press(L("p1"));
-            Assert.Equal((false, 1), (L("p1").Active, album.mItemsPressed.Count));
+            Assert.Equal((false, 1, true), (L("p1").Active, album.mItemsPressed.Count, L("p2").InteractionEnabled));
+            Press(L("p2"));
+            Assert.Equal((0, true), (album.mItemsPressed.Count, L("p1").Active)); // all seen: the album fills again
             var result = LeaveAndAwaitResult<PhotoAlbumResult>(11);
             Assert.Equal(("photo_album", "b2"), (result.mGameTypeId, result.mBookId));
         }

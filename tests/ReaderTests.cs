@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
+using Calrorio.Start;
 using Calrorio.Tests.Helpers;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,7 +15,7 @@ using Xunit;
 
 namespace Calrorio.Tests
 {
-    /// <summary>J23–J25: download, read and resume the server's book b1 as the child Mia. (J26 book rewards waits for the Presenter.)</summary>
+    /// <summary>J23–J26: download, read and resume the server's book b1 as the child Mia, in the app's reader; a finished book opens its rewards.</summary>
     public class ReaderTests : ServerTest
     {
         readonly Reader reader;
@@ -23,10 +24,13 @@ namespace Calrorio.Tests
         {
             Answer<LoginState>(cb => Users.LoginWithAccessToken(cb, "CLASS-MIA"));
             Pump(() => DatabaseTables.bookTable.GetById("b1") != null);
+            Scenes.MoreScreens = Library.Screens;
+            reader = new Reader(extended: true);
             BookSettings.TurnPage = true;
             BookSettings.ResumeReading = false;
-            reader = new Reader();
         }
+
+        public override void Dispose() { Scenes.MoreScreens = null; base.Dispose(); }
 
         Page Open(int expectedPage = 0)
         {
@@ -61,8 +65,10 @@ namespace Calrorio.Tests
             Assert.Equal(3, reader.Book.GetPageCount());
             Assert.Equal(new[] { typeof(ImageLayer), typeof(TextLayer), typeof(ButtonLayer) }, page.GetLayers().Select(l => l.GetType()));
             Assert.True(page.IsNarrationPlaying());
+            Assert.Equal(3, reader.Controls.mPageListItemRoot.childCount); // the page strip of the first book opened
 
             var text = (TextLayer)page.GetLayers()[1];
+            Assert.Equal("The owl is awake.", text.TextComponent.text); // a text in the older plain form
             var starts = new List<int>();
             Pump(() => { if (!starts.Contains(text.mHighlightStart)) starts.Add(text.mHighlightStart); return page.Time > 1.6f; });
             Assert.Equal(new[] { 0, 4, 8, 11 }, starts);
@@ -90,22 +96,40 @@ namespace Calrorio.Tests
         }
 
         [Fact]
-        public void SessionReachesTheServerAndTheNextOpenResumes()
+        public void AFinishedReadingSendsOneSessionOpensTheRewardsAndTheNextOpenResumes()
         {
             float before = (Users.GetActiveUser() as Child)?.statistics?.totalReadTime ?? 0;
+            int sessions = 0;
+            BookStatistics.ReadingDataSent += data => sessions++;
             bool ended = false;
             reader.Book.EventBookEnded += finished => ended = finished;
             Open();
             Pump(() => ended, 60);
+            Assert.True(Library.Active("BookRewards"));
+            Assert.Equal("Animal friend", Library.Data("BookRewards").GetPropertyValue<string>("badgeTitle"));
             Pump(() => ((Users.GetActiveUser() as Child)?.statistics?.totalReadTime ?? 0) > before);
+            Host.RunFrames(330); // the last page plays on past the reward delay
+            reader.Book.BookEnd(false); // and back
+            Assert.Equal(1, sessions);
 
+            BookSettings.TurnPage = false;
+            Open();
             reader.Book.JumpToPage(1);
             Pump(() => reader.Book.CurrentPage.IsPlaying && reader.Book.mPageIndex == 1);
-            BookSettings.TurnPage = false;
             reader.Book.BookEnd(false);
             Pump(() => DatabaseTables.bookUserDataTable.GetAciveUserDataByBookId("b1")?.lastPageVisited == 1);
+            Assert.Equal(2, sessions);
             BookSettings.ResumeReading = true;
             Open(expectedPage: 1);
+        }
+
+        [Fact]
+        public void ReadOnAnUnknownBookDoesNothing()
+        {
+            reader.Bkr.bookId = null;
+            reader.Bkr.Play();
+            Host.RunFrames(2);
+            Assert.False(reader.Book.mDataLoaded);
         }
 
         [Fact]

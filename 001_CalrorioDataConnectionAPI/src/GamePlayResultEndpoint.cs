@@ -140,6 +140,7 @@ namespace Calrorio.DataConnection.API
                 case "labellingwithwrong":
                     return jsonObject.ToObject<CorrectAndWrongResult>();
                 case "labelling":
+                case "flashcards":
                     return jsonObject.ToObject<LabellingResult>();
                 case "wordfinder":
                     return jsonObject.ToObject<WordFinderResult>();

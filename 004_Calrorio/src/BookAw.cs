@@ -62,7 +62,7 @@ public class BookAw : Book
             return;
         }
 
-        if (mCurrentPage.Time >= mRewardScreenDelay)
+        if (!mEnded && mCurrentPage.Time >= mRewardScreenDelay)
         {
             ShowNextPage();
         }

@@ -49,13 +49,13 @@ public class BookController : MonoBehaviour
     protected Vector2 mLastMousePos;
     protected float mControlsHideTimer;
 
+    /// <summary>
+    /// Hooks the book's events here, not in Start: the reader is shown and its book loaded in one
+    /// call, before Start.
+    /// </summary>
     protected virtual void Awake()
     {
         Instance = this;
-    }
-
-    protected virtual void Start()
-    {
         if (mBook == null)
             mBook = Book.Instance;
         if (mBook != null)
@@ -63,6 +63,10 @@ public class BookController : MonoBehaviour
             mBook.EventDataLoaded += OnBookDataLoaded;
             mBook.EventPageLoaded += OnPageLoaded;
         }
+    }
+
+    protected virtual void Start()
+    {
         BookStatistics.ReadingDataSent += OnReadingDataSent;
         BookStatistics.ResultSent += OnResultSent;
 

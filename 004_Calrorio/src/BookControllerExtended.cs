@@ -47,6 +47,7 @@ public class BookControllerExtended : BookController
 
     protected override void OnEnable()
     {
+        isRewardScreenShowing = false;
         SetToogleValues();
 
         mControlsNormal?.SetActive(true);
@@ -430,7 +431,8 @@ public class BookControllerExtended : BookController
     }
 
     /// <summary>
-    /// Only a finished book disables the controls; leaving early keeps the UI as is.
+    /// Only a finished book disables the controls and opens its rewards; leaving early keeps the
+    /// UI as is.
     /// </summary>
     public void OnBookEnded(bool aFinished)
     {
@@ -443,5 +445,10 @@ public class BookControllerExtended : BookController
 
         mControlsNormal?.SetActive(false);
         mControlsPaused?.SetActive(false);
+
+        isRewardScreenShowing = true;
+        QueryParamList queryParams = new QueryParamList();
+        queryParams.AddParam("BookRewards", "bookId", mBook.BookID);
+        PresenterNavigator._OpenScreen("BookRewards", queryParams);
     }
 }

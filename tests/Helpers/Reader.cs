@@ -9,7 +9,7 @@ namespace Calrorio.Tests.Helpers
     /// <summary>
     /// What the app scene and the reader's prefabs hold, built with the project's own components:
     /// the layer, audio and page prefabs in Config, the book with its page turner, the reader's
-    /// controller, ResourceHandler, BookStatistics, BkrHandler and the book details' BkrController.
+    /// controller, ResourceHandler, BookStatistics and the book details' BkrController.
     /// </summary>
     /// <summary>What the card prefab's flip clips do to the sides: the shown one goes, the other comes.</summary>
     public sealed class FlipClip : MonoBehaviour
@@ -29,6 +29,7 @@ namespace Calrorio.Tests.Helpers
     {
         public BkrController Bkr;
         public BookAw Book;
+        public BookControllerExtended Controls;
 
         /// <summary>The game prefabs: each is its game's component on a RectTransform, with the parts its prefab holds.</summary>
         public static readonly (string, System.Type, System.Action<Game, Transform>)[] Games =
@@ -85,8 +86,11 @@ namespace Calrorio.Tests.Helpers
             return go;
         }
 
-        public Reader()
+        /// <summary>The reader in scene "app" (whose BkrHandler downloads), once Main has taken the stored settings; extended: the app's controls with their page strip, else the plain ones.</summary>
+        public Reader(bool extended = false)
         {
+            Calrorio.Start.Scenes.BuildApp();
+            UnityStub.Host.RunFrames(1);
             var scene = Go("scene", null);
             scene.SetActive(false);
             var prefabs = Go("prefabs", scene.transform).transform;
@@ -136,7 +140,6 @@ namespace Calrorio.Tests.Helpers
 
             Go("resources", scene.transform, typeof(ResourceHandler));
             Go("statistics", scene.transform, typeof(BookStatistics));
-            Go("bkr", scene.transform, typeof(BkrHandler));
 
             var reader = Go("reader", scene.transform, typeof(GraphicRaycaster));
             var wrapper = Go("wrapper", reader.transform);
@@ -158,7 +161,21 @@ namespace Calrorio.Tests.Helpers
             Book.mPageRoot = book.GetComponent<RectTransform>();
             Book.mPagePrefab = page;
             Book.mBookWrapper = bookWrapper;
-            Go("controls", reader.transform, typeof(BookController)).GetComponent<BookController>().mBook = Book;
+            var controls = Go("controls", reader.transform);
+            if (!extended) controls.AddComponent<BookController>().mBook = Book;
+            else
+            {
+                Controls = controls.AddComponent<BookControllerExtended>();
+                Controls.mBook = Book;
+                (Controls.mButtonPrev, Controls.mButtonNext) = (Part<Button>(controls.transform, "prev"), Part<Button>(controls.transform, "next"));
+                Controls.mGameOverlay = Part<App.UI.GameOverlay>(controls.transform, "overlay");
+                Controls.mPageListRect = Part<ScrollRect>(controls.transform, "pages");
+                Controls.mPageListItemRoot = Controls.mPageListRect.transform;
+                var item = Go("page item", prefabs, typeof(Button), typeof(Image));
+                var listItem = item.AddComponent<PageListItem>();
+                (listItem.mButton, listItem.mImage, listItem.mText) = (item.GetComponent<Button>(), item.GetComponent<Image>(), Part<Text>(item.transform, "number"));
+                Controls.mPageListItemPrefab = item;
+            }
 
             Bkr = Go("details", scene.transform, typeof(BkrController)).GetComponent<BkrController>();
             Bkr.bookId = "b1";

@@ -44,6 +44,8 @@ namespace Calrorio
 		public bool mResetOnEndEvent = false;
 
 		public bool mDataLoaded = false;
+		/// <summary>Set once the reading loaded last has ended (its session sent).</summary>
+		protected bool mEnded;
 
 		public bool Finished { get { return mBookProgress.Finished; } }
 		BookProgress mBookProgress = new BookProgress();
@@ -284,6 +286,7 @@ namespace Calrorio
 				EventDataLoaded();
 			}
             mDataLoaded = true;
+            mEnded = false;
 
 
             // Expected book length is the sum of page lengths plus the end delay for pages that
@@ -332,11 +335,14 @@ namespace Calrorio
 
         public virtual void BookEnd(bool aFinished)
 		{
-			// The session, finished or left, goes out with the time of the page it ends on.
-			if (mDataLoaded)
+			// The session, finished or left, goes out once a reading with the time of the page it
+			// ends on, and with it the book-wide game results.
+			if (mDataLoaded && !mEnded)
 			{
+				mEnded = true;
 				mBookProgress.LoadedPage(mPageIndex, mCurrentPage == null ? 0 : mCurrentPage.mCurrentTime);
 				BookStatistics.Instance?.SendReadingData(GetReadData());
+				BookStatistics.Instance?.SendBookData(mCurrentBook);
 			}
 			if(mResetOnEndEvent)
 			{

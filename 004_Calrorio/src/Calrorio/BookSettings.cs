@@ -1,4 +1,5 @@
 using System;
+using Calrorio.DataConnection.LocalDb;
 using UnityEngine;
 
 namespace Calrorio
@@ -156,5 +157,27 @@ namespace Calrorio
         }
 
         #endregion
+
+        /// <summary>
+        /// Takes the stored settings once the tables are there, so changes from then on also move
+        /// the originals, and writes each change back.
+        /// </summary>
+        public static void Load(IAppSettingsDatabase aSettings)
+        {
+            Narration = aSettings.AutoNarration;
+            TextHighlight = aSettings.TextHighlighting;
+            TextHighlightOriginalVal = aSettings.TextHighlightingOriginalValue;
+            TurnPage = aSettings.TurnPage;
+            TurnPageOriginalVal = aSettings.TurnPageOriginalValue;
+            ResumeReading = aSettings.ResumeReading;
+            originalValuesLoadedFromDb = true;
+
+            OnEnableNarration += value => aSettings.AutoNarration = value;
+            OnEnabaleHighlight += value => aSettings.TextHighlighting = value;
+            OnChangeHighlightOriginalVal += value => aSettings.TextHighlightingOriginalValue = value;
+            OnChangeTurnPage += value => aSettings.TurnPage = value;
+            OnChangeTurnPageOriginalVal += value => aSettings.TurnPageOriginalValue = value;
+            OnChangeResumeReading += value => aSettings.ResumeReading = value;
+        }
     }
 }

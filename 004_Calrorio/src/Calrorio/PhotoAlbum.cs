@@ -192,6 +192,11 @@ namespace Calrorio
             if (!mItemsPressed.Contains(aLayer))
                 mItemsPressed.Add(aLayer);
 
+            // In order, a pressed photo makes the next one pressable.
+            int next = mItems.IndexOf(aLayer) + 1;
+            if (mData.useorder && next < mItems.Count)
+                mItems[next].InteractionEnabled = true;
+
             // Once every photo has been pressed, the album refills, so the reader can go through
             // it again.
             if (mItemsPressed.Count == mItems.Count)

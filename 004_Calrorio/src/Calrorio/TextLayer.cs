@@ -627,11 +627,12 @@ namespace Calrorio
 		/// </summary>
 		public override void Load(Page aPage, Xml.Layer aData)
 		{
-			base.Load(aPage, aData);
-
 			// Older data with no variables has them built here from its plain fields, before
-			// anything below reads a variable.
+			// anything below (the base Load's ResetTransform too) reads a variable.
+			mData = aData;
 			ConvertToNewVariableSystem();
+
+			base.Load(aPage, aData);
 
 			// take out <size> stuff in the closed captioning
 			if (GetVariableValue("text").Contains("<size"))

@@ -117,7 +117,7 @@ namespace UnityEngine.EventSystems
             alreadySelecting = false;
         }
 
-        /// <summary>The active raycast-target graphics whose rectangle holds the position, topmost (last drawn) first.</summary>
+        /// <summary>The active raycast-target graphics whose rectangle holds the position, topmost (last drawn) first; none under a CanvasGroup that blocks no raycasts.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
@@ -126,7 +126,8 @@ namespace UnityEngine.EventSystems
         internal static void Raycast(Transform root, PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             foreach (var g in (root == null ? FindObjectsOfType<Graphic>() : root.GetComponentsInChildren<Graphic>()).Reverse())
-                if (g.raycastTarget && g.isActiveAndEnabled && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position))
+                if (g.raycastTarget && g.isActiveAndEnabled && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position)
+                    && !g.GetComponentsInParent<CanvasGroup>().Any(c => c.enabled && !c.blocksRaycasts))
                     raycastResults.Add(new RaycastResult { gameObject = g.gameObject });
         }
     }

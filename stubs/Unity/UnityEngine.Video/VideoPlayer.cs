@@ -51,7 +51,8 @@ namespace UnityEngine.Video
         float startedAt, pausedAt;
         public VideoSource source { get; set; }
         public VideoClip clip { get => mClip; set { mClip = value; source = VideoSource.VideoClip; prepared = false; } }
-        public string url { get => mUrl; set { mUrl = value; source = VideoSource.Url; prepared = false; } }
+        /// <summary>A player that plays on awake prepares and plays once it has its url.</summary>
+        public string url { get => mUrl; set { mUrl = value; source = VideoSource.Url; prepared = false; if (playOnAwake) Play(); } }
         public RenderTexture targetTexture { get; set; }
         public bool isLooping { get; set; }
         public bool playOnAwake { get; set; } = true;

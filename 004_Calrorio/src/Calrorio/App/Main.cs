@@ -76,6 +76,7 @@ namespace Calrorio.App
         void Start()
         {
             SoundsEnabled = DatabaseTables.settingsDatabase.UiSounds;
+            BookSettings.Load(DatabaseTables.settingsDatabase);
         }
 
         void OnLowMemory()

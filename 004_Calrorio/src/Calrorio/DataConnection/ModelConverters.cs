@@ -36,7 +36,7 @@ namespace Calrorio.DataConnection
         
         public static global::Calrorio.DataConnection.Model.GamePlayResult ConvertGameplayResult(Calrorio.GamePlayResult result) {
             
-            // Base instance kept only when result is none of the four known subtypes; then only
+            // Base instance kept only when result is none of the five known subtypes; then only
             // the common fields below are filled.
             var playResult = new global::Calrorio.DataConnection.Model.GamePlayResult();
             // The checks are independent, so if a type derives from several of these, the last
@@ -61,6 +61,14 @@ namespace Calrorio.DataConnection
                 playResult = new global::Calrorio.DataConnection.Model.WordFinderResult {
                     numberOfElements = wfResult.mNumberOfElements,
                     numberOfCorrectAttempts = wfResult.mNumberOfCorrectAttempts
+                };
+            }
+            // A book's flash-cards sum carries its counts in the labelling shape.
+            var fcResult = result as global::Calrorio.SumFlashCardsResult;
+            if (fcResult != null) {
+                playResult = new global::Calrorio.DataConnection.Model.LabellingResult {
+                    numberOfElements = fcResult.mNumberOfElements,
+                    numberOfAttempts = fcResult.mNumberOfAttempts
                 };
             }
             var woResult = result as global::Calrorio.WordOrderingResult;

@@ -51,9 +51,10 @@ namespace Calrorio.DataConnection.Presenter.Controllers
         /// </summary>
         public void Play()
         {
-            string id = BookId, version = Version;
+            string id = BookId;
             if (string.IsNullOrEmpty(id))
                 return;
+            string version = Version;
             if (!BkrHandler.HasDownloaded(id, version))
             {
                 Action<string> play = null;
