@@ -94,6 +94,8 @@ namespace Calrorio.Start
             }
             var dispatcher = screens["FirstScreen"].gameObject.AddComponent<FirstScreenDispatcher>();
             screens["FirstScreen"].BeforeLoadScreen.AddListener(state => dispatcher.OnScreenDisplayed());
+            var library = screens["Library"].gameObject.AddComponent<Calrorio.DataConnection.Presenter.CustomScripts.Library>();
+            screens["Library"].BeforeLoadScreen.AddListener(state => library.CheckTodayWelcome());
 
             MoreScreens?.Invoke(canvas.transform);
 

@@ -155,6 +155,12 @@ namespace Calrorio.Tests
             Pump(() => DatabaseTables.notificationTable.SelectItems(n => n.message == "newer", null).SingleOrDefault()?.read == true);
             PresenterNavigator.GetActivePresenterScreen().Load(null, null);
             Assert.Equal(new[] { "older" }, Messages("NotificationsOwn"));
+
+            // Rae opens the library twice today: the second visit brings the read-streak reminder, 20 minutes to go.
+            Users.SwitchUser(childId);
+            foreach (var screen in new[] { "Library", "Library", "Dashboard" }) PresenterNavigator._OpenScreen(screen);
+            Pump(() => PresenterNavigator.GetActivePresenterScreen()?.name == "Dashboard" && PresenterNavigator.GetActivePresenterScreen().IsLoaded);
+            Assert.Contains(TranslationManager._GetTranslation("notification_read_streak").Replace("{min}", "20"), Messages("NotificationsOwn"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using Calrorio.DataConnection.LocalDb;
 using Calrorio.DataConnection.Model;
+using Calrorio.Server;
 using Calrorio.Tests.Helpers;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -32,6 +33,7 @@ namespace Calrorio.Tests
             base.Dispose();
             System.Environment.SetEnvironmentVariable("CALRORIO_SPEECH_SCORING_URL", scoringBefore);
             System.Environment.SetEnvironmentVariable("CALRORIO_CONNECTION_TEST_URL", null);
+            StandInServer.SpeechScoringAccepts = false;
         }
 
         T Open<T>(int page) where T : Calrorio.Game
@@ -387,14 +389,23 @@ namespace Calrorio.Tests
             Pump(() => ((CardLayer)L("c1")).IsFrontVisible && L("v1").Active && L("v1").InteractionEnabled);
             Assert.True(cards.mTappedCardLeft);
             var e = new PointerEventData(EventSystem.current) { position = L("v1").transform.position };
-            ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerDownHandler);
-            Assert.Equal(FlashCards.VoiceStatus.RecordingCard1, cards.mVoiceStatus);
-            int until = UnityEngine.Time.frameCount + 30;
-            Pump(() => UnityEngine.Time.frameCount >= until); // half a second of silence
-            ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerUpHandler);
-            Assert.True(window.mRootWorking.activeSelf);
-            Pump(() => analysed);
-            Assert.Equal(FlashCards.VoiceStatus.Idle, cards.mVoiceStatus);
+            void Record()
+            {
+                analysed = false;
+                ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerDownHandler);
+                Assert.Equal(FlashCards.VoiceStatus.RecordingCard1, cards.mVoiceStatus);
+                int until = UnityEngine.Time.frameCount + 30;
+                Pump(() => UnityEngine.Time.frameCount >= until); // half a second of silence
+                ExecuteEvents.Execute(L("v1").gameObject, e, ExecuteEvents.pointerUpHandler);
+                Assert.True(window.mRootWorking.activeSelf);
+                Pump(() => analysed);
+                Assert.Equal(FlashCards.VoiceStatus.Idle, cards.mVoiceStatus);
+            }
+            Record(); // the stand-in refuses the placeholder key until the test lets it score
+            Assert.Equal(("error", "error_key_invalid"), (shown.status, shown.short_message));
+            Assert.Equal((true, App.UI.FlashCardInfo.errorStrings[App.UI.FlashCardInfo.ErrorType.NoResponse]), (window.mRootFailed.activeSelf, window.mTextFailedReason.text));
+            StandInServer.SpeechScoringAccepts = true;
+            Record();
             var wav = (System.IO.MemoryStream)typeof(FlashCards).GetField("mRecordedAudio", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(cards);
             Assert.True(wav.Length > 44); // a WAV header and samples were sent, not an empty file
             Assert.Same(cards.mResponse, shown);

@@ -24,7 +24,7 @@ namespace Calrorio.Tests
     /// <summary>J47 the reading-level test: form chosen by age then ability, questions answered, level scored and saved to the child.</summary>
     public class ReadingLevelTests : ServerTest
     {
-        static readonly string[] answers = { "B", "C", "C", "A", "A", "B", "D", "A" };
+        static readonly string[] answers = { "B", "C", "C", "A", "A", "B", "D", "A" }; // the key of every form shipped
         FormManager form;
         Button start, next, toLibrary;
         readonly Dictionary<string, Toggle> foils = new Dictionary<string, Toggle>();
@@ -173,14 +173,20 @@ namespace Calrorio.Tests
             DetermineProperForm._SelectProperTestForm();
             Assert.Equal("L2777", FormManager.formId);
 
-            // A retest, one wrong, is scored against the earlier result.
-            FormManager.formId = "L2774";
+            // A retest on that form, one wrong (661 alone), is weighed with the earlier 583.
             saved = null;
             TakeTest(firstWrong: true);
             Pump(() => saved != null);
             onServer = ChildOnServer(child);
             Assert.InRange((int)onServer["uncertaintity"], 1, 145);
-            Assert.InRange((int)onServer["ability"], 400, 582);
+            Assert.InRange((int)onServer["ability"], 584, 660);
+
+            // No longer let by the test, the service refuses even the token it issued: nothing is scored or saved.
+            StandInServer.ScoringAccepts = false;
+            TakeTest(firstWrong: false);
+            Pump(() => toLibrary.interactable);
+            Assert.Equal(TranslationManager._GetTranslation("lexile_check_internet_and_try_again"), result.text);
+            Assert.Equal(onServer["ability"], ChildOnServer(child)["ability"]);
             Assert.Empty(Host.Exceptions);
         }
 
@@ -190,7 +196,6 @@ namespace Calrorio.Tests
             var child = StartWithChild(10);
             DetermineProperForm._SelectProperTestForm();
             Assert.Equal("L2780", FormManager.formId);
-            FormManager.formId = "L2774";
             TakeTest(firstWrong: false);
             Pump(() => toLibrary.interactable);
             Assert.Equal(TranslationManager._GetTranslation("lexile_check_internet_and_try_again"), result.text);

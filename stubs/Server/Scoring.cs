@@ -9,7 +9,7 @@ namespace Calrorio.Server
 {
     public sealed partial class StandInServer
     {
-        /// <summary>Authentication is refused (401) unless a test sets this.</summary>
+        /// <summary>Every call, authentication and scoring, is refused (401) unless a test sets this.</summary>
         public static bool ScoringAccepts;
 
         /// <summary>The stand-in's forms: the mean measure of their items and how many items they hold.</summary>
@@ -17,7 +17,7 @@ namespace Calrorio.Server
         {
             ["L2774"] = (300, 8), ["L2777"] = (500, 8), ["L2780"] = (700, 8), ["L2801"] = (900, 8)
         };
-        readonly HashSet<string> scoringTokens = new HashSet<string>();
+        readonly Dictionary<string, DateTime> scoringTokens = new Dictionary<string, DateTime>();
 
         /// <summary>Ability from the share answered right around the form's measure, with the uncertainty of that share.</summary>
         static (int ability, int uncertainty) Standard(int measure, int items, int correct)
@@ -32,7 +32,7 @@ namespace Calrorio.Server
             {
                 if (!ScoringAccepts) return Json(new { message = "client not authorized", exceptionType = "Unauthorized", additionalInfo = "" }, 401);
                 string token = Guid.NewGuid().ToString("N");
-                lock (scoringTokens) scoringTokens.Add(token);
+                lock (scoringTokens) scoringTokens[token] = DateTime.UtcNow.AddSeconds(3600);
                 return Json(new { accessToken = token, expiresIn = 3600 });
             });
             // Standard: the form and number correct alone. Bayes: that result weighed with the prior,
@@ -41,8 +41,8 @@ namespace Calrorio.Server
                 Map("POST", "/scoring/api/score/form/id/" + kind, false, call =>
                 {
                     bool known;
-                    lock (scoringTokens) known = scoringTokens.Contains(call.Token);
-                    if (!known) return Error(401, "unknown or missing token");
+                    lock (scoringTokens) known = scoringTokens.TryGetValue(call.Token, out var expires) && expires > DateTime.UtcNow;
+                    if (!ScoringAccepts || !known) return Error(401, "refused, or token unknown, missing or expired");
                     if (call.Str("formId") is not string id || !forms.TryGetValue(id, out var form)) return Error(400, "unknown form");
                     int correct = (int?)call.Body["numberCorrect"] ?? -1;
                     if (correct < 0 || correct > form.items) return Error(400, "numberCorrect out of range");

@@ -22,6 +22,9 @@ namespace Calrorio.Server
         /// <summary>Billing answers refused unless a test sets this; no setting, date or option grants.</summary>
         public static bool BillingGrants;
 
+        /// <summary>Speech scoring answers refused (an error status, as the scoring service reports a key it refuses) unless a test sets this.</summary>
+        public static bool SpeechScoringAccepts;
+
         /// <summary>The setting CALRORIO_SERVER_PORT, 5080 when unset.</summary>
         public static int PortSetting => int.TryParse(Environment.GetEnvironmentVariable("CALRORIO_SERVER_PORT"), out int p) ? p : 5080;
         public static string DefaultDataFolder => Path.Combine(AppContext.BaseDirectory, "ServerData");
@@ -170,9 +173,10 @@ namespace Calrorio.Server
                 return s == null ? Error(401, "unknown refresh token") : Json(new { access_token = s.access, refresh_token = s.refresh, token_type = "Bearer", user = UserJson(store.Find(s.userId)) });
             });
 
-            // The flash cards' speech scoring: each word of the text is scored by the share of the recording's 16-bit samples that are not silence; none is NO_SPEECH.
+            // The flash cards' speech scoring, refused unless a test set SpeechScoringAccepts: each word of the text is scored by the share of the recording's 16-bit samples that are not silence; none is NO_SPEECH.
             app.MapPost("/speech/score", async (HttpContext ctx) =>
             {
+                if (!SpeechScoringAccepts) return Results.Json(new { status = "error", short_message = "error_key_invalid", detail_message = "the API key is refused" });
                 var form = await ctx.Request.ReadFormAsync();
                 using var audio = new MemoryStream();
                 if (form.Files["user_audio_file"] is IFormFile file) await file.CopyToAsync(audio);

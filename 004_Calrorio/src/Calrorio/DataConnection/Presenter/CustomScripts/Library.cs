@@ -44,6 +44,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
         public void CheckTodayWelcome()
         {
             LocalNotifications.CheckNoChild();
+            LocalNotifications.CheckReadStreak();
             Calrorio.DataConnection.Model.User user = DatabaseTables.userProvider.GetActiveUser();
             string userId = (user == null) ? "-" : user.id;
             Welcome data = new Welcome();
