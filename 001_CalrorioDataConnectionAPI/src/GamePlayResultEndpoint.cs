@@ -33,7 +33,7 @@ namespace Calrorio.DataConnection.API
                     GetGamePlayResults(callback, errorCallback, language, childId);
                 }
                 // With no linked children, no request is sent, so this gives exactly one empty
-                // callback. It reports Lang.nl, not the requested language.
+                // callback. It reports Lang.en, not the requested language.
                 if (ids.Length == 0)
                     callback(new GamePlayResult[0], Lang.en);
             }

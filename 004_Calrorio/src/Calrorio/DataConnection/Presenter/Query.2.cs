@@ -268,8 +268,7 @@ namespace Calrorio.DataConnection.Presenter
 						signs["inProgress"] = true;
 					}
 
-					// favourite is read with .Value, so a stored null throws here. The favourites
-					// shelf reads it with GetValueOrDefault instead.
+					// A stored null favourite reads as false, as on the favourites shelf.
 					signs["favourite"] = userBookData.favourite.GetValueOrDefault();
 				}
 			}

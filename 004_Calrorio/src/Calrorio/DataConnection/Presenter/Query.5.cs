@@ -413,8 +413,7 @@ namespace Calrorio.DataConnection.Presenter
 			// Levels are ordered by title before the loop, so unselected levels keep that order
 			// after the "All" entry.
 			Term[] levels = DatabaseTables.termTable.SelectItems( t => t.taxonomyId == levelTaxonomyId.value, o => o.title, TranslationManager.GetLang() );
-			// The selection is compared to the literal "All", while the default at 381 stores the
-			// translated "all". The two match only when that translation is "All".
+			// The selection is compared to the translated "all", which the default at 381 stores.
 			if( LibraryLevels.selectedLevel == TranslationManager._GetTranslation( "all" ) )
 			{
 				model.selectedLevelTitle = TranslationManager._GetTranslation( "all" );

@@ -715,10 +715,7 @@ namespace Calrorio.DataConnection.Presenter
             {
                 if (object.ReferenceEquals(shelfBook, null)) return 0;
 
-                // Equality is by id, so the hash must follow the id alone. The id is parsed as a
-                // decimal integer, so every ShelfBook id passed here must be numeric text. "42"
-                // hashes to 42, and a non-numeric id makes Int32.Parse throw instead of returning
-                // a hash.
+                // Equality is by id, so the hash follows the id alone; a null id hashes to 0.
                 int hashId = shelfBook.id?.GetHashCode() ?? 0;
 
                 return hashId;
