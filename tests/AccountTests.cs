@@ -79,6 +79,7 @@ namespace Calrorio.Tests
             Assert.Equal("AppIntroSlideshow", Screen);
             Assert.Null(Users.GetLoggedInUser());
 
+            Host.RunFrames((int)(181 / Host.FrameStep)); // past UserManager's refresh period: its refresh starts as the login lands
             Assert.True(Submit("LoginRequest", ("userName", "teacher@school.example"), ("password", "Teach123")));
             Pump(() => Screen == "ProfileSelector");
             Assert.Equal("teacher@school.example", Users.GetLoggedInUser().username);

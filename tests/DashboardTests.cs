@@ -87,13 +87,11 @@ namespace Calrorio.Tests
             RegisterAndLogIn();
             Answer<RegisteredState>(cb => Users.RegisterChild(new Child { type = "Child", username = NewName(), name = "Rae", birthyear = 2017 }, "kidpass", cb));
             childId = Users.GetMyChildren().Single().id;
-            foreach (var (daysAgo, book, pages) in sessions)
-            {
+            foreach (var (daysAgo, book, pages) in sessions) // back to back: a send repeats the sessions still in flight
                 DatabaseTables.bookReadingDataTable.SendData(new BookReadingData { userId = childId, bookId = book, startedAt = DateTime.Now.AddDays(-daysAgo), duration = 1300, pagesVisited = pages, lastPageVisited = pages.Last() });
-                Pump(() => DatabaseTables.bookReadingDataTable.GetNotSent().Length == 0); // one by one: a send repeats the sessions not yet sent
-            }
-            if (sessions.Length > 0)
-                Pump(() => Users.GetMyChildren().Single().statistics?.totalReadTime == 1300 * sessions.Length);
+            Pump(() => DatabaseTables.bookReadingDataTable.GetNotSent().Length == 0);
+            Answer<TableState>(cb => Users.RefreshTable(s => cb(s, null), true));
+            Assert.Equal(1300 * sessions.Length, Users.GetMyChildren().Single().statistics?.totalReadTime ?? 0); // each session stored once
         }
 
         static readonly (int, string, int[])[] threeDays = { (2, "b1", new[] { 1, 2 }), (1, "b1", new[] { 3, 4 }), (0, "b2", new[] { 1, 2, 3, 4, 5, 6 }) };

@@ -70,7 +70,10 @@ namespace Calrorio.Tests
 
             var idSource = Show(screen, "BookDetails", "id");
             idSource.screen = screen.GetComponent<PresenterScreen>();
-            new GameObject("favourite").AddComponent<Calrorio.DataConnection.Presenter.CustomScripts.BookDetails>().SwapFavourite(idSource);
+            var buttons = new GameObject("favourite").AddComponent<Calrorio.DataConnection.Presenter.CustomScripts.BookDetails>();
+            buttons.SwapReadLater(idSource);
+            Pump(() => DatabaseTables.bookUserDataTable.SelectItem<int>(d => d.bookId == "b3" && d.userId == "2")?.id != null);
+            buttons.SwapFavourite(idSource); // the pending change merges with the stored record
             Assert.True(DatabaseTables.bookUserDataTable.SelectItem<int>(d => d.bookId == "b3" && d.userId == "2").favourite);
             Pump(() => ServerBookUserData("2").Any(d => (string)d["bookId"] == "b3" && (bool?)d["favourite"] == true));
             PresenterNavigator._OpenScreen("Library");

@@ -141,7 +141,10 @@ namespace Calrorio.Tests
             notifications.Read(id);
             Assert.Empty(notifications.GetUserNotifications(me, Lang.en));
             Pump(() => notifications.SelectItems(n => n.id == id, null).Length == 0);
+            TableState? overlapping = null;
+            notifications.RefreshTable(s => overlapping = s, true); // every caller of an overlapping refresh is told
             Assert.Equal(TableState.Downloaded, Refresh());
+            Assert.Equal(TableState.Downloaded, overlapping);
             Assert.True(notifications.SelectItems(n => n.id == id, null).Single().read);
             Assert.Empty(notifications.GetUserNotifications(me, Lang.en));
         }

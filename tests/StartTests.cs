@@ -36,18 +36,29 @@ namespace Calrorio.Tests
             Assert.Equal("ProfileSelector", FirstScreen());
         }
 
+        /// <summary>The network up but the server refusing connections.</summary>
+        static void ServerDown() => Environment.SetEnvironmentVariable("CALRORIO_API_BASE", $"http://127.0.0.1:{Loopback.FreePort()}/api/");
+
         [Fact]
-        public void TablesSavedOnQuitLetTheNextStartRunOffline()
+        public void TablesAndLoginSavedOnQuitLetTheNextStartsRunOfflineAndWithTheServerDown()
         {
             Scenes.Start();
             Assert.Equal("AppIntroSlideshow", FirstScreen());
+            Assert.Equal(LoginState.LoggedIn, Answer<LoginState>(cb => Users.Login(cb, "teacher@school.example", "Teach123")).state);
             Host.Quit();
 
             Process.Restart();
             Process.Online(false);
             Scenes.Start();
-            Assert.Equal("AppIntroSlideshow", FirstScreen());
+            Assert.Equal("ProfileSelector", FirstScreen());
             Assert.NotEmpty(DatabaseTables.bookTable.GetAll());
+            Host.Quit();
+
+            Process.Restart();
+            Process.Online(true);
+            ServerDown();
+            Scenes.Start();
+            Assert.Equal("AppIntroSlideshow", FirstScreen()); // the failed token refresh logs out
         }
 
         [Fact]
@@ -67,9 +78,9 @@ namespace Calrorio.Tests
         }
 
         [Fact]
-        public void OfflineWithNothingCachedShowsNoInternet()
+        public void ServerDownWithNothingCachedShowsNoInternet()
         {
-            Process.Online(false);
+            ServerDown();
             var splash = Scenes.Start();
             Pump(() => splash.mNoInternetWindow.activeSelf);
             Assert.Empty(Host.LoadedScenes);

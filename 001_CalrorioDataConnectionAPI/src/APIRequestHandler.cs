@@ -349,7 +349,7 @@ namespace Calrorio.DataConnection.API
             string error = "downloadHandler is null";
             if (webReq.downloadHandler != null)
             {
-                error = webReq.responseCode + " : " + Encoding.Default.GetString(webReq.downloadHandler.data);
+                error = webReq.responseCode + " : " + Encoding.Default.GetString(webReq.downloadHandler.data ?? Array.Empty<byte>());
             }
             string loggedBody = apiRequest.type == RequestType.LOGIN ? "" : apiRequest.body;
             error = apiRequest.path + " : \n" + error + "\n" + loggedBody;

@@ -17,7 +17,7 @@ namespace Calrorio.DataConnection.API
         public void GetItems(Action<BookUserData[], string> callback, ErrorMessage errorCallback)
         {
             var children = AccountHandler.GetChildrenIds();
-            if (children == null)
+            if (AccountHandler.apiAccountId == null)
             {
                 errorCallback("Not Logged In", ErrorCode.NOT_LOGGED_IN);
                 return;

@@ -48,7 +48,7 @@ namespace Calrorio.DataConnection.LocalDb
 
         public void RefreshTable(Action<TableState> callback, bool forced)
         {
-            OnDataArrived = callback;
+            OnDataArrived += callback;
             if (forced)
             {
                 ForceRefresh();
@@ -317,15 +317,15 @@ namespace Calrorio.DataConnection.LocalDb
 
         protected override void OnErrorRecived(ErrorCode errorCode)
         {
-            SendOneTimeNotification(TableState.ConnectionNeeded);
+            // Logged out there is no book user data to fetch, so the table is ready as it is.
+            SendOneTimeNotification(errorCode == ErrorCode.NOT_LOGGED_IN ? TableState.Local : TableState.ConnectionNeeded);
         }
 
         private static IEnumerable<BookUserData> Join(IEnumerable<BookUserData> oneArray, IEnumerable<BookUserData> otherArray)
         {
-            // Records are grouped by GetHashCode, so a confirmed record and a pending change only
-            // collapse into one when BookUserData hashes them alike; each group is folded through
-            // MergeValues.
-            return oneArray.Concat(otherArray).GroupBy((BookUserData other) => other.GetHashCode()).Select((System.Linq.IGrouping<int, BookUserData> group) => MySum(group));
+            // Records are grouped by user and book, so a confirmed record and its pending changes
+            // collapse into one; each group is folded through MergeValues.
+            return oneArray.Concat(otherArray).GroupBy((BookUserData other) => (other.userId, other.bookId)).Select((System.Linq.IGrouping<(string, string), BookUserData> group) => MySum(group));
         }
 
         public static BookUserData MySum(IEnumerable<BookUserData> source)
@@ -342,8 +342,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         private void SendOneTimeNotification(TableState state)
         {
-            // The callback is cleared after one invocation, so each RefreshTable call gets exactly
-            // one state report; a later RefreshTable overwrites an unreported earlier callback.
+            // The callbacks are cleared after one invocation, so each RefreshTable call gets exactly
+            // one state report; overlapping RefreshTable calls are all told the same result.
             OnDataArrived?.Invoke(state);
             OnDataArrived = null;
         }

@@ -36,9 +36,9 @@ namespace Calrorio.DataConnection.LocalDb
 
         public void RefreshTable(Action<TableState> callback, bool forced)
         {
-            // The callback is replaced, not queued: if two refreshes overlap, only the latest
-            // caller is told the result, and only once.
-            OnDataArrived = callback;
+            // The callback is queued: if two refreshes overlap, every caller is told the result,
+            // and only once.
+            OnDataArrived += callback;
             if (forced)
             {
                 ForceRefresh();

@@ -48,9 +48,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         public void RefreshTable(Action<TableState> callback, bool forced)
         {
-            // A new call replaces a callback that has not fired yet, and that earlier caller is
-            // never notified.
-            OnDataArrived = callback;
+            // A new call joins a callback that has not fired yet, so both callers are notified.
+            OnDataArrived += callback;
             if (forced)
             {
                 ForceRefresh();

@@ -119,13 +119,13 @@ namespace Calrorio.Server
             return Json(new { access_token = s.access, refresh_token = s.refresh, token_type = "Bearer", user = UserJson(a) });
         }
 
-        /// <summary>Copies the client-settable fields of body onto the user; a taken user name answers 409, an empty name 422.</summary>
-        IResult Apply(Account a, JObject body)
+        /// <summary>Copies the client-settable fields of body onto the user; a taken user name answers taken (409, a child's save reads 422 as its name field), an empty name 422.</summary>
+        IResult Apply(Account a, JObject body, int taken = 409)
         {
             if (body == null) return Error(400, "no body");
             string name = (string)body["username"];
             var other = store.FindByName(name);
-            if (other != null && other != a) return Error(409, "user name taken");
+            if (other != null && other != a) return Error(taken, "user name taken");
             if (body.ContainsKey("name") && string.IsNullOrWhiteSpace((string)body["name"])) return Error(422, "name is empty");
             var fields = (JObject)body.DeepClone();
             foreach (var key in serverOwned.Concat(new[] { "password", "oldPassword" })) fields.Remove(key);
@@ -212,7 +212,7 @@ namespace Calrorio.Server
                 if (call.Body?["password"] != null && call.Str("oldPassword") != call.Me.password) return Error(400, "old password is wrong");
                 return Apply(call.Me, call.Body) ?? Ok(UserJson(call.Me));
             });
-            Map("PUT", m + "child/{id}", true, ForChild((call, child) => Apply(child, call.Body) ?? Ok(UserJson(child))));
+            Map("PUT", m + "child/{id}", true, ForChild((call, child) => Apply(child, call.Body, 422) ?? Ok(UserJson(child))));
             Map("DELETE", m + "child/{id}", true, ForChild((call, child) =>
             {
                 if (child == call.Me) return Error(403, "a child cannot delete itself");
@@ -264,7 +264,8 @@ namespace Calrorio.Server
             Map("POST", m + "child/{id}/readBook", true, ForChild((call, child) =>
             {
                 if (!(call.Body?["results"] is JArray results)) return Error(422, "results are required");
-                var sessions = results.ToObject<BookReadingData[]>();
+                // The client sends its sessions without their ids and resends those still in flight: a copy of a stored session is not stored again.
+                var sessions = results.ToObject<BookReadingData[]>().Where(r => !store.Readings.Any(s => s.userId == child.user.id && (s.startedAt, s.duration, s.lastPageVisited) == (r.startedAt, r.duration, r.lastPageVisited))).ToArray();
                 foreach (var r in sessions.OrderBy(r => r.startedAt))
                 {
                     r.id = store.NextId(); r.userId = child.user.id;
