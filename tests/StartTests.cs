@@ -77,10 +77,13 @@ namespace Calrorio.Tests
             finally { Application.version = version; }
         }
 
-        [Fact]
-        public void ServerDownWithNothingCachedShowsNoInternet()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OfflineOrServerDownWithNothingCachedShowsNoInternet(bool serverDown)
         {
-            ServerDown();
+            if (serverDown) ServerDown();
+            else Process.Online(false);
             var splash = Scenes.Start();
             Pump(() => splash.mNoInternetWindow.activeSelf);
             Assert.Empty(Host.LoadedScenes);

@@ -33,8 +33,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         public void RefreshTable(Action<TableState> callback, bool forced)
         {
-            // Only the latest caller's callback is kept and it is invoked at most once.
-            OnDataArrived = callback;
+            // Every caller's callback is kept and each is invoked at most once.
+            OnDataArrived += callback;
             if (forced)
             {
                 ForceRefresh();

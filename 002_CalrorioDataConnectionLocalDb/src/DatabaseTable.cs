@@ -71,7 +71,7 @@ namespace Calrorio.DataConnection.LocalDb
             if (offlineState == TableState.LoadingOffline)
             {
                 // Saved data is loaded first so the state can be read again. If it shows the table
-                // as Downloaded, no network call is made.
+                // as Local, no network call is made.
                 LoadFromDisk();
                 offlineState = mState.GetOfflineState();
             }

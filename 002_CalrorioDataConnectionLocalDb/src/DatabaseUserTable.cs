@@ -195,12 +195,12 @@ namespace Calrorio.DataConnection.LocalDb
 
         #region IDatabaseRemote
         /// <summary>
-        /// Only one refresh callback is kept. A second call before a notification replaces the
-        /// first, and that one is never called.
+        /// Every refresh callback is kept: a second call before a notification joins the first,
+        /// and both are called once.
         /// </summary>
         public void RefreshTable(Action<TableState> callback, bool forced)
         {
-            OnDataArrived = callback;
+            OnDataArrived += callback;
             if(forced)
                 ForceRefresh();
             else
