@@ -108,7 +108,7 @@ namespace Calrorio.Tests
             Assert.True(Library.Active("BookRewards"));
             Assert.Equal("Animal friend", Library.Data("BookRewards").GetPropertyValue<string>("badgeTitle"));
             Pump(() => ((Users.GetActiveUser() as Child)?.statistics?.totalReadTime ?? 0) > before);
-            Host.RunFrames(330); // the last page plays on past the reward delay
+            Host.RunFrames((int)((reader.Book.mRewardScreenDelay + 1) / Host.FrameStep)); // the last page plays on past the reward delay
             reader.Book.BookEnd(false); // and back
             Assert.Equal(1, sessions);
 

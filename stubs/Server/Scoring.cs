@@ -32,8 +32,9 @@ namespace Calrorio.Server
             {
                 if (!ScoringAccepts) return Json(new { message = "client not authorized", exceptionType = "Unauthorized", additionalInfo = "" }, 401);
                 string token = Guid.NewGuid().ToString("N");
-                lock (scoringTokens) scoringTokens[token] = DateTime.UtcNow.AddSeconds(3600);
-                return Json(new { accessToken = token, expiresIn = 3600 });
+                const int expiresIn = 3600;
+                lock (scoringTokens) scoringTokens[token] = DateTime.UtcNow.AddSeconds(expiresIn);
+                return Json(new { accessToken = token, expiresIn });
             });
             // Standard: the form and number correct alone. Bayes: that result weighed with the prior,
             // whose uncertainty grows by a point a day since it was measured.
