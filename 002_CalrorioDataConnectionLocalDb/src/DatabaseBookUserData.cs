@@ -158,11 +158,15 @@ namespace Calrorio.DataConnection.LocalDb
         public void SaveReturned(BookUserData savableItem, Translations.Lang language)
         {
             // Replaces any record with the same book and user, keeping at most one confirmed entry
-            // per pair, then clears the pending copies for that pair.
+            // per pair, then clears the oldest pending copy for that pair.
             database.mElements.RemoveAll((BookUserData item) => item.bookId == savableItem.bookId && item.userId == savableItem.userId);
             database.mElements.Add(savableItem);
 
-            database.mChangedElements.RemoveAll((BookUserData item) => item.bookId == savableItem.bookId && item.userId == savableItem.userId);
+            int pendingIndex = database.mChangedElements.FindIndex((BookUserData item) => item.bookId == savableItem.bookId && item.userId == savableItem.userId);
+            if (pendingIndex >= 0)
+            {
+                database.mChangedElements.RemoveAt(pendingIndex);
+            }
         }
 
         public void Save(BookUserData savableItem, Translations.Lang language)
@@ -182,7 +186,7 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 // Items belonging to users the provider does not permit are kept queued but not
                 // sent.
-                if (userProvider.IsUserHavePermission(item.userId))
+                if (userProvider != null && userProvider.IsUserHavePermission(item.userId))
                 {
                     mEndpoint.SaveBookUserData(SaveReturned, OnErrorRecived, Translations.Lang.en, item.userId, item);
 
