@@ -25,6 +25,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         public IUserProvider mUserProvider;
 
+        private readonly HashSet<Notification> mNotificationsInFlight = new HashSet<Notification>();
+
 
         public DatabaseNotificationTable(INotificationEndpoint endpoint, string name = "Table") : base(name)
         {
@@ -130,7 +132,7 @@ namespace Calrorio.DataConnection.LocalDb
             }
 
             // This runs after a send, so ids added to the list while the send was in flight are
-            // cleared too, without being sent; an error meanwhile may have dropped the list.
+            // cleared too, without being sent.
             database.mNotificationIds.GetValueOrDefault(userId)?.Clear();
         }
 
@@ -142,14 +144,7 @@ namespace Calrorio.DataConnection.LocalDb
 
         protected override void OnErrorRecived(ErrorCode errorCode)
         {
-            // Any error other than NotFound clears every user's pending read receipts, then sends
-            // the unsent notifications again.
-            if (errorCode != ErrorCode.NotFound)
-            {
-                database.mNotificationIds.Clear();
-                SendIfNeeded();
-            }
-
+            // Errors keep pending read receipts and unsent notifications stored for a later send.
             SendOneTimeNotification(TableState.ConnectionNeeded);
         }
 
@@ -189,7 +184,9 @@ namespace Calrorio.DataConnection.LocalDb
             // set before the send.
             notification.createdAt = DateTime.Now;
             database.mNotificationsNotSent.Add(notification);
-            mEndpoint.SendData(() => { OnNotificationSent(notification); }, OnErrorRecived, notification);
+            mNotificationsInFlight.Add(notification);
+            mEndpoint.SendData(() => { mNotificationsInFlight.Remove(notification); OnNotificationSent(notification); },
+                (message, errorCode) => { mNotificationsInFlight.Remove(notification); OnErrorRecived(message, errorCode); }, notification);
         }
 
         public void SendIfNeeded()
@@ -211,9 +208,10 @@ namespace Calrorio.DataConnection.LocalDb
             // loop runs, the list changes during the loop.
             foreach (var not in database.mNotificationsNotSent)
             {
-                if (mUserProvider.IsUserHavePermission(not.userId))
+                if (mUserProvider.IsUserHavePermission(not.userId) && mNotificationsInFlight.Add(not))
                 {
-                    mEndpoint.SendData(() => OnNotificationSent(not), OnErrorRecived, not);
+                    mEndpoint.SendData(() => { mNotificationsInFlight.Remove(not); OnNotificationSent(not); },
+                        (message, errorCode) => { mNotificationsInFlight.Remove(not); OnErrorRecived(message, errorCode); }, not);
                 }
             }
         }
