@@ -87,7 +87,7 @@ namespace Calrorio.Tests
             RegisterAndLogIn();
             Answer<RegisteredState>(cb => Users.RegisterChild(new Child { type = "Child", username = NewName(), name = "Rae", birthyear = 2017 }, "kidpass", cb));
             childId = Users.GetMyChildren().Single().id;
-            foreach (var (daysAgo, book, pages) in sessions) // back to back: a send repeats the sessions still in flight
+            foreach (var (daysAgo, book, pages) in sessions) // back to back, while the earlier sends are still in flight
                 DatabaseTables.bookReadingDataTable.SendData(new BookReadingData { userId = childId, bookId = book, startedAt = DateTime.Now.AddDays(-daysAgo), duration = 1300, pagesVisited = pages, lastPageVisited = pages.Last() });
             Pump(() => DatabaseTables.bookReadingDataTable.GetNotSent().Length == 0);
             Answer<TableState>(cb => Users.RefreshTable(s => cb(s, null), true));

@@ -22,6 +22,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         private SavableDatabase database = new SavableDatabase();
 
+        private readonly HashSet<T> mInFlight = new HashSet<T>();
+
         protected IMultipleSendEndpoint<T> mEndpoint;
 
         public IUserProvider mUserProvider;
@@ -61,8 +63,9 @@ namespace Calrorio.DataConnection.LocalDb
 
         private void DataSent(IEnumerable<T> data)
         {
-            // Items added for the same user while the send was in flight are re-evaluated here by
-            // the lazy query, so they may be removed without having been sent.
+            // Only the items taken when the send started are removed; items added for the same user
+            // while the send was in flight stay queued.
+            mInFlight.ExceptWith(data);
             database.mElements = database.mElements.Where(element => !data.Contains(element)).ToList();
             database.mSentElements.AddRange(data);
             OnChanged?.Invoke();
@@ -79,10 +82,17 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 if (mUserProvider.IsUserHavePermission(userId))
                 {
-                    // This query is lazy; DataSent runs it again when the send returns.
-                    var userSpecific = database.mElements.Where(data => data.userId == userId);
+                    // The items are taken once here, so DataSent removes only what was sent.
+                    var userSpecific = database.mElements.Where(data => data.userId == userId && !mInFlight.Contains(data)).ToArray();
+                    if (userSpecific.Length == 0)
+                        continue;
+                    mInFlight.UnionWith(userSpecific);
 
-                    mEndpoint.SendData(() => DataSent(userSpecific), OnErrorRecived, userSpecific.ToArray(), userId);
+                    mEndpoint.SendData(() => DataSent(userSpecific), (message, errorCode) =>
+                    {
+                        mInFlight.ExceptWith(userSpecific);
+                        OnErrorRecived(message, errorCode);
+                    }, userSpecific, userId);
                 }
             }
         }

@@ -268,8 +268,7 @@ namespace Calrorio.Server
             Map("POST", m + "child/{id}/readBook", true, ForChild((call, child) =>
             {
                 if (!(call.Body?["results"] is JArray results)) return Error(422, "results are required");
-                // The client sends its sessions without their ids and resends those still in flight: a copy of a stored session is not stored again.
-                var sessions = results.ToObject<BookReadingData[]>().Where(r => !store.Readings.Any(s => s.userId == child.user.id && (s.startedAt, s.duration, s.lastPageVisited) == (r.startedAt, r.duration, r.lastPageVisited))).ToArray();
+                var sessions = results.ToObject<BookReadingData[]>();
                 foreach (var r in sessions.OrderBy(r => r.startedAt))
                 {
                     r.id = store.NextId(); r.userId = child.user.id;
