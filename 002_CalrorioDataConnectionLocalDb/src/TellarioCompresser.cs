@@ -31,7 +31,7 @@ namespace Calrorio.DataConnection.LocalDb
         {
             //Decompress file name
             byte[] bytes = new byte[sizeof(int)];
-            int Readsize = zipStream.Read(bytes, 0, sizeof(int));
+            int Readsize = ReadFully(zipStream, bytes, sizeof(int));
             if (Readsize < sizeof(int))
             {
                 return false;
@@ -42,7 +42,7 @@ namespace Calrorio.DataConnection.LocalDb
             var sb = new StringBuilder();
             for (int i = 0; i < fileNameLength; ++i)
             {
-                zipStream.Read(bytes, 0, sizeof(char));
+                ReadFully(zipStream, bytes, sizeof(char));
                 char c = BitConverter.ToChar(bytes, 0);
                 sb.Append(c);
             }
@@ -50,7 +50,7 @@ namespace Calrorio.DataConnection.LocalDb
             if (progress != null) { progress(sRelativePath); }
             //Decompress file content
             bytes = new byte[sizeof(int)];
-            zipStream.Read(bytes, 0, sizeof(int));
+            ReadFully(zipStream, bytes, sizeof(int));
             int fileLength = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[fileLength];
             int totalRead = 0;
@@ -80,6 +80,21 @@ namespace Calrorio.DataConnection.LocalDb
                 fs.Write(bytes, 0, fileLength);
             }
             return true;
+        }
+
+        private static int ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int read = stream.Read(buffer, total, count - total);
+                if (read <= 0)
+                {
+                    break;
+                }
+                total += read;
+            }
+            return total;
         }
 
         private static bool IsInsideDirectory(string sDir, string sFilePath)
