@@ -21,12 +21,13 @@ namespace Calrorio.DataConnection.Model
         public DateTime date;
 
 		/// <summary>
-		/// Builds a new object with the listed fields set; id and rewardTokens are not in the list.
+		/// Builds a new object with the listed fields set, id included; rewardTokens is not in the list.
 		/// </summary>
 		public UserStatistic Copy()
 		{
 			var copy = new UserStatistic
 			{
+				id = id,
 				userId = userId,
 				totalTokenCount = totalTokenCount,
 				lastWeekTokenCount = lastWeekTokenCount,
