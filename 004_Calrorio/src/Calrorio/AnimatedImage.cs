@@ -39,7 +39,7 @@ namespace Calrorio
             }
         }
 
-        void OnEnabled()
+        void OnEnable()
         {
             if (mPlayOnAwake)
             {
