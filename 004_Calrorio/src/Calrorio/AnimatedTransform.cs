@@ -99,7 +99,7 @@ namespace Calrorio
 
 			//animation
 			if ( mAnimShow != null ) { mAnimation.Play( mAnimShow.name ); }
-			else { EventOpened?.Invoke(); }
+			else { mIsOpening = false; EventOpened?.Invoke(); }
 		}
 
 		public void Hide()
