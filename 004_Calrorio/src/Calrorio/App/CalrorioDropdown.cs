@@ -45,10 +45,13 @@ namespace Calrorio.App
 
         public void Show()
         {
+            GameObject lPrevious = mDropdown;
             base.Show();
             // Set after base.Show, so the fade of the list that just opened has already started at
             // the old speed.
             alphaFadeSpeed = 0f;
+            if (mDropdown == null || mDropdown == lPrevious)
+                return;
             RectTransform lRectTemplate = template.GetComponent<RectTransform>();
 
             // When the list is shorter than the template it does not scroll, so it is grown by the
