@@ -122,10 +122,10 @@ namespace Calrorio.App.UI
 
             upperLabel.GetComponent<Text>().alignment = labelTextAlignment;
 
-            // Saves the offsets that were just set on the caption. ResetLabel later applies them
+            // Saves the main label's offsets before they are shifted. ResetLabel later applies them
             // back to the main label.
-            minOffsetOriginal = upperLabelRectTransform.offsetMin;
-            maxOffsetOriginal = upperLabelRectTransform.offsetMax;
+            minOffsetOriginal = dropdownRectTransform.offsetMin;
+            maxOffsetOriginal = dropdownRectTransform.offsetMax;
 
             dropdownRectTransform.offsetMin = minOffsetInputText;
             dropdownRectTransform.offsetMax = maxOffsetInputText;
