@@ -100,6 +100,8 @@ namespace Calrorio.App.UI
         public override void OnFieldValidated(bool aResult)
         {
             base.OnFieldValidated(aResult);
+            if (mButtonSubmit != null && mButtonSubmitAlt != null)
+                mButtonSubmitAlt.interactable = mButtonSubmit.interactable;
         }
 
         protected override void OnSubmit()
