@@ -38,6 +38,8 @@ namespace Calrorio.App.UI
 
 		public ColoringBookOverlay mColoringBookOverlay;
 
+		protected Coroutine mResultRoutine;
+
 
 		public bool HasGame
 		{
@@ -113,8 +115,12 @@ namespace Calrorio.App.UI
 			}
 				
 			// Only string-named Invoke calls are cancelled here; the result is shown by a
-			// coroutine, which this does not stop.
+			// coroutine, which is stopped separately.
 			CancelInvoke("ShowResultDelayed");
+			if (mResultRoutine != null) {
+				StopCoroutine (mResultRoutine);
+				mResultRoutine = null;
+			}
 		}
 
 		public void SetActive(bool aActive){
@@ -175,7 +181,7 @@ namespace Calrorio.App.UI
 			mTextInfo.text = mPage.mData.gamedescription;
 
 
-			mRootScore.SetActive (mGame.HasScore ());
+			mRootScore.SetActive (mGame.HasScore () && mPage.mData.gameoverlay);
 			if (mRootScore.activeSelf) {
 				mTextScore.text = mGame.GetScoreText ();
 			}
@@ -233,6 +239,10 @@ namespace Calrorio.App.UI
 			}
 				
 			CancelInvoke("ShowResultDelayed");
+			if (mResultRoutine != null) {
+				StopCoroutine (mResultRoutine);
+				mResultRoutine = null;
+			}
 				
 		}
 
@@ -260,7 +270,7 @@ namespace Calrorio.App.UI
 
 			float lDelay = Config.Instance != null ? Config.Instance.mGameEndDelay : 1.5f;
 
-			StartCoroutine(ShowResultDelayed(lDelay));
+			mResultRoutine = StartCoroutine(ShowResultDelayed(lDelay));
 		}
 
 		IEnumerator ShowResultDelayed(float lDelay){
