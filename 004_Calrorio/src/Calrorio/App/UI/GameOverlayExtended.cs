@@ -57,7 +57,7 @@ namespace Calrorio.App.UI
                 mPage.EventPagePause += OnPause;
                 mPage.EventPageResume += OnResume;
             }
-            SetScoreFill(mGame.GetScoreNormalized());
+            SetScoreFill(mGame != null ? mGame.GetScoreNormalized() : 0);
         }
         public override void OnPlay()
         {
@@ -110,6 +110,11 @@ namespace Calrorio.App.UI
             // Stops a pending delayed result call so no result window appears after the game has
             // stopped.
             CancelInvoke("ShowResultDelayed");
+            if (mResultRoutine != null)
+            {
+                StopCoroutine(mResultRoutine);
+                mResultRoutine = null;
+            }
             if (mWindowInfo.gameObject.activeSelf)
                 mWindowInfo.gameObject.SetActive(false);
             if (mWindowResult.gameObject.activeSelf)
