@@ -129,7 +129,7 @@ namespace Calrorio.App.UI
 
             // A connected field is compared only when this value is already valid and the other
             // field has text, so an empty partner never reports a mismatch.
-            if (IsValid && mConnectedField != null && mConnectedField.Value.Length > 0)
+            if (IsValid && mConnectedField != null && !string.IsNullOrEmpty(mConnectedField.Value))
             {
                 // Compares against the live InputField text, not aValue, so a caller passing some
                 // other string still gets the mismatch check against what the field shows.
