@@ -86,11 +86,12 @@ namespace Calrorio.App.UI {
 
             if (inputFieldRectTransform == null) {
                 inputFieldRectTransform = inputField.textComponent.GetComponent<RectTransform>();
+                minOffsetOriginal = inputFieldRectTransform.offsetMin;
+                maxOffsetOriginal = inputFieldRectTransform.offsetMax;
             }
             
             inputField.textComponent.fontSize = originalFontSize;
-            // The original offsets are only filled in after the first floating label has been
-            // created; before that they are zero.
+            // The original offsets are taken from the text area when it is first looked up.
             inputFieldRectTransform.offsetMin = minOffsetOriginal;
             inputFieldRectTransform.offsetMax = maxOffsetOriginal;
 
@@ -128,8 +129,8 @@ namespace Calrorio.App.UI {
             textI.alignment = placeholderTextAlignment;
 
             // These offsets are what ResetPlaceholder restores to the text area on the next reset.
-            minOffsetOriginal = rt.offsetMin;
-            maxOffsetOriginal = rt.offsetMax;
+            minOffsetOriginal = inputFieldRectTransform.offsetMin;
+            maxOffsetOriginal = inputFieldRectTransform.offsetMax;
 
             inputFieldRectTransform.offsetMin = minOffsetInputText;
             inputFieldRectTransform.offsetMax = maxOffsetInputText;
