@@ -38,6 +38,14 @@ namespace Calrorio.App.UI
             Refresh();
         }
 
+        private void OnDestroy()
+        {
+            if (UIScaler.Instance != null)
+            {
+                UIScaler.Instance.EventSafeAreaChanged -= Refresh;
+            }
+        }
+
         private void Refresh()
         {
             Vector2 min = mOffsetMin;
