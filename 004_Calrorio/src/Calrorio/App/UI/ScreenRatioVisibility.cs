@@ -28,6 +28,14 @@ namespace Calrorio.App.UI
             OnScreenChanged();
         }
 
+        private void OnDestroy()
+        {
+            if (mScaler != null)
+            {
+                mScaler.EventSizeChanged -= OnScreenChanged;
+            }
+        }
+
         private void OnScreenChanged()
         {
             float ratio = mScaler.Ratio;
