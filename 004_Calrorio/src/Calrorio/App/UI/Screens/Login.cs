@@ -8,9 +8,13 @@ namespace Calrorio.App.UI.Screens
 		
 		void Start()
         {
-			// Subscribes to a static event and is never unsubscribed, so a destroyed Login can
-			// still be called back.
+			// Subscribes to a static event; the handler is removed again in OnDestroy.
 			PrivacyPolicy.EventFinished += OnPrivacyPolicyClosed;
+		}
+
+		void OnDestroy()
+        {
+			PrivacyPolicy.EventFinished -= OnPrivacyPolicyClosed;
 		}
 
 		public void RegisterParentalEventFinished()
