@@ -19,6 +19,7 @@ namespace Calrorio.App.UI
         private string lastSubmitted = "";
         public SubmitController submit;
         private Vector2 parentOriginalSizeDelta;
+        private bool parentSizeRecorded;
 
         /// <summary>
         /// Static so topic items can reach it without a reference; it is recreated on every enable,
@@ -50,7 +51,11 @@ namespace Calrorio.App.UI
             yield return new WaitForSeconds(0.1f);
             // The open size is kept here and restored on open; the parent is shrunk to this
             // object's own size while closed.
-            parentOriginalSizeDelta = ((RectTransform)transform.parent).sizeDelta;
+            if (!parentSizeRecorded)
+            {
+                parentOriginalSizeDelta = ((RectTransform)transform.parent).sizeDelta;
+                parentSizeRecorded = true;
+            }
             ((RectTransform)transform.parent).sizeDelta = ((RectTransform)transform).sizeDelta;
             // Index 10 is meant to push the parent to the front; SetSiblingIndex clamps to the
             // last index when there are fewer siblings.
