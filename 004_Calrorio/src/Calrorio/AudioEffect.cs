@@ -17,6 +17,7 @@ namespace Calrorio
 		public bool mIsMuted;
 
 		private bool mIsPlaying;
+		private bool mIsPaused;
 
 		public delegate void Callback();
 		public event Callback EventLoaded;
@@ -161,7 +162,7 @@ namespace Calrorio
 		{
 			// Raises EventStop once when a clip started through Play ends by itself; mIsPlaying
 			// keeps it from firing every frame.
-			if(mIsPlaying && !IsPlaying)
+			if(mIsPlaying && !mIsPaused && !IsPlaying)
 			{
 				mIsPlaying = false;
 				if(EventStop != null)
@@ -264,6 +265,7 @@ namespace Calrorio
 			mAudioSource.Stop();
 			mAudioSource.Play();
 			mIsPlaying = true;
+			mIsPaused = false;
 
 			if(EventPlay != null)
 			{
@@ -277,6 +279,8 @@ namespace Calrorio
 				return;
 			}
 			mAudioSource.Stop();
+			mIsPlaying = false;
+			mIsPaused = false;
 
 			if(EventStop != null)
 			{
@@ -290,6 +294,7 @@ namespace Calrorio
 				return;
 			}
 			mAudioSource.Pause();
+			mIsPaused = true;
 		}
 		public virtual void Resume()
 		{
@@ -298,6 +303,7 @@ namespace Calrorio
 				return;
 			}
 			mAudioSource.UnPause();
+			mIsPaused = false;
 		}
 
 		public virtual void SetTime(float aTime)
