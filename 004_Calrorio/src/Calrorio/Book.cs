@@ -151,6 +151,7 @@ namespace Calrorio
 		public void Reset()
 		{
 			mPageIndex = 0;
+			mIsLoadingPage = false;
 			if(mCurrentPage != null)
 			{
 				mCurrentPage.Reset();
