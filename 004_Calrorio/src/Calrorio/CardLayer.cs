@@ -175,8 +175,8 @@ namespace Calrorio
 			// load back, front & image
 			mLoadCounter = 0;
 			// Resources map to back, front and inner image in that order; further entries are
-			// counted but not loaded.
-			mLoadTarget  = mData.resources.Count;
+			// not loaded.
+			mLoadTarget  = Mathf.Min(mData.resources.Count, 3);
 
 			// With no resources nothing will call back, so loading is finished immediately.
 			if(mLoadCounter == mLoadTarget)
