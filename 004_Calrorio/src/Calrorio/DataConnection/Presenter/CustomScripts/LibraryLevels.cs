@@ -71,7 +71,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return "";
             }
 
-            return DatabaseTables.termTable.SelectItem(t => t.taxonomyId == configData.value && t.title == selectedLevelTitle, lang: TranslationManager.GetLang()).id;
+            return DatabaseTables.termTable.SelectItem(t => t.taxonomyId == configData.value && t.title == selectedLevelTitle, lang: TranslationManager.GetLang())?.id ?? "";
         }
 
         /// <summary>
