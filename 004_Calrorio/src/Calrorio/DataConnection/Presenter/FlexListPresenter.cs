@@ -13,7 +13,7 @@ namespace Calrorio.DataConnection.Presenter {
     [AddComponentMenu("Presenter/Flex List Presenter")]
     public class FlexListPresenter : ListPresenter {
         /// <summary>
-        /// Number of items in the last list passed to GeneratePlaces; Update does nothing while it
+        /// Number of items laid out by the last GeneratePlaces call; Update does nothing while it
         /// is zero or less.
         /// </summary>
         public int realSize = 0;
@@ -45,14 +45,14 @@ namespace Calrorio.DataConnection.Presenter {
                 float itemHeight = uIModelList[i].GetPropertyValue<float>("customCoverHeight");
                 if (i == 0) {
                     columnWidth = itemWidth;
-                    if (columnWidth < 0.1f) return;
+                    if (columnWidth < 0.1f) { realSize = 0; return; }
                     // Example: content 1000 wide and columns 300 wide give 3 columns and padding
                     // (1000 - 900) / 4 = 25, so x positions are 25, 350 and 675.
                     int columns = Mathf.FloorToInt(content.rect.width / columnWidth);
                     columnPadding = (content.rect.width - columnWidth * columns) / (float)(columns + 1);
                     // The padding above is already computed when columns is zero, but it is not
                     // used because of this return.
-                    if (columns <= 0) return;
+                    if (columns <= 0) { realSize = 0; return; }
                     cols = new float[columns];
                     for (int k = 0; k < columns; ++k) {
                         cols[k] = 0;
