@@ -142,15 +142,15 @@ namespace Calrorio.DataConnection.Presenter
             // images that get dropped.
             foreach (ImageStackPresenter presenter in imageStackPresenters.OrderBy(p => p.Distance))
             {
-                // This stops the whole pass at the first presenter with no image or URL;
-                // presenters after it are skipped.
+                // A presenter with no image or URL is skipped; presenters after it are still
+                // visited.
                 if (presenter.dImage == null)
                 {
-                    break;
+                    continue;
                 }
                 if (string.IsNullOrEmpty(presenter.dImage.url))
                 {
-                    break;
+                    continue;
                 }
 
                 string url = presenter.dImage.url;
