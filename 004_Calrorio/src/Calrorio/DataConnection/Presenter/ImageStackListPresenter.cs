@@ -76,7 +76,7 @@ namespace Calrorio.DataConnection.Presenter {
 		private IEnumerator UpdateAsync() {
 			if (loading) yield break;
 			loading = true;
-			if (visibleItemCount < allItemCount) {
+			if (visibleItemCount <= allItemCount) {
 				visibleItemCount += loadMoreItemCount;
 				List<Presenter> prs = UpdatePreventUIRefresh();
 				if (prs.Count > 0) {
