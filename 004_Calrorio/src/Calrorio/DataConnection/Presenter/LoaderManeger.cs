@@ -104,6 +104,10 @@ namespace Calrorio.DataConnection.Presenter
 
             foreach (TableItem table in tables)
             {
+                table.ready = false;
+            }
+            foreach (TableItem table in tables)
+            {
                 table.Refresh(OnRefreshedTable);
             }
         }
@@ -123,6 +127,7 @@ namespace Calrorio.DataConnection.Presenter
             }
             if (allReady)
             {
+                refreshing = false;
                 eventReady?.Invoke(loaded);
             }
         }
