@@ -68,9 +68,9 @@ namespace Calrorio.DataConnection.Presenter {
                 if (child.listIndexes == null) continue;
                 if (depth > child.listIndexes.Count - 1) continue;
                 int index = child.listIndexes[depth];
-                // Holds the highest index, so the button stays on while visibleItemCount is below
-                // it.
-                if (index > allItemCount) allItemCount = index;
+                // Holds the highest index plus one (the item count), so the button stays on while
+                // visibleItemCount is below it.
+                if (index + 1 > allItemCount) allItemCount = index + 1;
                 if (index >= visibleItemCount) {
                     child.preventUIRefresh = true;
                 }
