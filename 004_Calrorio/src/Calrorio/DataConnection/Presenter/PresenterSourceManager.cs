@@ -162,7 +162,7 @@ namespace Calrorio.DataConnection.Presenter
 
 			PresenterSourceModel foundItem = Instance.sources.items.Find(s => s.queryMethodName == queryMethodName);
 
-			if (foundItem != null)
+			if (foundItem != null && foundItem.lastParams != null)
 			{
 				defaPar = foundItem.lastParams;
 			}
@@ -271,7 +271,7 @@ namespace Calrorio.DataConnection.Presenter
 		/// </summary>
 		public List<IUIModel> GetList(List<int> listIndex)
 		{
-			List<IUIModel> dataRoot = data.GetItems();
+			List<IUIModel> dataRoot = data?.GetItems();
 
 			for (int i = 0; i < listIndex.Count; i++)
 			{
@@ -287,7 +287,7 @@ namespace Calrorio.DataConnection.Presenter
 
 		public List<IUIModel> GetItems()
 		{
-			if (data.GetItems() != null)
+			if (data?.GetItems() != null)
 			{
 				return data.GetItems() as List<IUIModel>;
 			}
