@@ -94,9 +94,9 @@ namespace Calrorio.DataConnection.Presenter
                     for (int i = 0; i < selectedTermsByTaxonomy.Count; i++)
                     {
                         isSelected = isSelected &&
-                                     (book.terms.Any(t => 
-                                         selectedTermsByTaxonomy.ElementAt(i).Value.Contains(t) || 
-                                         selectedTermsByTaxonomy.ElementAt(i).Value.Contains("any")));
+                                     (selectedTermsByTaxonomy.ElementAt(i).Value.Contains("any") ||
+                                      book.terms.Any(t => 
+                                         selectedTermsByTaxonomy.ElementAt(i).Value.Contains(t)));
                     }
 
                     // for search terms
