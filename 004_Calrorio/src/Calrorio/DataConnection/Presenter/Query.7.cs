@@ -564,9 +564,9 @@ namespace Calrorio.DataConnection.Presenter
             // Only the id is set on the new Avatar. Its other fields keep their defaults.
             targetUser.avatar = new Avatar() { id = selectedIds[0] };
 
-            // This is a reference comparison against the logged-in user. When they are the same
-            // object the save goes through SaveMe, otherwise through SaveChild.
-            if (DatabaseTables.userProvider.GetLoggedInUser() == targetUser)
+            // This compares the id with the logged-in user's id. When they are the same user
+            // the save goes through SaveMe, otherwise through SaveChild.
+            if (DatabaseTables.userProvider.GetLoggedInUser()?.id == targetUser.id)
                 DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSuccess);
             else
                 DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSuccess, false);
@@ -686,7 +686,7 @@ namespace Calrorio.DataConnection.Presenter
             onSuccess += response.OnTopicPick;
             ((Child)targetUser).interestedTopics = selectedIds.ToArray();
 
-            if (DatabaseTables.userProvider.GetLoggedInUser() == targetUser)
+            if (DatabaseTables.userProvider.GetLoggedInUser()?.id == targetUser.id)
                 DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSuccess);
             else
                 DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSuccess, false);
