@@ -11,17 +11,17 @@ namespace Calrorio.DataConnection.Presenter
     public static partial class Query
     {
         /// <summary>
-        /// Top-level countries are the ones whose parentId is empty. This reads parentId.Length, so
-        /// a country with a null parentId throws here instead of being skipped.
+        /// Top-level countries are the ones whose parentId is empty. A null parentId counts as
+        /// empty here.
         /// </summary>
         public static List<Country> GetParentCountries()
         {
-            return DatabaseTables.countryTable.GetList().FindAll(e => e.parentId.Length == 0);
+            return DatabaseTables.countryTable.GetList().FindAll(e => string.IsNullOrEmpty(e.parentId));
         }
 
         /// <summary>
-        /// Exact string match on parentId. Passing an empty string returns the same top-level set
-        /// as GetParentCountries.
+        /// Exact string match on parentId. Passing an empty string returns the top-level countries
+        /// whose parentId is empty, not null.
         /// </summary>
         public static List<Country> GetCountryByParentId(string parentCountryId)
         {
