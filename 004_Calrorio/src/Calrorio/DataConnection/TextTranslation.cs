@@ -36,6 +36,13 @@ namespace Calrorio.DataConnection
             }
         }
 
+        void OnDestroy()
+        {
+            if (TranslationManager.Instance != null) {
+                TranslationManager.Instance.EventLangChanged -= UpdateTranslation;
+            }
+        }
+
         void UpdateTranslation()
         {
             if (!initialized) { return; }
