@@ -44,10 +44,13 @@ namespace Calrorio
 
         void Start()
         {
-            // DayNames always starts at Sunday, whatever the culture's first weekday, so headers
-            // line up with the grid only when the week starts on Sunday.
-            foreach (var item in DateTimeFormatInfo.CurrentInfo.DayNames)
+            // DayNames always starts at Sunday, whatever the culture's first weekday, so the names
+            // are rotated to begin at the culture's first weekday, matching the grid.
+            var dayNames = DateTimeFormatInfo.CurrentInfo.DayNames;
+            int firstWeekDay = (int)DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek;
+            for (int d = 0; d < 7; d++)
             {
+                var item = dayNames[(firstWeekDay + d) % 7];
                 var weekday = Instantiate(mWeekDayItemPrefab, mWeekDaysPanel);
                 var weekdayText = weekday.GetComponentInChildren<Text>();
                 weekdayText.text = item;
