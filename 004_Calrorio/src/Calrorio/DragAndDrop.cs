@@ -245,9 +245,8 @@ namespace Calrorio
                 }
             }
 
-            // With the counter off, mScore stays 0. The item-count check below can then only end
-            // the game when there are no items at all, so the last layer is the only way to
-            // finish.
+            // With the counter off, mScore stays 0. The item-count check below uses the recounted
+            // score, so the game still ends once every item is placed.
             if (mData.usecounter)
             {
                 mScore = _score;
@@ -267,10 +266,8 @@ namespace Calrorio
                 case (int)Data.SuccessAction.SourceLayer:
                     aLayer.Active = false;
                     break;
-                // None still hides the target, the same as TargetLayer. Unknown values hide
-                // nothing.
+                // None hides nothing, and neither do unknown values.
                 case (int)Data.SuccessAction.None:
-                    _target.Active = false;
                     break;
                 default:
                     break;
@@ -295,7 +292,7 @@ namespace Calrorio
                 return;
             }
 
-            if (mScore == mItems.Count)
+            if (_score == mItems.Count)
             {
                 GameOver(true);
             }
