@@ -244,6 +244,14 @@ public class FlashCards : Game
     }
   }
 
+  protected virtual void OnDisable()
+  {
+    // A running connection test or upload is stopped with the object, so allow a new one on the next enable.
+    mIsTesting = false;
+    if (mVoiceStatus == VoiceStatus.EvaluatingCard1 || mVoiceStatus == VoiceStatus.EvaluatingCard2)
+      mVoiceStatus = VoiceStatus.Idle;
+  }
+
   protected override void Update()
   {
     base.Update();
@@ -490,9 +498,8 @@ public class FlashCards : Game
 
   public void OnCard2FlippedToFront(Layer aLayer)
   {
-    // Unlike card 1, a missing button 2 also blocks recording the right card as tapped, which
-    // stops victory from being reached.
-    if (!mIsPlaying || mIsPaused || mButton2 == null)
+    // As with card 1, a missing button 2 does not block recording the right card as tapped.
+    if (!mIsPlaying || mIsPaused)
     {
       return;
     }
@@ -763,6 +770,7 @@ public class FlashCards : Game
     // with nothing uploaded.
     if (!Microphone.IsRecording(Book.Instance.MicrophoneID) || !mIsConnected)
     {
+      Microphone.End(Book.Instance.MicrophoneID);
       mVoiceStatus = VoiceStatus.Idle;
       return;
     }
