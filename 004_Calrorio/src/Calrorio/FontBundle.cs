@@ -55,8 +55,19 @@ namespace Calrorio
         {
             Platform bundlePlatform = Platform.Windows64;
 
-            // The earlier value is overwritten, so only the Mac slot is ever read here.
-            bundlePlatform = Platform.Mac;
+            // The slot matching the running platform is read here; others keep the default.
+            switch (Application.platform)
+            {
+                case RuntimePlatform.Android: bundlePlatform = Platform.Android; break;
+                case RuntimePlatform.IPhonePlayer: bundlePlatform = Platform.iOS; break;
+                case RuntimePlatform.OSXPlayer:
+                case RuntimePlatform.OSXEditor: bundlePlatform = Platform.Mac; break;
+                case RuntimePlatform.WSAPlayerX86:
+                case RuntimePlatform.WSAPlayerX64:
+                case RuntimePlatform.WSAPlayerARM: bundlePlatform = Platform.UWP; break;
+                case RuntimePlatform.WindowsPlayer:
+                case RuntimePlatform.WindowsEditor: bundlePlatform = IntPtr.Size == 8 ? Platform.Windows64 : Platform.Windows32; break;
+            }
 
             if (File.Exists(filePath))
             {
