@@ -97,7 +97,7 @@ public class Game : MonoBehaviour
     {
       OnLoaded();
     }
-    if (mIsPlaying && mHasTimeLimit)
+    if (mIsPlaying && !mIsPaused && mHasTimeLimit)
     {
       mTime += Time.deltaTime;
       if (mTime >= mTimeLimit)
@@ -165,6 +165,7 @@ public class Game : MonoBehaviour
     {
       mIsPlaying = true;
       mIsPaused = false;
+      mEnded = null;
       // The first start time is kept across Stop and Play, including Restart, so duration covers
       // the whole session.
       if (!mStarted.HasValue)
