@@ -41,6 +41,8 @@ namespace Calrorio
         // list animation
         public List<Texture> mFrames = new List<Texture>();
         private int mFrameLoadIndex = 0;
+        private bool mWasPlayingBeforePause = false;
+        private Texture2D mFrameTexture;
 
         public bool IsPlaying { get; set; } = false;
 
@@ -117,6 +119,8 @@ namespace Calrorio
             mImage.texture = null;
             if (mTextureClone != null)
                 Destroy(mTextureClone);
+            if (mFrameTexture != null)
+                Destroy(mFrameTexture);
 
             // Clear callbacks when destroying
             if (mPage != null)
@@ -229,6 +233,7 @@ namespace Calrorio
             // and the loading flags are left as they are.
             mFrames.Clear();
             mFrameLoadIndex = 0;
+            mCurrentIndex = 0;
 
             // Replace resources
             mData.resources = new List<string>(aResources);
@@ -318,15 +323,17 @@ namespace Calrorio
 
         public void OnPagePaused()
         {
+            mWasPlayingBeforePause = IsPlaying;
             Pause();
         }
 
         public void OnPageResumed()
         {
-            // Pause clears IsPlaying, so this resumes only if something set IsPlaying again after
-            // the pause.
-            if (IsPlaying)
+            // Pause clears IsPlaying, so this resumes if the layer was playing when the page was
+            // paused or if something set IsPlaying again after the pause.
+            if (mWasPlayingBeforePause || IsPlaying)
                 Play();
+            mWasPlayingBeforePause = false;
         }
 
         public void OnPageStop()
@@ -456,6 +463,9 @@ namespace Calrorio
                 frame.SetPixels(pixels);
                 frame.Apply();
                 mImage.texture = frame;
+                if (mFrameTexture != null)
+                    Destroy(mFrameTexture);
+                mFrameTexture = frame;
             }
             else if (mImageType == ImageType.AnimatedList)
             {
