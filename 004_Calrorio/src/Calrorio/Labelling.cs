@@ -88,6 +88,11 @@ namespace Calrorio
             {
                 mWasActivated = false;
 
+                if (mLayerNormal != null)
+                {
+                    mLayerNormal.Active = true;
+                }
+
                 if (mLayerActive != null)
                 {
                     mLayerActive.Active = false;
@@ -254,7 +259,7 @@ namespace Calrorio
             Reset();
             base.Load(aPage, aData, aTypeId);
 
-            // A missing or unparsable config leaves mItems empty; HasScore here would then throw
+            // A missing or unparsable config leaves mItems empty; HasScore then reports no score
             // because mData stays null.
             mData = JsonUtility.FromJson<Data>(mJsonData);
             if (mData == null)
@@ -387,7 +392,7 @@ namespace Calrorio
 
         public override bool HasScore()
         {
-            return mData.enablecounter;
+            return mData != null && mData.enablecounter;
         }
 
         public override float GetScoreNormalized()
