@@ -87,6 +87,11 @@ namespace Calrorio
             {
                 mWasActivated = false;
 
+                if (mLayerNormal != null)
+                {
+                    mLayerNormal.Active = true;
+                }
+
                 if (mLayerActive != null)
                 {
                     mLayerActive.Active = false;
