@@ -871,8 +871,8 @@ public abstract class Layer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
 
         // Actions fire in list order and every one whose eventtype matches runs; the condition
-        // stored on an action is not checked here, so HasEvent with a condition only decides
-        // whether any of them runs at all.
+        // stored on an action is not checked here. Animation start and end go through
+        // FireAnimationEventActions, which runs only the actions for that animation.
         foreach (LayerAction action in mData.actions)
         {
             // An element's own show or hide actions are skipped while it fires activate or
@@ -887,6 +887,18 @@ public abstract class Layer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             {
                 mPage.ExecuteLayerAction(action);
             }
+        }
+    }
+
+    private void FireAnimationEventActions(LayerEventType aType, string aAnimGuid)
+    {
+        if (mPage == null)
+            return;
+
+        foreach (LayerAction action in mData.actions)
+        {
+            if (action.eventtype == (int)aType && action.eventcondition == aAnimGuid)
+                mPage.ExecuteLayerAction(action);
         }
     }
 
@@ -1101,7 +1113,7 @@ public abstract class Layer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
 
         if (HasEvent(LayerEventType.OnAnimationStart, mAnimation.guid)) {
-            FireEventActions(LayerEventType.OnAnimationStart);
+            FireAnimationEventActions(LayerEventType.OnAnimationStart, mAnimation.guid);
         }
 
         if (EventAnimationStart != null)
@@ -1247,7 +1259,7 @@ public abstract class Layer : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         // The check uses the id saved before the reset, because mAnimationId is cleared to "" just
         // above and would otherwise match no action condition.
         if (HasEvent(LayerEventType.OnAnimationEnd, cOldGuid)) {
-            FireEventActions(LayerEventType.OnAnimationEnd);
+            FireAnimationEventActions(LayerEventType.OnAnimationEnd, cOldGuid);
         }
 
         if (EventAnimationEnd != null)
