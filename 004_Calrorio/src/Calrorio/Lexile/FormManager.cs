@@ -245,7 +245,7 @@ namespace Calrorio.Lexile
             string[] lines;
             if (file)
             {
-                lines = file.text.Split('\n');
+                lines = file.text.TrimEnd('\n').Split('\n');
             }
             else
             {
@@ -391,7 +391,7 @@ namespace Calrorio.Lexile
 
             var logData = new CustomAPI.LexileLog() {
                 client_secret = CustomAPI.ClientSecret,
-                username = DatabaseTables.userProvider.GetActiveUser().username,
+                username = userObj?.username,
             };
 
             if (useBayesian)
