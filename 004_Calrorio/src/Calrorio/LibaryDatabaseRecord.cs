@@ -37,9 +37,8 @@ namespace Calrorio
         {
             if (aObjektum is LibaryDatabaseRecord LibaryDatabaseRecord)
             {
-                // Compares hash codes, so two different names whose string hashes collide also
-                // count as equal.
-                return LibaryDatabaseRecord.GetHashCode().Equals(GetHashCode());
+                // Compares book names, so only records with the same name count as equal.
+                return string.Equals(LibaryDatabaseRecord.mBookName, mBookName);
             }
             return false;
         }
