@@ -500,11 +500,20 @@ namespace Calrorio
 				}
 				else
 				{
+					if (mLayerButton == null)
+					{
+						mItems[mCurrentIndex].mSymbol.InteractionEnabled = true;
+						mItems[mCurrentIndex].mSymbol.EventPressed += OnSymbolClick;
+					}
 					if (mItems[mCurrentIndex].mEffect != null)
 					{
 						mItems[mCurrentIndex].mEffect.Play();
 					}
 				}
+			}
+			else
+			{
+				ShowSymbol();
 			}
 
 	        // Handle global symbol
@@ -512,6 +521,10 @@ namespace Calrorio
 	        {
 		        mLayerButton.PlayAnimation(mData.animsymbolhide, 0f, 1f);
 				mLayerButton.InteractionEnabled = false;
+	        }
+	        else if (mLayerButton != null)
+	        {
+				mLayerButton.InteractionEnabled = true;
 	        }
 
 			// Handle options
@@ -549,6 +562,11 @@ namespace Calrorio
 				}
 			}
 
+			for (int i = previousItem.mOptions.Count; i < mItems[mCurrentIndex].mOptions.Count; i++)
+			{
+				ShowOption(i);
+			}
+
 			// Hide results
 			foreach (Layer result in previousItem.mResults)
 			{
@@ -583,6 +601,10 @@ namespace Calrorio
 				{
 					aLayer.PlayAnimation(mData.animsymbolshow, 0f, 1f);
 				}
+				else
+				{
+					aLayer.InteractionEnabled = true;
+				}
 			}
 			else if (aAnimGuid == mData.animsymbolshow)
 			{
@@ -593,7 +615,11 @@ namespace Calrorio
 		private void ShowSymbol()
 		{
 			if (mItems[mCurrentIndex].mSymbol == null)
+			{
+				if (mItems[mCurrentIndex].mEffect != null)
+					mItems[mCurrentIndex].mEffect.Play();
 				return;
+			}
 
 			Item item = mItems[mCurrentIndex];
 			item.mSymbol.Active = true;
