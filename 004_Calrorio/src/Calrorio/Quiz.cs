@@ -223,6 +223,17 @@ namespace Calrorio
                     mAnswer4Layer.CanvasGroup.alpha = 1.0f;
             }
 
+            if (mReadButtonLayer != null)
+                mReadButtonLayer.InteractionEnabled = true;
+            if (mAnswer1Layer != null)
+                mAnswer1Layer.InteractionEnabled = true;
+            if (mAnswer2Layer != null)
+                mAnswer2Layer.InteractionEnabled = true;
+            if (mAnswer3Layer != null)
+                mAnswer3Layer.InteractionEnabled = true;
+            if (mAnswer4Layer != null)
+                mAnswer4Layer.InteractionEnabled = true;
+
             // Loads the question without speaking it.
             LoadQuestion(mQuestionIndex, false);
         }
