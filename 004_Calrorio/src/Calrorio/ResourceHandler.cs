@@ -101,7 +101,7 @@ namespace Calrorio
                 return;
             
             string lOldPath = Path.Combine( mDirectory, aResource.path );
-            string lNewPath = lOldPath.Replace( aString, "" );
+            string lNewPath = Path.Combine( mDirectory, aResource.path.Replace( aString, "" ) );
             // A file is moved only when it exists and both ends stay inside the book folder.
             if( File.Exists( lOldPath )
             &&  IsInsideDirectory( lOldPath )
