@@ -646,7 +646,12 @@ namespace Calrorio
 				SetVariableValue("text", text, true);
 
 				// set new font size, "size" is typically <size=-8>
-				mData.SetVariable<string>("fontsize", size);
+				float sizePercent;
+				if (float.TryParse(size, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sizePercent))
+				{
+					int newFontSize = Mathf.RoundToInt(mData.GetVariable<int>("fontsize") * (100.0f + sizePercent) / 100.0f);
+					mData.SetVariable<string>("fontsize", newFontSize.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				}
 
 			}
 
