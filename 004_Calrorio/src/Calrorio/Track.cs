@@ -145,7 +145,8 @@ namespace Calrorio
 
                 case Xml.TrackType.EnableHighlight:
                 {
-                    if( mTargetLayer != null )
+                    if( mTargetLayer != null
+                    &&  mTargetLayer.Type == Layer.LayerType.Text )
                     {
                         TextLayer lTextLayer = (TextLayer)mTargetLayer;
                         lTextLayer.HighlightEnabled = false;
@@ -155,7 +156,8 @@ namespace Calrorio
 
                 case Xml.TrackType.ImageAnimation:
                 {
-                    if( mTargetLayer != null )
+                    if( mTargetLayer != null
+                    &&  mTargetLayer.Type == Layer.LayerType.Image )
                     {
                         ImageLayer lImageLayer = (ImageLayer)mTargetLayer;
                         lImageLayer.IsPlaying = false;
@@ -165,7 +167,8 @@ namespace Calrorio
 
                 case Xml.TrackType.DisableHighlight:
                 {
-                    if( mTargetLayer != null )
+                    if( mTargetLayer != null
+                    &&  mTargetLayer.Type == Layer.LayerType.Text )
                     {
                         TextLayer lTextLayer = (TextLayer)mTargetLayer;
                         // Outside its key, a disable-highlight text follows the reader's setting.
