@@ -52,13 +52,15 @@ namespace Calrorio
 		}
 
 		/// <summary>
-		/// Only the size event is unsubscribed; the orientation callback stays registered to this
-		/// destroyed object.
+		/// Both the size and the orientation events are unsubscribed from this destroyed object.
 		/// </summary>
 		private void OnDestroy ()
 		{
 			if (UIScaler.Instance != null)
 				UIScaler.Instance.EventSizeChanged -= OnScreenSizeChange;
+
+			if (UINotchSafeOrientation.mInstance != null)
+				UINotchSafeOrientation.mInstance.EventOrientationChanged -= OnScreenSizeChange;
 		}
 	}
 }
