@@ -218,11 +218,13 @@ namespace Calrorio
                 }
             }
 
-            // The old placeholder is not destroyed here; only the texture referenced at OnDestroy
-            // is freed.
+            // The previous texture, including the placeholder, is destroyed once the player and
+            // RawImage point at the new one.
+            var oldTexture = mTexture;
             mTexture = new RenderTexture(width, height, 16);
             mPlayer.targetTexture = mTexture;
             mPlayerTarget.texture = mTexture;
+            if (oldTexture != null) Destroy(oldTexture);
 
             mPlayer.Prepare();
 
