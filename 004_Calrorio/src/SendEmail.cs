@@ -8,7 +8,7 @@ public class SendEmail : MonoBehaviour
     // Configured in scene and generated here
     public string mAddress = "support@app-support.example";
     /// <summary>
-    /// mSubject is appended to the mailto link as written, with no escaping.
+    /// mSubject is URL-escaped before being appended to the mailto link.
     /// </summary>
     public string mSubject = "";
 
@@ -17,7 +17,7 @@ public class SendEmail : MonoBehaviour
     {
         Application.OpenURL(
         "mailto:" + mAddress +
-         "?subject=" + mSubject);
+         "?subject=" + EscapeURL(mSubject));
     }
 
     // Formats string into a URL type
