@@ -53,7 +53,18 @@ public class TriggerEvent : MonoBehaviour
     {
         if (mTrigger == Trigger.Disable)
         {
-            Execute();
+            // Update does not run while disabled, so delay with Invoke instead
+            if (mDelay > 0.0f)
+            {
+                if (!IsInvoking(nameof(InvokeEvent)))
+                {
+                    Invoke(nameof(InvokeEvent), mDelay);
+                }
+            }
+            else
+            {
+                Execute();
+            }
         }
     }
 
