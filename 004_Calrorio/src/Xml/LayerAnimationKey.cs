@@ -50,6 +50,7 @@ namespace Xml
             this.value = aSource.value;
 			this.value_color = aSource.value_color;
 			this.interpolation = aSource.interpolation;
+			this.weight = aSource.weight;
         }            
     }
 
