@@ -291,6 +291,10 @@ namespace Xml
             { 
                 lKey = new LayerAnimationKey();
                 lKey.time = aTime;
+                if (!aOverwrite && keys.Count > 0)
+                {
+                    lKey.value = this.GetValue(aTime);
+                }
                 keys.Add(lKey);
                 // Sorting assigns a new list, so references held to the old keys list go stale.
                 keys = keys.OrderBy(x => x.time).ToList();
@@ -318,6 +322,10 @@ namespace Xml
             { 
                 lKey = new LayerAnimationKey();
                 lKey.time = aTime;
+                if (!aOverwrite && keys.Count > 0)
+                {
+                    lKey.value_color = new SerializableColor(this.GetValueColor(aTime));
+                }
                 keys.Add(lKey);
                 keys = keys.OrderBy(x => x.time).ToList();
             }
@@ -365,6 +373,7 @@ namespace Xml
         {
 			this.guid = aSource.guid;
             this.type = aSource.type;
+            this.relative = aSource.relative;
             this.keys = new List<LayerAnimationKey>();            
             foreach (LayerAnimationKey key in aSource.keys)
             {
