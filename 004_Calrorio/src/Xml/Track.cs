@@ -66,6 +66,7 @@ namespace Xml
                 this.guid = aKey.guid;
                 this.start = aKey.start;
                 this.length = aKey.length;
+                this.loop = aKey.loop;
                 this.value = aKey.value;
             }
         }   
@@ -129,7 +130,7 @@ namespace Xml
                             minStart = key.start + key.length;
                         }
                     }
-                    else if (key.start < maxStart)
+                    else if (key.start - length < maxStart)
                     {
 						maxStart = key.start - length;
                     }
@@ -152,7 +153,7 @@ namespace Xml
                 {
                     if (key.start > aStart)
                     {
-                        if (key.start < maxLength)
+                        if (key.start - aStart < maxLength)
                         {
                             maxLength = key.start - aStart;
                         }
