@@ -30,7 +30,7 @@ public static class Zip
     {
         //Decompress file name
         byte[] bytes = new byte[sizeof(int)];
-        int Readed = zipStream.Read(bytes, 0, sizeof(int));
+        int Readed = ReadFully(zipStream, bytes, sizeof(int));
 
         if (Readed < sizeof(int))
             return false;
@@ -41,7 +41,7 @@ public static class Zip
 
         for (int i = 0; i < iNameLen; i++)
         {
-            zipStream.Read(bytes, 0, sizeof(char));
+            ReadFully(zipStream, bytes, sizeof(char));
             char c = BitConverter.ToChar(bytes, 0);
             sb.Append(c);
         }
@@ -53,11 +53,11 @@ public static class Zip
 
         //Decompress file content
         bytes = new byte[sizeof(int)];
-        zipStream.Read(bytes, 0, sizeof(int));
+        ReadFully(zipStream, bytes, sizeof(int));
         int iFileLen = BitConverter.ToInt32(bytes, 0);
 
         bytes = new byte[iFileLen];
-        zipStream.Read(bytes, 0, bytes.Length);
+        ReadFully(zipStream, bytes, bytes.Length);
         string sFilePath = Path.Combine(sDir, sFileName);
 
         if (!IsInsideDirectory(sDir, sFilePath))
@@ -83,6 +83,19 @@ public static class Zip
             sBase += Path.DirectorySeparatorChar;
 
         return Path.GetFullPath(sFilePath).StartsWith(sBase, StringComparison.Ordinal);
+    }
+
+    private static int ReadFully(Stream stream, byte[] buffer, int count)
+    {
+        int total = 0;
+        while (total < count)
+        {
+            int n = stream.Read(buffer, total, count - total);
+            if (n <= 0)
+                break;
+            total += n;
+        }
+        return total;
     }
 
     public static void CompressDirectory(string sInDir, string sOutFile, ProgressDelegate progress, FinishedDelegate finished)
