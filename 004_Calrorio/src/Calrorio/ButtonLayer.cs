@@ -116,8 +116,8 @@ namespace Calrorio
 			// load background & foreground
 			mLoadCounter = 0;
 			// Resource 0 is the background and resource 1 the foreground; any further entries are
-			// counted but not loaded.
-			mLoadTarget  = mData.resources.Count;
+			// not loaded.
+			mLoadTarget  = Mathf.Min(mData.resources.Count, 2);
 
 			// With no resources nothing will call back, so loading is finished immediately.
 			if(mLoadCounter == mLoadTarget)
