@@ -120,7 +120,7 @@ namespace Calrorio
                 return lLibaryDatabaseRecord;
             }
 
-            return mRecords.First(value => value.GetHashCode().Equals(lLibaryDatabaseRecord.GetHashCode()));
+            return mRecords.First(value => value.Equals(lLibaryDatabaseRecord));
         }
 
         /// <summary>
