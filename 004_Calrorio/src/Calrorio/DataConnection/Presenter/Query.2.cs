@@ -657,11 +657,12 @@ namespace Calrorio.DataConnection.Presenter
 				string levelTaxonomy = DatabaseTables.configDataTable.GetString("level_taxonomy_id");
 
 				// The child's level term is found by matching its title against the converted
-				// ability. If no term matches, target_level is null and reading its id throws.
+				// ability. If no term matches, no level term is added.
 				var target_level = DatabaseTables.termTable.SelectItem((Calrorio.DataConnection.Model.Term t) => { return t.taxonomyId == levelTaxonomy && t.title == ConvertAbilityToLevel(child.ability, child.lexileTestDate).ToString(); }, null, TranslationManager.GetLang());
-				string childLevelTermId = target_level.id;
+				string childLevelTermId = target_level?.id;
 
-				targetTerms.Add(childLevelTermId);
+				if (childLevelTermId != null)
+					targetTerms.Add(childLevelTermId);
 			}
 
 			return targetTerms;
