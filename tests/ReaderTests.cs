@@ -149,5 +149,39 @@ namespace Calrorio.Tests
             Assert.True(File.Exists(Path.Combine(dir, "book.xml")));
             Assert.False(File.Exists(Path.Combine(DataPath, "escaped.txt")));
         }
+
+        [Fact]
+        public void UnpackerKeepsEveryEntryWhenTheArchiveArrivesInShortReads()
+        {
+            string src = Path.Combine(DataPath, "src"), bkr = Path.Combine(DataPath, "short.bkr"), dir = Path.Combine(DataPath, "books", "short");
+            Directory.CreateDirectory(Path.Combine(src, "img"));
+            File.WriteAllText(Path.Combine(src, "book.xml"), "<book/>");
+            File.WriteAllBytes(Path.Combine(src, "img", "p1.png"), Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray());
+            TellarioCompresser.CompressDirectory(src, bkr, null, null);
+            using (var gz = new GZipStream(new OneByteAtATime(File.ReadAllBytes(bkr)), CompressionMode.Decompress))
+                while (TellarioCompresser.DecompressFile(dir, gz, null)) { }
+            Assert.Equal("<book/>", File.ReadAllText(Path.Combine(dir, "book.xml")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(src, "img", "p1.png")), File.ReadAllBytes(Path.Combine(dir, "img", "p1.png")));
+        }
+
+        /// <summary>A stream that hands out one byte a read, as a slow source may.</summary>
+        class OneByteAtATime(byte[] data) : MemoryStream(data)
+        {
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+            public override int Read(Span<byte> buffer) => base.Read(buffer[..Math.Min(buffer.Length, 1)]);
+        }
+
+        [Fact]
+        public void CardsAndButtonsWithMoreImagesThanTheyShowFinishLoading()
+        {
+            Page page = Open();
+            foreach (var (type, guid) in new[] { (4, "card"), (3, "button") })
+            {
+                var data = new Xml.Layer { guid = guid, type = type };
+                data.resources.AddRange(new[] { "img", "img", "img", "img" });
+                var layer = page.CreateLayer(data);
+                Pump(() => layer.IsLoaded, 2);
+            }
+        }
     }
 }
