@@ -207,6 +207,16 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void DragAndDropWithoutTheCounterEndsOnceEveryItemIsPlaced()
+        {
+            var game = Open<DragAndDrop>(5);
+            game.mData.usecounter = false;
+            Drag(L("s1"), L("t1"));
+            Drag(L("s2"), L("t2"));
+            Pump(() => game.WasVictorious, 5);
+        }
+
+        [Fact]
         public void WordPairingAcceptsTheRightPairsAndCountsThemAsItsOwnResult()
         {
             // Config's prefab list says which game a game id plays; here drag and drop's page plays word pairing.
@@ -428,6 +438,18 @@ namespace Calrorio.Tests
             Assert.Equal(("success", "star", 0), (shown.status, shown.text_score.text, shown.text_score.quality_score)); // silence scores 0
             Assert.Equal(new[] { ("star", 0) }, shown.text_score.word_score_list.Select(w => (w.word, w.quality_score)));
             Assert.Equal((true, false, App.UI.FlashCardInfo.errorStrings[App.UI.FlashCardInfo.ErrorType.NoSpeech]), (window.mRootFailed.activeSelf, window.mRootWorking.activeSelf, window.mTextFailedReason.text));
+        }
+
+        [Fact]
+        public void FlashCardsWithoutTheSecondSoundButtonCountBothCards()
+        {
+            var cards = Open<FlashCards>(13);
+            cards.mButton2 = null;
+            Press(L("c1"));
+            Pump(() => cards.mTappedCardLeft);
+            Press(L("c2"));
+            Pump(() => cards.mTappedCardRight, 5);
+            Assert.True(cards.WasVictorious);
         }
     }
 }
