@@ -204,6 +204,24 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void ALoginScreenBuiltAgainOpensTheUserTypeScreenOnceAfterThePrivacyPolicy()
+        {
+            StartApp(); Open("Login"); Host.RunFrames(1);
+            Host.Clear();
+            StartApp(); Open("Login"); Host.RunFrames(1);
+            int opened = 0;
+            var userType = PresenterNavigator.GetPresenterScreen("UserType");
+            userType.BeforeLoadScreen ??= new UnityEngine.Events.UnityEvent<PresenterScreen.BeforeLoadState>();
+            userType.BeforeLoadScreen.AddListener(_ => opened++);
+            Open("PrivacyPolicy"); Host.RunFrames(1);
+            ui.Policy.mToggleAcceptPolicy.isOn = true;
+            ui.Policy.mToggleAcceptTerms.isOn = true;
+            Accounts.Click(ui.Policy.mButtonSubmit);
+            Pump(() => Screen == "UserType"); Host.RunFrames(5);
+            Assert.Equal(1, opened);
+        }
+
+        [Fact]
         public void ValidatorFollowsTheFieldRules()
         {
             foreach (var (rule, good, bad) in new (Func<string, bool>, string[], string[])[]
@@ -222,6 +240,24 @@ namespace Calrorio.Tests
                 Assert.All(good, v => Assert.True(rule(v), v));
                 Assert.All(bad, v => Assert.False(rule(v), v));
             }
+        }
+
+        [Fact]
+        public void APasswordIsCheckedBeforeItsRepeatFieldWasEverShown()
+        {
+            var again = new UnityEngine.GameObject("passwordAgain");
+            again.SetActive(false);
+            again.AddComponent<InputField>();
+            var againCheck = again.AddComponent<Calrorio.App.UI.InputValidator>();
+            var password = new UnityEngine.GameObject("password");
+            password.AddComponent<InputField>();
+            var check = password.AddComponent<Calrorio.App.UI.InputValidator>();
+            check.mConnectedField = againCheck;
+            Host.RunFrames(1);
+            password.GetComponent<InputField>().text = Password;
+            password.GetComponent<InputField>().OnSubmit(null);
+            Assert.Empty(Host.Exceptions);
+            Assert.True(check.IsValid);
         }
 
         /// <summary>Turns on the picker's toggles of the ids and presses its button, which succeeds.</summary>
