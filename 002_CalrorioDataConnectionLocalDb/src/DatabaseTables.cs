@@ -140,12 +140,12 @@ namespace Calrorio.DataConnection.LocalDb
             };
         public static bool AllUpToDate()
         {
-            bool somethingNotUpToDate = true;
-            foreach (var dependency in remoteTables)
+            bool allUpToDate = true;
+            foreach (var table in remoteTables)
             {
-                somethingNotUpToDate &= dependency.GetState().mState.Equals(DatabaseState.State.UpToDate);
+                allUpToDate &= table.GetState().mState.Equals(DatabaseState.State.UpToDate);
             }
-            return somethingNotUpToDate;
+            return allUpToDate;
 
         }
 
@@ -195,9 +195,9 @@ namespace Calrorio.DataConnection.LocalDb
 
             SetDependencies();
 
-            foreach (var foo in remoteTables)
+            foreach (var table in remoteTables)
             {
-                foo.ForceRefresh();
+                table.ForceRefresh();
             }
         }
 
