@@ -95,8 +95,8 @@ namespace Calrorio.DataConnection.LocalDb
 
         public float TodayStreakProgress(string userId)
         {
-            var optionalActiveUser = userProvider.GetUser(userId);
-            return GetStreakProgress(optionalActiveUser);
+            var optionalUser = userProvider.GetUser(userId);
+            return GetStreakProgress(optionalUser);
         }
 
         public float GetBookReadingProgres(Book book, BookUserData data)
