@@ -227,8 +227,7 @@ namespace Calrorio.DataConnection.LocalDb
                         var earned = GetEarnedTokens(relevantData, lastDateTime, me);
                         // The result replaces the earned tuple, so the bonus adds to the book
                         // tokens instead of standing alone.
-                        var bonus = CountOfflineStreakBonus(earned.Item1, earned.Item2, earned.Item3, relevantData.ToArray());
-                        earned = bonus;
+                        earned = CountOfflineStreakBonus(earned.Item1, earned.Item2, earned.Item3, relevantData.ToArray());
                         result.totalTokenCount += earned.Item3;
                         result.thisWeekTokenCount += earned.Item2;
                         result.lastWeekTokenCount += earned.Item1;
