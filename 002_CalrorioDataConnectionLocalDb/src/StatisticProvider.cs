@@ -279,17 +279,17 @@ namespace Calrorio.DataConnection.LocalDb
                     if (notSentReadingDatas[0].startedAt.Date == DateTime.Now.AddDays(-intDay).Date &&
                         notSentReadingDatas.Length >= intDay)
                     {
-                        var b = true;
+                        var allDaysLongEnough = true;
                         for (int i = 0; i < intDay; i++)
                         {
-                            if (data[i] < 20 * 60)
+                            if (data[i] < StreakTime)
                             {
-                                b = false;
+                                allDaysLongEnough = false;
                                 break;
                             }
                         }
 
-                        if (b)
+                        if (allDaysLongEnough)
                         {
                             lastWeek += streakBonus[day];
                             weekToken += streakBonus[day];
