@@ -331,8 +331,8 @@ namespace Calrorio.DataConnection.LocalDb
             if (relevantData.Count() == 0)
                 return result;
             
-            var todaysReadTime = lastDateTime == today;
-            var thisWeekReadTime = lastWeek == thisWeek;
+            var readToday = lastDateTime == today;
+            var readThisWeek = lastWeek == thisWeek;
             foreach (var data in relevantData)
             {
                 var dataTime = data.startedAt;
