@@ -340,23 +340,23 @@ namespace Calrorio.DataConnection.LocalDb
 
                 if (dataTime.Date.Equals(today))
                 {
-                    todaysReadTime = true;
+                    readToday = true;
                     result.todayReadTime += data.duration;
                 }
 
                 if (StartOfWeek(dataTime).Equals(thisWeek))
                 {
-                    thisWeekReadTime = true;
+                    readThisWeek = true;
                     result.thisWeekReadTime += data.duration;
                 }
             }
 
             // Today's and this week's totals reset when neither the stored date nor any new
             // session falls in the current period.
-            if (!todaysReadTime)
+            if (!readToday)
                 result.todayReadTime = 0;
             
-            if (!thisWeekReadTime)
+            if (!readThisWeek)
                 result.thisWeekReadTime = 0;
 
             var dayCount = (today - lastDateTime.Date).TotalDays;
@@ -447,16 +447,16 @@ namespace Calrorio.DataConnection.LocalDb
                 {
                     oldData.read = true;
                     totelToken += book.experiencePoints;
-                    var excudeDate = data.startedAt;
+                    var sessionStart = data.startedAt;
 
                     // The same completion may count toward this week or last week, by the
                     // session's start week.
-                    if (StartOfWeek(Now) == StartOfWeek(excudeDate))
+                    if (StartOfWeek(Now) == StartOfWeek(sessionStart))
                     {
                         weeklyToken += book.experiencePoints;
                     }
                     
-                    if (StartOfWeek(Now.AddDays(-7)) == StartOfWeek(excudeDate))
+                    if (StartOfWeek(Now.AddDays(-7)) == StartOfWeek(sessionStart))
                     {
                         lastWeek += book.experiencePoints;
                     }
