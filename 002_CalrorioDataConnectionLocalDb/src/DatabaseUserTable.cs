@@ -104,13 +104,13 @@ namespace Calrorio.DataConnection.LocalDb
             public override void CopyData(string json)
             {
                 base.CopyData(json);
-                DatabaseUserTable.SavableDatabase DatabaseA = JsonConvert.DeserializeObject<DatabaseUserTable.SavableDatabase>(json, settings);
-                this.mElements = DatabaseA.mElements != null ? DatabaseA.mElements : this.mElements;  
-                this.lastUserId = DatabaseA.lastUserId != null ? DatabaseA.lastUserId : this.lastUserId;
-                this.lastChildrenIds = DatabaseA.lastChildrenIds != null ? DatabaseA.lastChildrenIds : this.lastChildrenIds;
-                this.accessToken = DatabaseA.accessToken != null ? DatabaseA.accessToken : this.accessToken;
-                this.refreshToken = DatabaseA.refreshToken != null ? DatabaseA.refreshToken : this.refreshToken;
-                this.lastActiveUserId = DatabaseA.lastActiveUserId != null ? DatabaseA.lastActiveUserId : this.lastActiveUserId;
+                DatabaseUserTable.SavableDatabase loaded = JsonConvert.DeserializeObject<DatabaseUserTable.SavableDatabase>(json, settings);
+                this.mElements = loaded.mElements != null ? loaded.mElements : this.mElements;  
+                this.lastUserId = loaded.lastUserId != null ? loaded.lastUserId : this.lastUserId;
+                this.lastChildrenIds = loaded.lastChildrenIds != null ? loaded.lastChildrenIds : this.lastChildrenIds;
+                this.accessToken = loaded.accessToken != null ? loaded.accessToken : this.accessToken;
+                this.refreshToken = loaded.refreshToken != null ? loaded.refreshToken : this.refreshToken;
+                this.lastActiveUserId = loaded.lastActiveUserId != null ? loaded.lastActiveUserId : this.lastActiveUserId;
             }
 
             /// <summary>
@@ -118,13 +118,13 @@ namespace Calrorio.DataConnection.LocalDb
             /// its value when null. The refresh token is not copied, and DatabaseSaving sets it
             /// afterwards.
             /// </summary>
-            public void CopyData(DatabaseUserTable.SavableDatabase ObjectA)
+            public void CopyData(DatabaseUserTable.SavableDatabase source)
             {
-                this.mElements = ObjectA.mElements != null ? ObjectA.mElements : this.mElements; 
-                this.lastUserId = ObjectA.lastUserId;
-                this.lastChildrenIds = ObjectA.lastChildrenIds;
-                this.accessToken = ObjectA.accessToken;
-                this.lastActiveUserId = ObjectA.lastActiveUserId;
+                this.mElements = source.mElements != null ? source.mElements : this.mElements; 
+                this.lastUserId = source.lastUserId;
+                this.lastChildrenIds = source.lastChildrenIds;
+                this.accessToken = source.accessToken;
+                this.lastActiveUserId = source.lastActiveUserId;
             }
         }
 
