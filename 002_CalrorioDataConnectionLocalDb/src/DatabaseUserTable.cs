@@ -349,7 +349,7 @@ namespace Calrorio.DataConnection.LocalDb
 
         public DatabaseState GetState()
         {
-            return mState as DatabaseState;
+            return mState;
         }
 
 
