@@ -217,7 +217,7 @@ namespace Calrorio.DataConnection.LocalDb
         public void SetData(User user, Child[] children)
         {
             // force to cache loggedinUserCache
-            var temp=GetLoggedInUser();
+            GetLoggedInUser();
             lastChildrenIds = children.Select(child => child.id).ToList();
             // Set after the children ids; if the parent differs this resets the active profile to
             // the parent.
