@@ -31,15 +31,15 @@ namespace Calrorio.DataConnection.LocalDb
                 base.CopyData(json);
                 // Fields missing from the json keep the defaults of the new deserialized object,
                 // so older saves get true, or false for wifiDownloadOnly.
-                var c=JsonConvert.DeserializeObject<SavableChangedDatabase>(json);
-                this.autoNarration = c.autoNarration;
-                this.textHighlighting = c.textHighlighting;
-                this.textHighlightingOriginalValue = c.textHighlightingOriginalValue;
-                this.resumeReading = c.resumeReading;
-                this.turnPage = c.turnPage;
-                this.turnPageOriginalValue = c.turnPageOriginalValue;
-                this.wifiDownloadOnly = c.wifiDownloadOnly;
-                this.uiSounds = c.uiSounds;
+                var loaded=JsonConvert.DeserializeObject<SavableChangedDatabase>(json);
+                this.autoNarration = loaded.autoNarration;
+                this.textHighlighting = loaded.textHighlighting;
+                this.textHighlightingOriginalValue = loaded.textHighlightingOriginalValue;
+                this.resumeReading = loaded.resumeReading;
+                this.turnPage = loaded.turnPage;
+                this.turnPageOriginalValue = loaded.turnPageOriginalValue;
+                this.wifiDownloadOnly = loaded.wifiDownloadOnly;
+                this.uiSounds = loaded.uiSounds;
             }
         }
 
@@ -77,11 +77,11 @@ namespace Calrorio.DataConnection.LocalDb
                 var paths = Directory.GetFiles(pathRoot);
                 foreach (var path in paths)
                 {
-                    var name =BkrHandler.GetBookId(path);
+                    var bookId =BkrHandler.GetBookId(path);
                     var file = new FileInfo(path);
                     // Length is the file size in bytes.
                     var size = file.Length;
-                    fileHandles.Add(new BookFileHandle() { bookId = name, size = size,fileName =path });
+                    fileHandles.Add(new BookFileHandle() { bookId = bookId, size = size,fileName =path });
                 }
             }
             return fileHandles.ToArray();
