@@ -248,12 +248,12 @@ namespace Calrorio.DataConnection.API
         {
             if (obj.ContainsKey(key))
             {
-                var imageLink = obj[key];
-                if (imageLink is JArray array)
+                var value = obj[key];
+                if (value is JArray array)
                 {
                     obj[key] = array.First;
                 }
-                else if (imageLink is JObject objValue)
+                else if (value is JObject objValue)
                 {
                     ConvertObject(objValue);
                     obj[key] = objValue;
