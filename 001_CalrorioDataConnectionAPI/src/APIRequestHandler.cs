@@ -70,7 +70,7 @@ namespace Calrorio.DataConnection.API
         internal static readonly string MOBILE = "mobile/";
         static readonly string OAUTH = "oauth/";
         static readonly string MOBILECLIENTSECRET = "YOUR_CLIENT_SECRET";
-        static readonly List<string> exceptions = new List<string>();
+        static readonly List<string> mockPaths = new List<string>();
         static readonly List<string> wordpressPaths = new List<string>();
         static readonly List<string> wordpressPaths2 = new List<string>();
 
@@ -202,7 +202,7 @@ namespace Calrorio.DataConnection.API
                 TokenRefresh(apiRequest);
                 return;
             }
-            if (exceptions.Contains(apiRequest.path))
+            if (mockPaths.Contains(apiRequest.path))
             {
                 SendMockRequest(apiRequest);
                 return;
@@ -300,7 +300,7 @@ namespace Calrorio.DataConnection.API
         public static readonly int TIMEOUT = 30;
 
         /// <summary>
-        /// Paths listed in exceptions go here instead of the real service, split among the two
+        /// Paths listed in mockPaths go here instead of the real service, split among the two
         /// WordPressApi senders and a form post to APIBASE.
         /// </summary>
         private static void SendMockRequest(APIRequest apiRequest)
