@@ -121,10 +121,10 @@ namespace Calrorio.DataConnection.API
 
         private static GamePlayResult ConvertGamePlayResult(JToken jsonObject)
         {
-            var objectType = jsonObject.ToObject<ApiResponse>();
+            var baseResult = jsonObject.ToObject<ApiResponse>();
             // The match ignores case, so "Maze" and "maze" map alike. A record with no gameTypeId
             // would throw here.
-            switch (objectType.gameTypeId.ToLower())
+            switch (baseResult.gameTypeId.ToLower())
             {
                 case "gameplayresult":
                 case "memorygame":
@@ -149,7 +149,7 @@ namespace Calrorio.DataConnection.API
                 default:
                     // Unknown kinds keep the base fields, as an ApiResponse instance that also
                     // carries the extra type field.
-                    return objectType;
+                    return baseResult;
             }
         }
 
