@@ -59,13 +59,13 @@ namespace Calrorio.DataConnection.API
             });
         }
 
-        public void LoginWithAccessCode(Action<User, Child[]> callback, ErrorMessage errorCallback, string accessToken)
+        public void LoginWithAccessCode(Action<User, Child[]> callback, ErrorMessage errorCallback, string accessCode)
         {
             APIRequestHandler.SendApiCall(new APIRequest()
             {
                 type = RequestType.POST,
                 path = "accessCode",
-                body = JsonConvert.SerializeObject(new { accessCode = accessToken }),
+                body = JsonConvert.SerializeObject(new { accessCode = accessCode }),
                 apiCallback = (apiResponseBody) => AccountHandler.SetApiAccount(callback, errorCallback, apiResponseBody),
                 errorCallback = errorCallback
             });

@@ -10,7 +10,7 @@ namespace Calrorio.DataConnection.API
     {
         void Login(Action<User, Child[]> callback, ErrorMessage errorCallback, string userName, string password);
         void GetMe(Action<User, Child[]> callback, ErrorMessage errorCallback);
-        void LoginWithAccessCode(Action<User, Child[]> callback, ErrorMessage errorCallback, string accessToken);
+        void LoginWithAccessCode(Action<User, Child[]> callback, ErrorMessage errorCallback, string accessCode);
         /// <summary>
         /// Registers a child under the signed-in adult with the given password.
         /// </summary>
