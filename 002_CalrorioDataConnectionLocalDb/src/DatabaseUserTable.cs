@@ -465,7 +465,7 @@ namespace Calrorio.DataConnection.LocalDb
             // Only the tokens are sent to the backend
             public void LoginWithAccessToken(
                 Action<LoginState, long?> callback, 
-                string accessToken
+                string accessCode
             ) 
             {
                 InnerState = UsertableInnerState.LogintSent;
@@ -484,7 +484,7 @@ namespace Calrorio.DataConnection.LocalDb
                         this.OnErrorRecived(message, code, sentTime, RequestType.Login);
                         callback(LoginState.Error, (long)code);
                     },
-                    accessToken
+                    accessCode
                 );
             }
 

@@ -68,7 +68,7 @@ namespace Calrorio.DataConnection.LocalDb
         /// Callbacks carry a numeric code beside the state, which may be null.
         /// </summary>
         void Login(Action<LoginState, long?> callback, string userName, string password);
-        void LoginWithAccessToken(Action<LoginState, long?> callback, string accessToken);
+        void LoginWithAccessToken(Action<LoginState, long?> callback, string accessCode);
         void LogOut();
         void RegisterAdult(User user, string password, Action<RegisteredState, long?> callback);
         void RegisterChild(Child child, string password, Action<RegisteredState, long?> callback);
