@@ -10,8 +10,7 @@ namespace Calrorio.DataConnection.Model
 		/// </summary>
 		public override User Copy()
 		{
-            var u =  MergeValues((Adult)null);
-            return u;
+            return MergeValues((Adult)null);
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace Calrorio.DataConnection.Model
 		public override User Copy()
 		{
             // The cast picks the Child overload, so the result stays a Child.
-            var u = MergeValues((Child)null);
-            return u;
+            return MergeValues((Child)null);
         }
 
         /// <summary>

@@ -14,8 +14,7 @@ namespace Calrorio.DataConnection.Model
 		/// </summary>
 		public override User Copy()
 		{
-            var u =  MergeValues((Teacher)null);
-            return u;
+            return MergeValues((Teacher)null);
         }
 
         /// <summary>
