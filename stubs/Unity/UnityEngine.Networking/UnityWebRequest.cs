@@ -87,8 +87,7 @@ namespace UnityEngine.Networking
         }
         public static UnityWebRequest Post(string uri, string postData, string contentType)
         {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
-            return r;
+            return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType });
         }
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
         {
