@@ -282,17 +282,17 @@ namespace UnityEngine
                 if (!Multipart)
                     return Encoding.UTF8.GetBytes(string.Join("&", parts.Select(p => Uri.EscapeDataString(p.name) + "=" + Uri.EscapeDataString(Encoding.UTF8.GetString(p.data)))));
                 var ms = new MemoryStream();
-                void W(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
+                void WriteText(string s) { var b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
                 foreach (var p in parts)
                 {
-                    W("--" + boundary + "\r\n");
-                    W("Content-Disposition: form-data; name=\"" + p.name + "\"" + (p.file != null ? "; filename=\"" + p.file + "\"" : "") + "\r\n");
-                    if (p.type != null) W("Content-Type: " + p.type + "\r\n");
-                    W("\r\n");
+                    WriteText("--" + boundary + "\r\n");
+                    WriteText("Content-Disposition: form-data; name=\"" + p.name + "\"" + (p.file != null ? "; filename=\"" + p.file + "\"" : "") + "\r\n");
+                    if (p.type != null) WriteText("Content-Type: " + p.type + "\r\n");
+                    WriteText("\r\n");
                     ms.Write(p.data, 0, p.data.Length);
-                    W("\r\n");
+                    WriteText("\r\n");
                 }
-                W("--" + boundary + "--\r\n");
+                WriteText("--" + boundary + "--\r\n");
                 return ms.ToArray();
             }
         }
