@@ -25,7 +25,7 @@ namespace UnityEngine.Video
                 bool v1 = b[i + 4] == 1;
                 int o = i + 8 + (v1 ? 16 : 8);
                 uint scale = BE(b, o);
-                double dur = v1 ? (double)BE(b, o + 4) * 4294967296.0 + BE(b, o + 8) : BE(b, o + 4);
+                double dur = v1 ? BE(b, o + 4) * 4294967296.0 + BE(b, o + 8) : BE(b, o + 4);
                 if (scale > 0) length = dur / scale;
             }
             for (i = s.IndexOf("tkhd", StringComparison.Ordinal); i >= 4; i = s.IndexOf("tkhd", i + 4, StringComparison.Ordinal))
