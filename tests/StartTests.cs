@@ -25,7 +25,7 @@ namespace Calrorio.Tests
         [Fact]
         public void StartOpensTheIntroWhenLoggedOutAndTheProfileSelectorWhenLoggedIn()
         {
-            var splash = Scenes.Start();
+            Scenes.Start();
             Assert.Equal("AppIntroSlideshow", FirstScreen());
             Assert.Equal(new[] { "app" }, Host.LoadedScenes);
 
