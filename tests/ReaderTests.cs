@@ -175,7 +175,7 @@ namespace Calrorio.Tests
         public void CardsAndButtonsWithMoreImagesThanTheyShowFinishLoading()
         {
             Page page = Open();
-            foreach (var (type, guid) in new[] { (4, "card"), (3, "button") })
+            foreach (var (type, guid) in new[] { ((int)Layer.LayerType.Card, "card"), ((int)Layer.LayerType.Button, "button") })
             {
                 var data = new Xml.Layer { guid = guid, type = type };
                 data.resources.AddRange(new[] { "img", "img", "img", "img" });
