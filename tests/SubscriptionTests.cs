@@ -37,9 +37,9 @@ namespace Calrorio.Tests
             Scenes.MoreScreens = BuildScreens;
             Scenes.Start();
             Pump(() => PresenterNavigator.GetActivePresenterScreen() is PresenterScreen s && s.name != "FirstScreen", 30);
-            var manager = typeof(IAPHandler).Assembly.GetType("Calrorio.DataConnection.LocalDb.IAPManager");
-            var controller = manager.GetField("controller", BindingFlags.NonPublic | BindingFlags.Instance);
-            Pump(() => manager.GetField("Instance").GetValue(null) is object m && controller.GetValue(m) != null);
+            var managerType = typeof(IAPHandler).Assembly.GetType("Calrorio.DataConnection.LocalDb.IAPManager");
+            var controller = managerType.GetField("controller", BindingFlags.NonPublic | BindingFlags.Instance);
+            Pump(() => managerType.GetField("Instance").GetValue(null) is object manager && controller.GetValue(manager) != null);
         }
 
         public override void Dispose()
