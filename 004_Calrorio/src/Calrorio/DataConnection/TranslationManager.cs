@@ -83,21 +83,21 @@ namespace Calrorio.DataConnection
             var trailingSpaces = textId.Substring(textId.Length - textIdTrailingSpaces, textIdTrailingSpaces);
 
             //firstly try to find translation in db
-            var sql = DatabaseTables.textTable;
+            var textTable = DatabaseTables.textTable;
 
-            var uiText = sql.GetById(trimmedTextId, currentLang);
+            var uiText = textTable.GetById(trimmedTextId, currentLang);
 
             if (uiText == null) {
                 // Falls back to the database row without a language, before the built-in table is
                 // tried.
-                uiText = sql.GetById(trimmedTextId);
+                uiText = textTable.GetById(trimmedTextId);
             }
 
             if (uiText != null) {
                 // Database values store line breaks as the two characters backslash and n; they
                 // are turned into real newlines here.
-                var deCRed = uiText.value.Replace("\\n", "\n");
-                return FormatResult(deCRed, leadingSpaces, trailingSpaces);
+                var text = uiText.value.Replace("\\n", "\n");
+                return FormatResult(text, leadingSpaces, trailingSpaces);
             }
 
             //if didn't find translation go to translation file
