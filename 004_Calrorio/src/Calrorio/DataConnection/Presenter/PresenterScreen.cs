@@ -334,14 +334,14 @@ namespace Calrorio.DataConnection.Presenter
 			{
 				if (PresenterOnCurrentTab(item))
 				{
-					if (item is MoreItemPresenter init1)
+					if (item is MoreItemPresenter moreItemPresenter)
 					{
-						init1.InitItems();
+						moreItemPresenter.InitItems();
 					}
 
-					if (item is ImageStackListPresenter init2)
+					if (item is ImageStackListPresenter imageStackListPresenter)
 					{
-						init2.InitItems();
+						imageStackListPresenter.InitItems();
 					}
 				}
 			}
