@@ -38,10 +38,10 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             IAPManager.OnIAPProcessed -= OnIAPProcessed;
             if(completed)
             {
-                PresenterScreen startTrialScreen = PresenterNavigator.GetPresenterScreen(screenCompletedName);
-                if(startTrialScreen != null)
+                PresenterScreen completedScreen = PresenterNavigator.GetPresenterScreen(screenCompletedName);
+                if(completedScreen != null)
                 {
-                    SubscriptionModal subscriptionModal = startTrialScreen.GetComponent<SubscriptionModal>();
+                    SubscriptionModal subscriptionModal = completedScreen.GetComponent<SubscriptionModal>();
                     if(subscriptionModal != null)
                     {
                         if(subscriptionModal.submitText != null)
@@ -56,10 +56,10 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             }
             else
             {
-                PresenterScreen startTrialScreen = PresenterNavigator.GetPresenterScreen(screenErrorName);
-                if(startTrialScreen != null)
+                PresenterScreen errorScreen = PresenterNavigator.GetPresenterScreen(screenErrorName);
+                if(errorScreen != null)
                 {
-                    SubscriptionModal subscriptionModal = startTrialScreen.GetComponent<SubscriptionModal>();
+                    SubscriptionModal subscriptionModal = errorScreen.GetComponent<SubscriptionModal>();
                     if(subscriptionModal != null)
                     {
                         if(subscriptionModal.bodyText != null)
