@@ -27,8 +27,8 @@ namespace Calrorio.DataConnection.Presenter {
         /// Any state other than Error counts as success; errorCode is not passed on to the
         /// response.
         /// </summary>
-        public void OnStartTrial(TrialStartState recoveryState, ErrorCode? errorCode) {
-            if (recoveryState == TrialStartState.Error) {        // If TrialStartState.Error, error message is shown
+        public void OnStartTrial(TrialStartState trialStartState, ErrorCode? errorCode) {
+            if (trialStartState == TrialStartState.Error) {        // If TrialStartState.Error, error message is shown
                 this.processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.ErrorStartTrial));
             } else {                                // If TrialStartState.Succeeded, screen changes
                 this.processEnded?.Invoke(this, ProcessResponses.GetCode(EProcessResponseCode.SuccessStartTrial));
