@@ -32,9 +32,9 @@ namespace Calrorio.DataConnection.Presenter
         {
         }
 
-        public void OnSave(SavedState recoveryState, long? errorCode)
+        public void OnSave(SavedState savedState, long? errorCode)
         {
-            if (recoveryState != SavedState.Error)
+            if (savedState != SavedState.Error)
             {
                 if (isPassword)
                 {
