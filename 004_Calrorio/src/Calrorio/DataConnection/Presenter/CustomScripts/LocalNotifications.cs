@@ -104,8 +104,8 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             {
                 return;
             }
-            var childrenCount = DatabaseTables.userProvider.GetMyChildren();
-            if(childrenCount != null && childrenCount.Count() > 0)
+            var children = DatabaseTables.userProvider.GetMyChildren();
+            if(children != null && children.Count() > 0)
             {
                 return;
             }
@@ -199,7 +199,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
             PlayerPrefs.Save();
         }
 
-        private static ReadStreakEntity HasReadStreakNotification(string userId)
+        private static ReadStreakEntity FindReadStreakNotification(string userId)
         {
             if(readStreakList.entities.Length == 0)
             {
@@ -222,7 +222,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return;
             }
             GetReadStreakListFromPref();
-            var readNote = HasReadStreakNotification(activeUser.id);
+            var readNote = FindReadStreakNotification(activeUser.id);
             if(readNote == null)
             {
                 readStreakList.entities = readStreakList.entities.Append(new ReadStreakEntity(){
@@ -267,7 +267,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return null;
             }
             GetReadStreakListFromPref();
-            var readNote = HasReadStreakNotification(user.id);
+            var readNote = FindReadStreakNotification(user.id);
             if(readNote == null)
             {
                 return null;
@@ -305,7 +305,7 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
                 return;
             }
             GetReadStreakListFromPref();
-            var readNote = HasReadStreakNotification(user.id);
+            var readNote = FindReadStreakNotification(user.id);
             if(readNote == null)
             {
                 return;
