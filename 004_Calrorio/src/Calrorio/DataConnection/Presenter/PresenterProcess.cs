@@ -140,8 +140,8 @@ namespace Calrorio.DataConnection.Presenter
                 return GetMainProcessResultModal();
             }
 
-            p = PresenterProcess.Instance.processResultModals.Find(model => {
-                return model.name == name;
+            p = PresenterProcess.Instance.processResultModals.Find(modal => {
+                return modal.name == name;
             });
 
             return p;
