@@ -226,7 +226,7 @@ namespace Calrorio.DataConnection.LocalDb
             // A receipt can hold several purchases; the newest by purchase date is the one sent to
             // the server.
             IPurchaseReceipt currentPurchase =
-                result.OrderBy(help => help.purchaseDate)
+                result.OrderBy(receipt => receipt.purchaseDate)
                     .Last();
 
             SendData(currentPurchase, callback, purchasedProduct.receipt);
