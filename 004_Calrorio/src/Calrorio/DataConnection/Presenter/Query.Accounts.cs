@@ -559,17 +559,17 @@ namespace Calrorio.DataConnection.Presenter
                 return response;
             }
 
-            Action<SavedState, long?> onSuccess = null;
-            onSuccess += response.OnAvatarPick;
+            Action<SavedState, long?> onSaved = null;
+            onSaved += response.OnAvatarPick;
             // Only the id is set on the new Avatar. Its other fields keep their defaults.
             targetUser.avatar = new Avatar() { id = selectedIds[0] };
 
             // This compares the id with the logged-in user's id. When they are the same user
             // the save goes through SaveMe, otherwise through SaveChild.
             if (DatabaseTables.userProvider.GetLoggedInUser()?.id == targetUser.id)
-                DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSuccess);
+                DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSaved);
             else
-                DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSuccess, false);
+                DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSaved, false);
 
             return response;
         }
@@ -682,14 +682,14 @@ namespace Calrorio.DataConnection.Presenter
                 return response;
             }
 
-            Action<SavedState, long?> onSuccess = null;
-            onSuccess += response.OnTopicPick;
+            Action<SavedState, long?> onSaved = null;
+            onSaved += response.OnTopicPick;
             ((Child)targetUser).interestedTopics = selectedIds.ToArray();
 
             if (DatabaseTables.userProvider.GetLoggedInUser()?.id == targetUser.id)
-                DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSuccess);
+                DatabaseTables.userProvider.SaveMe((Child)targetUser, null, null, onSaved);
             else
-                DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSuccess, false);
+                DatabaseTables.userProvider.SaveChild((Child)targetUser, null, onSaved, false);
             return response;
         }
         /// <summary>
