@@ -6,8 +6,8 @@ using static Calrorio.DataConnection.LocalDb.DatabaseTables;
 namespace Calrorio.DataConnection.Presenter
 {
     /// <summary>
-    /// Handles the result of a login request, in the same way as LoginRequest's code-based
-    /// counterpart but with its own message and outcome codes.
+    /// Handles the result of a login request, in the same way as <see cref="LoginCodeRequest"/>
+    /// but with its own message and outcome codes.
     /// </summary>
     public class LoginRequest : UIModel, IProcess
     {
