@@ -716,9 +716,7 @@ namespace Calrorio.DataConnection.Presenter
                 if (object.ReferenceEquals(shelfBook, null)) return 0;
 
                 // Equality is by id, so the hash follows the id alone; a null id hashes to 0.
-                int hashId = shelfBook.id?.GetHashCode() ?? 0;
-
-                return hashId;
+                return shelfBook.id?.GetHashCode() ?? 0;
             }
         }
     }
