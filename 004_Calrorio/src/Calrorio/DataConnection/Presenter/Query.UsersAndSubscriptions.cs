@@ -489,7 +489,7 @@ namespace Calrorio.DataConnection.Presenter {
                 return requests;
             }
 
-            Action<RegisteredState, long?> registerState = null;
+            Action<RegisteredState, long?> callback = null;
             User u = null;
             Debug.Log("RegisterAdult query User type:" + (string) queryParams["type"]);
             if ((string) queryParams["type"] == "Teacher") {
@@ -508,8 +508,8 @@ namespace Calrorio.DataConnection.Presenter {
             ((Adult) u).privacyPolicyAccepted = true;
             requests.sentUser = u;
             requests.sentPassword = (string) queryParams["password"];
-            registerState += requests.OnRegister;
-            DatabaseTables.userProvider.RegisterAdult(requests.sentUser, requests.sentPassword, registerState);
+            callback += requests.OnRegister;
+            DatabaseTables.userProvider.RegisterAdult(requests.sentUser, requests.sentPassword, callback);
             return requests;
         }
         
@@ -545,7 +545,7 @@ namespace Calrorio.DataConnection.Presenter {
                 return requests;
             }
 
-            Action<RegisteredState, long?> registerState = null;
+            Action<RegisteredState, long?> callback = null;
             Child u = new Child();
             u.username = (string) queryParams["username"];
             u.name = (string) queryParams["name"];
@@ -560,9 +560,9 @@ namespace Calrorio.DataConnection.Presenter {
             u.age = yearDiff;
 
             u.type = "Child";
-            registerState += requests.OnRegister;
+            callback += requests.OnRegister;
              
-            DatabaseTables.userProvider.RegisterChild(u, (string) queryParams["password"], registerState);
+            DatabaseTables.userProvider.RegisterChild(u, (string) queryParams["password"], callback);
             return requests;
         }
         
