@@ -152,16 +152,16 @@ namespace Calrorio.DataConnection.Presenter {
 
         [AttrPresenterQuery]
         public static StartTrialRequest StartTrialReq(Dictionary<string, object> queryParams) {
-            var requests = new StartTrialRequest();
+            var request = new StartTrialRequest();
             Debug.Log("StartTrialRequest query run");
             var user = DatabaseTables.userProvider.GetLoggedInUser(); 
-            if (user is not Teacher) return requests;
+            if (user is not Teacher) return request;
 
-            if (queryParams == null) return requests;
-            if (queryParams.ContainsKey("processEnded")) { requests.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
+            if (queryParams == null) return request;
+            if (queryParams.ContainsKey("processEnded")) { request.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
 
             Action<TrialStartState, ErrorCode?> s = null;
-            s += requests.OnStartTrial;
+            s += request.OnStartTrial;
             DatabaseTables.subscription.StartTrial(s);
 
             var logDataObject = new CustomAPI.TeacherTrialLog() {
@@ -180,7 +180,7 @@ namespace Calrorio.DataConnection.Presenter {
             customAPI.body = l;
             customAPI.Send();
 
-            return requests;
+            return request;
         }
         
         public static bool UserIsTeacherOrParent(User user) {
@@ -460,33 +460,33 @@ namespace Calrorio.DataConnection.Presenter {
         [AttrPresenterQuery(acceptedParams = new string[] {"email", "password", "passwordAgain", "name", "type", "school"})]
         public static RegisterAdultRequest RegisterAdultReq(Dictionary<string, object> queryParams) {
             Debug.Log("RegisterAdult query run:");
-            var requests = new RegisterAdultRequest();
+            var request = new RegisterAdultRequest();
             
-            if (queryParams == null) return requests;
-            if (queryParams.ContainsKey("processEnded")) { requests.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
+            if (queryParams == null) return request;
+            if (queryParams.ContainsKey("processEnded")) { request.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
 
             if (!queryParams.ContainsKey("email") || !queryParams.ContainsKey("password") || !queryParams.ContainsKey("name") || !queryParams.ContainsKey("type")) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.Error));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.Error));
+                return request;
             }
 
             if (!Validator.ValidateName((string) queryParams["name"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldName));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldName));
+                return request;
             }
             if (!Validator.ValidateEmail((string) queryParams["email"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldEmail));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldEmail));
+                return request;
             }
             
             if (!Validator.ValidatePassword((string) queryParams["password"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldPassword));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldPassword));
+                return request;
             }
 
             if ((string) queryParams["type"] == "Teacher" && !Validator.ValidateSchool((string) queryParams["school"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldSchool));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegAdultFieldSchool));
+                return request;
             }
 
             Action<RegisteredState, long?> callback = null;
@@ -506,43 +506,43 @@ namespace Calrorio.DataConnection.Presenter {
             u.username = (string) queryParams["email"];
             u.name = (string) queryParams["name"];
             ((Adult) u).privacyPolicyAccepted = true;
-            requests.sentUser = u;
-            requests.sentPassword = (string) queryParams["password"];
-            callback += requests.OnRegister;
-            DatabaseTables.userProvider.RegisterAdult(requests.sentUser, requests.sentPassword, callback);
-            return requests;
+            request.sentUser = u;
+            request.sentPassword = (string) queryParams["password"];
+            callback += request.OnRegister;
+            DatabaseTables.userProvider.RegisterAdult(request.sentUser, request.sentPassword, callback);
+            return request;
         }
         
         [AttrPresenterQuery(acceptedParams = new string[] {"username", "password", "passwordAgain", "name", "birthYear"})]
         public static RegisterChildRequest RegisterChildReq(Dictionary<string, object> queryParams) {
             Debug.Log("RegisterChild query run:");
-            var requests = new RegisterChildRequest();
+            var request = new RegisterChildRequest();
             
-            if (queryParams == null) return requests;
-            if (queryParams.ContainsKey("processEnded")) { requests.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
+            if (queryParams == null) return request;
+            if (queryParams.ContainsKey("processEnded")) { request.processEnded = (Action<UIModel, ProcessResponseCode>) queryParams["processEnded"];}
             if (!queryParams.ContainsKey("username") || !queryParams.ContainsKey("password") || !queryParams.ContainsKey("name")) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.Error));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.Error));
+                return request;
             }
             
             if (!Validator.ValidateName((string) queryParams["name"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldName));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldName));
+                return request;
             }
             
             if (!Validator.ValidateUsername((string) queryParams["username"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldUserName));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldUserName));
+                return request;
             }
       
             if (!Validator.ValidateBirthYear((string) queryParams["birthYear"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldBirthYear));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldBirthYear));
+                return request;
             }
             
             if (!Validator.ValidatePassword((string) queryParams["password"])) {
-                requests.processEnded?.Invoke(requests, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldPassword));
-                return requests;
+                request.processEnded?.Invoke(request, ProcessResponses.GetCode(EProcessResponseCode.ErrorRegChildFieldPassword));
+                return request;
             }
 
             Action<RegisteredState, long?> callback = null;
@@ -560,10 +560,10 @@ namespace Calrorio.DataConnection.Presenter {
             u.age = yearDiff;
 
             u.type = "Child";
-            callback += requests.OnRegister;
+            callback += request.OnRegister;
              
             DatabaseTables.userProvider.RegisterChild(u, (string) queryParams["password"], callback);
-            return requests;
+            return request;
         }
         
     }
