@@ -106,18 +106,18 @@ namespace Calrorio.DataConnection.Presenter {
             var subscriptionPackages = DatabaseTables.subscriptionPackagesTable.GetAll();
             if (subscriptionPackages == null) return r;
             foreach (var subscriptionPackage in subscriptionPackages) {
-                var i = new SubscriptionPackageItem();
-                i.appStoreId = subscriptionPackage.appStoreId;
-                i.googlePlayId = subscriptionPackage.googlePlayId;
-                i.description = subscriptionPackage.description;
-                i.duration = subscriptionPackage.duration;
-                i.id = subscriptionPackage.id;
-                i.title = subscriptionPackage.title;
-                i.canStart = !HasAppSubscription(user, subscriptionPackage);
+                var item = new SubscriptionPackageItem();
+                item.appStoreId = subscriptionPackage.appStoreId;
+                item.googlePlayId = subscriptionPackage.googlePlayId;
+                item.description = subscriptionPackage.description;
+                item.duration = subscriptionPackage.duration;
+                item.id = subscriptionPackage.id;
+                item.title = subscriptionPackage.title;
+                item.canStart = !HasAppSubscription(user, subscriptionPackage);
                 if (subscriptionPackage.imageUrls != null) {
-                    i.image = new DynamicImage(subscriptionPackage.imageUrls, false, false);
+                    item.image = new DynamicImage(subscriptionPackage.imageUrls, false, false);
                 }
-                r.items.Add(i);
+                r.items.Add(item);
             }
 
             return r;
