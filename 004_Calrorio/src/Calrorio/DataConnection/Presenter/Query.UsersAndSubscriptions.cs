@@ -29,7 +29,7 @@ namespace Calrorio.DataConnection.Presenter {
                 assigners = assignerNames[0] + " " +  TranslationManager._GetTranslation("and_others");
             }
 
-            var assignerBooks = new List<string>();
+            var assignedBookTitles = new List<string>();
             var bookIds = newAssignmentsNotifications.GroupBy(b => b.link).Select(s => s.FirstOrDefault()?.link??"").Where(l => l.StartsWith("book://")).Select(a => a.Replace("book://", "")).ToArray();
 
             if (bookIds != null && bookIds.Length > 0) {
@@ -39,7 +39,7 @@ namespace Calrorio.DataConnection.Presenter {
                     if (book == null) continue;
                     if (j == 0) { r.items.Add(ConvertBookToShelfBook(book, true)); }
                     
-                    assignerBooks.Add(book.title);
+                    assignedBookTitles.Add(book.title);
                     j++;
                 }
 
@@ -47,12 +47,12 @@ namespace Calrorio.DataConnection.Presenter {
             }
 
             var assignedBooksText = "";
-            if (assignerBooks.Count == 1) {
-                assignedBooksText = "'" + assignerBooks[0] +  "'.";
-            } else if (assignerBooks.Count == 2) {
-                assignedBooksText = "'" + assignerBooks[0] + "' " +  TranslationManager._GetTranslation("and") + " '" + assignerBooks[1] + "'.";
-            } else if (assignerBooks.Count > 2) {
-                assignedBooksText = "'" + assignerBooks[0] + "', '" + assignerBooks[1] + "' " +  TranslationManager._GetTranslation("more") +  ".";
+            if (assignedBookTitles.Count == 1) {
+                assignedBooksText = "'" + assignedBookTitles[0] +  "'.";
+            } else if (assignedBookTitles.Count == 2) {
+                assignedBooksText = "'" + assignedBookTitles[0] + "' " +  TranslationManager._GetTranslation("and") + " '" + assignedBookTitles[1] + "'.";
+            } else if (assignedBookTitles.Count > 2) {
+                assignedBooksText = "'" + assignedBookTitles[0] + "', '" + assignedBookTitles[1] + "' " +  TranslationManager._GetTranslation("more") +  ".";
             }
             
             r.assignMessage = assigners + " " +  TranslationManager._GetTranslation("assigned_you") + " " + assignedBooksText;
