@@ -398,7 +398,7 @@ namespace Calrorio.DataConnection.Presenter
 			}
 
 			// The gradient covers the lower half of the computed cover height.
-			sb.customGradientHeight = (float)sb.customCoverHeight / 2f;
+			sb.customGradientHeight = sb.customCoverHeight / 2f;
 
 			return sb;
 		}
