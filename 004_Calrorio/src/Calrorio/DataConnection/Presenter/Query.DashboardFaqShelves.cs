@@ -408,13 +408,12 @@ namespace Calrorio.DataConnection.Presenter
 		{
 			var term = DatabaseTables.termTable.GetById(termId, TranslationManager.GetLang());
 
-			string term_id = termId;
 			Shelf _shelf = new Shelf();
 
 			_shelf.title = term.title;
 
 			var LocalContent_data = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => {
-				return b.terms != null && Array.Exists(b.terms, t => t.Equals(term_id));
+				return b.terms != null && Array.Exists(b.terms, t => t.Equals(termId));
 			}, null, TranslationManager.GetLang());
 
 			foreach (var book in LocalContent_data)
