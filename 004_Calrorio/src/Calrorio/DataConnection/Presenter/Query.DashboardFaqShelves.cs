@@ -412,11 +412,11 @@ namespace Calrorio.DataConnection.Presenter
 
 			_shelf.title = term.title;
 
-			var LocalContent_data = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => {
+			var books = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => {
 				return b.terms != null && Array.Exists(b.terms, t => t.Equals(termId));
 			}, null, TranslationManager.GetLang());
 
-			foreach (var book in LocalContent_data)
+			foreach (var book in books)
 			{
 				_shelf.items.Add(ConvertBookToShelfBook(book));
 			}
