@@ -162,13 +162,13 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts {
 
             Child child = (Child)user;
 
-            string[] stories = child.interestedTopics;
-            bool onboardedStories = false;
-            if (stories != null && stories.Length > 0) {
-                onboardedStories = true;
+            string[] topics = child.interestedTopics;
+            bool hasTopics = false;
+            if (topics != null && topics.Length > 0) {
+                hasTopics = true;
             }
 
-            submit.screen = onboardedStories ? "Library" : "TopicPickerReg";
+            submit.screen = hasTopics ? "Library" : "TopicPickerReg";
         }
         /// <summary>
         /// Sends the child to the in-progress avatar screen and stores where to go after it, using
@@ -185,13 +185,13 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts {
 
             Child child = (Child)user;
 
-            string[] stories = child.interestedTopics;
-            bool onboardedStories = false;
-            if (stories != null && stories.Length > 0) {
-                onboardedStories = true;
+            string[] topics = child.interestedTopics;
+            bool hasTopics = false;
+            if (topics != null && topics.Length > 0) {
+                hasTopics = true;
             }
 
-            AvatarPicker.returnScreen = onboardedStories ? "Library" : "TopicPickerReg";
+            AvatarPicker.returnScreen = hasTopics ? "Library" : "TopicPickerReg";
             submit.screen = "AvatarPickInProcess";
         }
     }
