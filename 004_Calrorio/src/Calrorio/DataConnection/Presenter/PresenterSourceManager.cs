@@ -289,7 +289,7 @@ namespace Calrorio.DataConnection.Presenter
 		{
 			if (data?.GetItems() != null)
 			{
-				return data.GetItems() as List<IUIModel>;
+				return data.GetItems();
 			}
 
 			return null;
