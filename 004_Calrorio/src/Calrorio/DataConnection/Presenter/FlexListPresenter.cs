@@ -61,11 +61,10 @@ namespace Calrorio.DataConnection.Presenter {
                 int smallestColumn = SelectSmallestColumn(cols);
                 // Items are stacked with no vertical gap; each column grows by the item height
                 // alone.
-                float spacerBefore = itemHeight;
                 place.position = new Vector2(columnWidth * smallestColumn + columnPadding * (smallestColumn + 1), cols[smallestColumn]);
                 place.size = new Vector2(itemWidth, itemHeight);
                 place.visible = false;
-                cols[smallestColumn] += spacerBefore;
+                cols[smallestColumn] += itemHeight;
                 this.places.Add(place);
             }
             // The tallest column sets the scrollable height.
