@@ -35,7 +35,7 @@ namespace Calrorio.DataConnection.Presenter
         {
             get
             {
-                return (int)responseCode >= 400;
+                return responseCode >= EProcessResponseCode.Error;
             }
         }
 
