@@ -110,11 +110,11 @@ namespace Calrorio.DataConnection.Presenter.CustomScripts
 
             // Ids with these prefixes are local notifications, not rows in the notification table,
             // so they are marked read through LocalNotifications.
-            if (id.StartsWith("APPNC"))
+            if (id.StartsWith(LocalNotifications.appNotificationNCPrefix))
             {
                 LocalNotifications.ReadNoChildNotification(user.id);
             }
-            else if (id.StartsWith("APPRS"))
+            else if (id.StartsWith(LocalNotifications.appNotificationRSPrefix))
             {
                 LocalNotifications.ReadReadStreakNotification(user.id);
             }
