@@ -413,7 +413,7 @@ namespace Calrorio.DataConnection.Presenter
 			// Levels are ordered by title before the loop, so unselected levels keep that order
 			// after the "All" entry.
 			Term[] levels = DatabaseTables.termTable.SelectItems( t => t.taxonomyId == levelTaxonomyId.value, o => o.title, TranslationManager.GetLang() );
-			// The selection is compared to the translated "all", which the default at 381 stores.
+			// The selection is compared to the translated "all", which the default above stores.
 			if( LibraryLevels.selectedLevel == TranslationManager._GetTranslation( "all" ) )
 			{
 				model.selectedLevelTitle = TranslationManager._GetTranslation( "all" );
