@@ -53,11 +53,11 @@ namespace Calrorio.App.UI.Screens
 
 			// The first number is 5 to 49 and the second 5 to 50 (int Range excludes its maximum),
 			// so answers run from 10 to 99.
-			int min = Random.Range(5, 50);
-			int max = Random.Range(5, 51);
+			int firstAddend = Random.Range(5, 50);
+			int secondAddend = Random.Range(5, 51);
 
-			mAnswer = min + max;
-			mTextQuestion.text = min.ToString() + " + " + max.ToString() + " = ?";
+			mAnswer = firstAddend + secondAddend;
+			mTextQuestion.text = firstAddend.ToString() + " + " + secondAddend.ToString() + " = ?";
 			if(mTextQuestionAlt != null)
 				mTextQuestionAlt.text = mTextQuestion.text;
 		}
