@@ -87,25 +87,25 @@ namespace Calrorio.App.UI
                     }
                 }
 
-                foreach (GameObject bad in mObjectsAverage)
+                foreach (GameObject average in mObjectsAverage)
                 {
-                    if (bad != null)
+                    if (average != null)
                     {
-                        if (bad.activeSelf)
+                        if (average.activeSelf)
                         {
-                            bad.SetActive(false);
+                            average.SetActive(false);
                         }
 
                     }
                 }
 
-                foreach (GameObject bad in mObjectsGood)
+                foreach (GameObject good in mObjectsGood)
                 {
-                    if (bad != null)
+                    if (good != null)
                     {
-                        if (bad.activeSelf)
+                        if (good.activeSelf)
                         {
-                            bad.SetActive(false);
+                            good.SetActive(false);
                         }
 
                     }
@@ -153,20 +153,20 @@ namespace Calrorio.App.UI
                 }
             }
 
-            foreach (GameObject bad in mObjectsAverage)
+            foreach (GameObject average in mObjectsAverage)
             {
-                if (bad != null)
+                if (average != null)
                 {
-                        bad.SetActive(rating == Game.Rating.Average);
+                        average.SetActive(rating == Game.Rating.Average);
 
                 }
             }
 
-            foreach (GameObject bad in mObjectsGood)
+            foreach (GameObject good in mObjectsGood)
             {
-                if (bad != null)
+                if (good != null)
                 {
-                        bad.SetActive(rating == Game.Rating.Good);
+                        good.SetActive(rating == Game.Rating.Good);
 
                 }
             }
@@ -242,13 +242,13 @@ namespace Calrorio.App.UI
                 }
             }
 
-            foreach (GameObject bad in mObjectsAverage)
+            foreach (GameObject average in mObjectsAverage)
             {
-                if (bad != null)
+                if (average != null)
                 {
-                    if (bad.activeSelf)
+                    if (average.activeSelf)
                     {
-                        var animator = bad.GetComponent<Animator>();
+                        var animator = average.GetComponent<Animator>();
 
                         if (animator != null)
                         {
@@ -259,13 +259,13 @@ namespace Calrorio.App.UI
                 }
             }
 
-            foreach (GameObject bad in mObjectsGood)
+            foreach (GameObject good in mObjectsGood)
             {
-                if (bad != null)
+                if (good != null)
                 {
-                    if (bad.activeSelf)
+                    if (good.activeSelf)
                     {
-                        var animator = bad.GetComponent<Animator>();
+                        var animator = good.GetComponent<Animator>();
 
                         if (animator != null)
                         {
