@@ -24,7 +24,7 @@ namespace Calrorio.App.UI
         private Vector2 minOffsetOriginal;
         private Vector2 maxOffsetOriginal;
 
-        private RectTransform dropdownRectTransform;
+        private RectTransform labelRectTransform;
 
         public TextAnchor labelTextAlignment;
 
@@ -44,7 +44,7 @@ namespace Calrorio.App.UI
         /// </summary>
         public void OnMobileRefresh()
         {
-            dropdownRectTransform = label.GetComponent<RectTransform>();
+            labelRectTransform = label.GetComponent<RectTransform>();
 
             if (dropdown != null)
             {
@@ -77,8 +77,8 @@ namespace Calrorio.App.UI
             {
                 if (maxOffsetOriginal != new Vector2(0, 0))
                 {
-                    dropdownRectTransform.offsetMin = minOffsetOriginal;
-                    dropdownRectTransform.offsetMax = maxOffsetOriginal;
+                    labelRectTransform.offsetMin = minOffsetOriginal;
+                    labelRectTransform.offsetMax = maxOffsetOriginal;
                     label.SetActive(true);
                 }
             }
@@ -124,11 +124,11 @@ namespace Calrorio.App.UI
 
             // Saves the main label's offsets before they are shifted. ResetLabel later applies them
             // back to the main label.
-            minOffsetOriginal = dropdownRectTransform.offsetMin;
-            maxOffsetOriginal = dropdownRectTransform.offsetMax;
+            minOffsetOriginal = labelRectTransform.offsetMin;
+            maxOffsetOriginal = labelRectTransform.offsetMax;
 
-            dropdownRectTransform.offsetMin = minOffsetInputText;
-            dropdownRectTransform.offsetMax = maxOffsetInputText;
+            labelRectTransform.offsetMin = minOffsetInputText;
+            labelRectTransform.offsetMax = maxOffsetInputText;
 
             upperLabel.GetComponent<Text>().text = TranslationManager._GetTranslation(upperLabelText);
 
