@@ -17,10 +17,10 @@ namespace Calrorio.App.UI {
 
         RectTransform scrollContentRectTransform;
 
-        RectTransform rt_parent;
+        RectTransform tabBarRect;
 
         void Start() {
-            rt_parent = GetComponent<RectTransform>();
+            tabBarRect = GetComponent<RectTransform>();
 
             if (scrollRect == null) {
                 return;
@@ -39,20 +39,20 @@ namespace Calrorio.App.UI {
             // min
             if (scrollContentRectTransform.anchoredPosition.y < minY - height * 2f) {
                 // Below the lower bound of the band the bar is fixed at 0.
-                rt_parent.anchoredPosition = new Vector2(rt_parent.anchoredPosition.x, 0);
+                tabBarRect.anchoredPosition = new Vector2(tabBarRect.anchoredPosition.x, 0);
             }
 
             else if (scrollContentRectTransform.anchoredPosition.y < minY - height) {
                 // Inside the band the offset changes at twice the scroll rate. Example: minY 500,
                 // height 100, y 350 gives -(350+200-150) = -400.
-                rt_parent.anchoredPosition = new Vector2(rt_parent.anchoredPosition.x,
+                tabBarRect.anchoredPosition = new Vector2(tabBarRect.anchoredPosition.x,
                     -1f * (scrollContentRectTransform.anchoredPosition.y + height * 2f + (scrollContentRectTransform.anchoredPosition.y - minY)));
             }
 
             // normal
             else {
                 // Above the band the bar sits at the content's y plus one height, negated.
-                rt_parent.anchoredPosition = new Vector2(rt_parent.anchoredPosition.x,
+                tabBarRect.anchoredPosition = new Vector2(tabBarRect.anchoredPosition.x,
                     -1f * (scrollContentRectTransform.anchoredPosition.y + height));
             }
 
