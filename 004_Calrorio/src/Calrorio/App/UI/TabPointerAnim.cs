@@ -77,7 +77,7 @@ namespace Calrorio.App.UI
 
             lerpTime += Time.deltaTime;
 
-            var parentRect = GetComponent<RectTransform>();
+            var pointerRect = GetComponent<RectTransform>();
             // Defaults to the phase end so the final frame snaps exactly onto it instead of
             // stopping just short.
             float posX = lerpPhaseEndPosX;
@@ -85,7 +85,7 @@ namespace Calrorio.App.UI
             {
                 posX = Mathf.Lerp(lerpStartPosX, lerpPhaseEndPosX, lerpTime / lerpPhaseDuration);
             }
-            parentRect.anchoredPosition = new Vector2(posX, parentRect.anchoredPosition.y);
+            pointerRect.anchoredPosition = new Vector2(posX, pointerRect.anchoredPosition.y);
 
             if (lerpTime >= lerpPhaseDuration)
             {
