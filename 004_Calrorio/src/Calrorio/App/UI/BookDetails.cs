@@ -73,11 +73,11 @@ namespace Calrorio.App.UI
                 mContainer.sizeDelta = new Vector2(mContainer.sizeDelta.x, size);
             }
 
-            foreach (RectTransform transform in mLayouts)
+            foreach (RectTransform layout in mLayouts)
             {
-                if (transform != null)
+                if (layout != null)
                 {
-                    LayoutRebuilder.ForceRebuildLayoutImmediate(transform);
+                    LayoutRebuilder.ForceRebuildLayoutImmediate(layout);
                 }
             }
         }
