@@ -64,11 +64,11 @@ namespace Calrorio.App.UI
         /// <summary>
         /// Runs on every value change and gives the same red or black feedback as ForceValidate.
         /// </summary>
-        void DropdownValueChanged(Dropdown change)
+        void DropdownValueChanged(Dropdown dropdown)
         {
-            ValidateField(change.options[change.value].text, false);
+            ValidateField(dropdown.options[dropdown.value].text, false);
 
-            if (change.value == 0)
+            if (dropdown.value == 0)
             {
                 mIconInvalid.SetActive(true);
 
