@@ -285,11 +285,11 @@ namespace Calrorio.App.UI
 
             if(this.mValidators.Count > 1)
             {
-                foreach(var sel in this.mValidators)
+                foreach(var validator in this.mValidators)
                 {
                     // Inactive fields are skipped so hidden optional inputs cannot block
                     // submitting.
-                    if (sel.gameObject.activeInHierarchy && sel.IsValid == false)
+                    if (validator.gameObject.activeInHierarchy && validator.IsValid == false)
                     {
                         this.mButtonSubmit.interactable = false;
                         return;
