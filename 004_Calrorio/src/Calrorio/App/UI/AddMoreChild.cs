@@ -14,15 +14,15 @@ namespace Calrorio.App.UI
 		void OnEnable()
 		{
 			var childname = "";
-			IEnumerable<Calrorio.DataConnection.Model.Child> child = DatabaseTables.userProvider.GetMyChildren();
+			IEnumerable<Calrorio.DataConnection.Model.Child> children = DatabaseTables.userProvider.GetMyChildren();
 
-			if (child != null)
+			if (children != null)
 			{
 				// Only the last child's name survives the loop. With no children the header shows
 				// the translation alone.
-				foreach (Calrorio.DataConnection.Model.Child data in child)
+				foreach (Calrorio.DataConnection.Model.Child child in children)
 				{
-					childname = data.GetName();
+					childname = child.GetName();
 				}
 				
 				childNameHeader.text = childname + Calrorio.DataConnection.TranslationManager._GetTranslation("addchild_header3");
