@@ -50,13 +50,13 @@ namespace Calrorio.App.UI
         {
             if(root == null)
                 return;
-            var comps = root.transform.GetComponentsInChildren<MobileOverride>(true);
-            foreach (var c in comps)
+            var overrides = root.transform.GetComponentsInChildren<MobileOverride>(true);
+            foreach (var c in overrides)
             {
                 c.ApplyByScreenSize();
             }
-            var comps2 = root.transform.GetComponentsInChildren<IMobileRefreshEvent>(true);
-            foreach (var c in comps2)
+            var refreshListeners = root.transform.GetComponentsInChildren<IMobileRefreshEvent>(true);
+            foreach (var c in refreshListeners)
             {
                 c.OnMobileRefresh();
             }
