@@ -88,9 +88,9 @@ namespace Calrorio.App.UI
 			List<GameObject> deleteIndicators = new List<GameObject>();
 			// Collects indicators beyond the item count before the list is trimmed, so they can be
 			// destroyed afterwards.
-			for (int deletedCount = items.Length; deletedCount < mIndicators.Count; deletedCount++)
+			for (int index = items.Length; index < mIndicators.Count; index++)
 			{
-				deleteIndicators.Add(mIndicators[deletedCount]);
+				deleteIndicators.Add(mIndicators[index]);
 			}
 
 			if (mIndicators.Count > items.Length)
