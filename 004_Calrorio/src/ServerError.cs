@@ -58,10 +58,10 @@ public class ServerError : MonoBehaviour
         thisErrorType = errorType;
 
         // Find all objects labelled with this script
-        ServerError[] errorText = FindObjectsOfType<ServerError>();
+        ServerError[] errorDisplays = FindObjectsOfType<ServerError>();
 
         // Instruct objects to set the thisError text depending upon their assigned displayedErrorType
-        foreach (var item in errorText)
+        foreach (var item in errorDisplays)
         {
             if (item.GetComponent<ServerError>().displayedErrorType == thisErrorType)
                 item.GetComponent<ServerError>().SetErrorText();
