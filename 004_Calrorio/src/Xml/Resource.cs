@@ -88,7 +88,7 @@ namespace Xml
             {
                 var = CreateVariable(aName);
             }
-            var.value = (string)aValue;
+            var.value = aValue;
         }
 
         public void SetVariable<T>(string aName, T aValue) where T : struct
