@@ -32,7 +32,7 @@ namespace Xml
         /// </summary>
         public void Set(string aValue)
         {
-            string converted = ((object)aValue).ToString();
+            string converted = aValue.ToString();
             char tab = Convert.ToChar(9);
             converted = converted.Replace(tab.ToString(), "<[TAB]>");
             value = converted;
