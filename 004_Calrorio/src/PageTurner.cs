@@ -63,8 +63,7 @@ public class PageTurner : MonoBehaviour
 
     public void SetLoadingScreens(float aDefaultWidth, float aHeight, float aScale)
     {
-        float loWidth = aDefaultWidth;
-        mNextLoadingScreen.Transform.sizeDelta = new Vector2(loWidth,aHeight);
+        mNextLoadingScreen.Transform.sizeDelta = new Vector2(aDefaultWidth,aHeight);
     }
 
     /// <summary>
