@@ -301,8 +301,7 @@ namespace Xml
             }
             if (!aOverwrite)
             {
-                float value = this.GetValue(aTime);
-                lKey.value = value;
+                lKey.value = this.GetValue(aTime);
             }
             else
             {
@@ -331,8 +330,7 @@ namespace Xml
             }
             if (!aOverwrite)
             {
-                Color value = this.GetValueColor(aTime);
-                lKey.value_color = new SerializableColor(value);
+                lKey.value_color = new SerializableColor(this.GetValueColor(aTime));
             }
             else
             {
