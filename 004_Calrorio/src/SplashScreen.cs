@@ -166,9 +166,7 @@ public class SplashScreen : MonoBehaviour
             convertedVersionString = convertedVersionString.PadLeft (10, '0') + "." + "".PadLeft (10, '0') + "".PadLeft (10, '-');
         }
 
-        newVerString = convertedVersionString;
-
-        return newVerString;
+        return convertedVersionString;
     }
 
     // Fetches minimun version stored localy
