@@ -164,9 +164,7 @@ namespace Calrorio.App.UI
 				if (mPage.GameType == "coloring_book") {
 					// A hard cast: a coloring_book page whose game is not a ColoringBook throws
 					// here.
-					var CB = (ColoringBook)mGame;
-
-					mColoringBookOverlay.Load (CB);
+					mColoringBookOverlay.Load ((ColoringBook)mGame);
 				} else {
 					mColoringBookOverlay.SetActive (false);
 				}
