@@ -134,8 +134,6 @@ namespace Calrorio.App.UI
         /// </summary>
         private void OnEnable()
         {
-            RectTransform rectTransform = GetComponent<RectTransform>();
-
             // rewardsShownPresenter must be assigned, since it is read without a null check.
             if (rewardsShownPresenter.GetPropertyValue<bool>())
                 ApplyWithRewardsView();
