@@ -211,7 +211,7 @@ namespace Calrorio
 			}
 
 			// Create
-			ItemMazeNode topM10 = null;
+			ItemMazeNode newNode = null;
 
 			for (int index = 0; index < mData.passability.Count; index++)
 			{
@@ -220,18 +220,18 @@ namespace Calrorio
 					// One node per open cell, so node positions in mNodes differ from cell indexes
 					// whenever a cell is closed.
 					var go = Instantiate(mNodePrefab, mMazeBackground.Transform, false);
-					topM10 = go.GetComponent<ItemMazeNode>();
-					topM10.mRow = mData.GetRow(index);
-					topM10.mCol = mData.GetCol(index);
-					topM10.transform.name = "Node_[" + topM10.mRow + "," + topM10.mCol + "]";
+					newNode = go.GetComponent<ItemMazeNode>();
+					newNode.mRow = mData.GetRow(index);
+					newNode.mCol = mData.GetCol(index);
+					newNode.transform.name = "Node_[" + newNode.mRow + "," + newNode.mCol + "]";
 
 					// Anchors each node at its cell centre in normalized parent space, with y
 					// flipped because row 0 is the top. Example: 4 columns and 2 rows, row 0 col 1
 					// gives (0.375, 0.75).
-					Vector2 anchor = new Vector2(topM10.mCol / ((float)mData.colcount * 1f) + (1f / ((float)mData.colcount * 2f)), 1f -(topM10.mRow / ((float)mData.rowcount * 1f)) - 1f / ((float)mData.rowcount * 2f));
-					topM10.GetComponent<RectTransform>().anchorMin = anchor;
-					topM10.GetComponent<RectTransform>().anchorMax = anchor;
-					topM10.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+					Vector2 anchor = new Vector2(newNode.mCol / ((float)mData.colcount * 1f) + (1f / ((float)mData.colcount * 2f)), 1f -(newNode.mRow / ((float)mData.rowcount * 1f)) - 1f / ((float)mData.rowcount * 2f));
+					newNode.GetComponent<RectTransform>().anchorMin = anchor;
+					newNode.GetComponent<RectTransform>().anchorMax = anchor;
+					newNode.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
 					if (index == mData.start)
 					{
@@ -241,7 +241,7 @@ namespace Calrorio
 					{
 						mEndNode = mNodes.Count;
 					}
-					mNodes.Add(topM10);
+					mNodes.Add(newNode);
 				}
 
 			}
