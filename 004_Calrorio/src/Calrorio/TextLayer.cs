@@ -563,8 +563,8 @@ namespace Calrorio
 
 					// Only the vertical scroll is driven; the horizontal position is forced back
 					// to 0 each frame.
-					float xPos = Mathf.MoveTowards(mScrollRect.content.anchoredPosition.y, mScrollTargetPosition, speed * Time.deltaTime);
-					mScrollRect.content.anchoredPosition = new Vector2(0, xPos);
+					float yPos = Mathf.MoveTowards(mScrollRect.content.anchoredPosition.y, mScrollTargetPosition, speed * Time.deltaTime);
+					mScrollRect.content.anchoredPosition = new Vector2(0, yPos);
 				}
 			}
 		}
