@@ -112,10 +112,7 @@ namespace Calrorio
 			return Screen.width != mScreenSize.x || Screen.height != mScreenSize.y;
 		}
 
-		/// <summary>
-		/// Despite its name, this checks only the letterbox flag and not the platform.
-		/// </summary>
-		private bool OnDesktopAndLetterBox()
+		private bool UseLetterBox()
 		{
 			return mUseLetterBox;
 		}
@@ -125,8 +122,8 @@ namespace Calrorio
 			float width = Screen.width;
 			float height = Screen.height;
 
-			float scaleToPrevent = 1;
-			if(OnDesktopAndLetterBox())
+			float letterBoxScale = 1;
+			if(UseLetterBox())
 			{
 				float ratio = Screen.width/(float)Screen.height;
 				// Screens wider than 16:10 are laid out at 16:10 height and then shrunk to fit;
@@ -135,32 +132,32 @@ namespace Calrorio
 				{
 					width = Screen.width;
 					height = Screen.width/1.6f;
-					scaleToPrevent = Screen.height / height;
+					letterBoxScale = Screen.height / height;
 				}
 			}
 
 			mScreenSize = new Vector2(Screen.width, Screen.height);
 
 			ScaleFactor = GetScale(width, height, mReferenceResolution, mMatchWidthOrHeight);
-			mTransform.localScale = Vector3.one * ScaleFactor * scaleToPrevent;
+			mTransform.localScale = Vector3.one * ScaleFactor * letterBoxScale;
 			// The canvas size in reference units is the screen size divided by the scale, so
 			// content fills the screen.
 			mTransform.sizeDelta = new Vector2(width, height) * (1.0f / ScaleFactor);
 
-			if(OnDesktopAndLetterBox())
+			if(UseLetterBox())
 			{
 				if(mScalerLeft != null)
 				{
 					mScalerLeft.localScale = mTransform.localScale;
 					// Each side panel covers half of the leftover screen width in the same scaled
 					// units.
-					mScalerLeft.sizeDelta = new Vector2((Screen.width * (1 / (ScaleFactor * scaleToPrevent)) - mTransform.sizeDelta.x) / 2, mTransform.sizeDelta.y);
+					mScalerLeft.sizeDelta = new Vector2((Screen.width * (1 / (ScaleFactor * letterBoxScale)) - mTransform.sizeDelta.x) / 2, mTransform.sizeDelta.y);
 					mScalerLeft.gameObject.SetActive(true);
 				}
 				if(mScalerRight != null)
 				{
 					mScalerRight.localScale = mTransform.localScale;
-					mScalerRight.sizeDelta = new Vector2((Screen.width * (1 / (ScaleFactor * scaleToPrevent)) - mTransform.sizeDelta.x) / 2, mTransform.sizeDelta.y);
+					mScalerRight.sizeDelta = new Vector2((Screen.width * (1 / (ScaleFactor * letterBoxScale)) - mTransform.sizeDelta.x) / 2, mTransform.sizeDelta.y);
 					mScalerRight.gameObject.SetActive(true);
 				}
 			}
