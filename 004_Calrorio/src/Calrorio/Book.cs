@@ -185,7 +185,7 @@ namespace Calrorio
         /// <summary>
         /// Fits a 2048-wide page into the screen aspect. Example: at 4:3, aspect 0.75 gives height
         /// 1536, at least 1152, so the scale stays 1. At 21:9, aspect about 0.4286 gives 877.7,
-        /// below 1152, so par = 2048 / (1152 / 0.4286) ≈ 0.76.
+        /// below 1152, so scale = 2048 / (1152 / 0.4286) ≈ 0.76.
         /// </summary>
         public virtual void UpdatePageScale()
         {
@@ -195,23 +195,23 @@ namespace Calrorio
                 aspect = UIScaler.Instance.mScreenSize.y / UIScaler.Instance.mScreenSize.x;
             }
 
-            float defaultWidth = mDefaultWidth * aspect;
+            float defaultHeight = mDefaultWidth * aspect;
 
-            float par = 1;
-            if (defaultWidth < mMinHeight)
+            float scale = 1;
+            if (defaultHeight < mMinHeight)
             {
-                par = mDefaultWidth / (mMinHeight / aspect);
+                scale = mDefaultWidth / (mMinHeight / aspect);
 
             }
-            float mScale = 1 - par;
-            PageScale = Round(par, 2);
+            float anchorMargin = 1 - scale;
+            PageScale = Round(scale, 2);
             mPageRoot.localScale = Vector3.one * PageScale;
-            // Anchors widen by 1 - par on each side so the scaled-down root still fills the
+            // Anchors widen by 1 - scale on each side so the scaled-down root still fills the
             // screen.
-            mPageRoot.anchorMin = new Vector2(-mScale, -mScale);
-            mPageRoot.anchorMax = new Vector2(1 + mScale, 1 + mScale);
+            mPageRoot.anchorMin = new Vector2(-anchorMargin, -anchorMargin);
+            mPageRoot.anchorMax = new Vector2(1 + anchorMargin, 1 + anchorMargin);
 
-            mBookWrapper.Init(mPagePrefab, mDefaultWidth, defaultWidth, par);
+            mBookWrapper.Init(mPagePrefab, mDefaultWidth, defaultHeight, scale);
         }
 
 		
