@@ -47,7 +47,7 @@ namespace Calrorio
         protected override void Awake()
         {
             base.Awake();
-            // Cached only; the shown code does not read it again.
+            // Cached only; nothing in this class reads it again.
             mTransform = GetComponent<RectTransform>();
         }
 
@@ -422,10 +422,10 @@ namespace Calrorio
             {
                 // IndexOf gives the item's position in mItems. The last item has no successor, so
                 // nothing further is activated.
-                int _indexOfedItem = mItems.IndexOf(aLayer);
-                if (_indexOfedItem < mItems.Count-1)
+                int _placedIndex = mItems.IndexOf(aLayer);
+                if (_placedIndex < mItems.Count-1)
                 {
-                    mItems[_indexOfedItem+1].Active = true;
+                    mItems[_placedIndex+1].Active = true;
                 }
             }
             
