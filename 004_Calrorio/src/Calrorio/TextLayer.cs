@@ -40,8 +40,8 @@ namespace Calrorio
 		/// <summary>
 		/// Used to recalculate highlights
 		/// </summary>
-		RectTransform mCaretRectTrans;
-		CanvasRenderer mCachedInputRenderer;
+		RectTransform mHighlightRectTrans;
+		CanvasRenderer mHighlightRenderer;
 		[NonSerialized] Color mHighlightColor = Color.white;
 		
 		/// <summary>
@@ -445,7 +445,7 @@ namespace Calrorio
 				mHighlightEnabled = value;
 				// Turning highlights off only hides the mesh through alpha, so the timing and
 				// scroll state keep running.
-				mCachedInputRenderer.SetAlpha(value ? 1.0f : 0.0f);
+				mHighlightRenderer.SetAlpha(value ? 1.0f : 0.0f);
 			}
 		}
 
@@ -457,12 +457,12 @@ namespace Calrorio
 			base.Awake();
 			Type = LayerType.Text;
 
-			mCaretRectTrans = mHighlight.GetComponent<RectTransform>();
-			mCachedInputRenderer = mHighlight.GetComponent<CanvasRenderer>();
+			mHighlightRectTrans = mHighlight.GetComponent<RectTransform>();
+			mHighlightRenderer = mHighlight.GetComponent<CanvasRenderer>();
 			// The highlight renderer uses the text's modified material with a plain white texture,
 			// so the mesh is drawn in solid vertex colour but stays under the same clipping and
 			// masking as the text.
-			mCachedInputRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
+			mHighlightRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
 
 			// Ignoring layout keeps the highlight object from being resized or moved by a layout
 			// group on the parent.
@@ -487,9 +487,9 @@ namespace Calrorio
 		/// </summary>
 		void OnEnable()
 		{
-			if (mCachedInputRenderer != null)
+			if (mHighlightRenderer != null)
 			{
-				mCachedInputRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
+				mHighlightRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
 			}
 
 			if (mTextComponent != null)
@@ -497,7 +497,7 @@ namespace Calrorio
 				// Any change to the text's vertices or material triggers a matching rebuild of the
 				// highlight, so it follows reflowed text.
 				mTextComponent.RegisterDirtyVerticesCallback(MarkGeometryAsDirty);
-				mTextComponent.RegisterDirtyMaterialCallback(UpdateCaretMaterial);
+				mTextComponent.RegisterDirtyMaterialCallback(UpdateHighlightMaterial);
 			}
 
 			StartCoroutine(EUpdateScrollRect());
@@ -511,7 +511,7 @@ namespace Calrorio
 			if (mTextComponent != null)
 			{
 				mTextComponent.UnregisterDirtyVerticesCallback(MarkGeometryAsDirty);
-				mTextComponent.UnregisterDirtyMaterialCallback(UpdateCaretMaterial);
+				mTextComponent.UnregisterDirtyMaterialCallback(UpdateHighlightMaterial);
 			}
 
 			// Taken out of the rebuild queue so the canvas does not rebuild a disabled element.
@@ -530,7 +530,7 @@ namespace Calrorio
 			if (mMarkDirty)
 			{
 				MarkGeometryAsDirty();
-				UpdateCaretMaterial();
+				UpdateHighlightMaterial();
 				mMarkDirty = false;
 			}
 
@@ -574,9 +574,9 @@ namespace Calrorio
 		/// </summary>
 		void OnDestroy()
 		{
-			if (mCachedInputRenderer != null)
+			if (mHighlightRenderer != null)
 			{
-				mCachedInputRenderer.Clear();
+				mHighlightRenderer.Clear();
 			}
 
 			if (mMesh != null)
@@ -1142,11 +1142,11 @@ namespace Calrorio
 		}
 		
 		
-		private void UpdateCaretMaterial()
+		private void UpdateHighlightMaterial()
 		{
-			if (mTextComponent != null && mCachedInputRenderer != null)
+			if (mTextComponent != null && mHighlightRenderer != null)
 			{
-				mCachedInputRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
+				mHighlightRenderer.SetMaterial(mTextComponent.GetModifiedMaterial(Graphic.defaultGraphicMaterial), Texture2D.whiteTexture);
 			}
 		}
 
@@ -1176,18 +1176,18 @@ namespace Calrorio
 
 		private void UpdateGeometry()
 		{
-			if (mCachedInputRenderer == null)
+			if (mHighlightRenderer == null)
 			{
 				return;
 			}
 			
 			OnFillVBO(mesh);
-			mCachedInputRenderer.SetMesh(mesh);
+			mHighlightRenderer.SetMesh(mesh);
 		}
 		
 		private void AssignPositioningIfNeeded()
 		{
-			if (mTextComponent == null || mCaretRectTrans == null)
+			if (mTextComponent == null || mHighlightRectTrans == null)
 			{
 				return;
 			}
@@ -1195,23 +1195,23 @@ namespace Calrorio
 			// The highlight's transform copies the text widget's, so positions worked out from the
 			// text generator line up with the highlight mesh; the copy is done only when something
 			// differs.
-			if (mCaretRectTrans.localPosition != mTextComponent.rectTransform.localPosition ||
-			    mCaretRectTrans.localRotation != mTextComponent.rectTransform.localRotation ||
-			    mCaretRectTrans.localScale != mTextComponent.rectTransform.localScale ||
-			    mCaretRectTrans.anchorMin != mTextComponent.rectTransform.anchorMin ||
-			    mCaretRectTrans.anchorMax != mTextComponent.rectTransform.anchorMax ||
-			    mCaretRectTrans.anchoredPosition != mTextComponent.rectTransform.anchoredPosition ||
-			    mCaretRectTrans.sizeDelta != mTextComponent.rectTransform.sizeDelta ||
-			    mCaretRectTrans.pivot != mTextComponent.rectTransform.pivot)
+			if (mHighlightRectTrans.localPosition != mTextComponent.rectTransform.localPosition ||
+			    mHighlightRectTrans.localRotation != mTextComponent.rectTransform.localRotation ||
+			    mHighlightRectTrans.localScale != mTextComponent.rectTransform.localScale ||
+			    mHighlightRectTrans.anchorMin != mTextComponent.rectTransform.anchorMin ||
+			    mHighlightRectTrans.anchorMax != mTextComponent.rectTransform.anchorMax ||
+			    mHighlightRectTrans.anchoredPosition != mTextComponent.rectTransform.anchoredPosition ||
+			    mHighlightRectTrans.sizeDelta != mTextComponent.rectTransform.sizeDelta ||
+			    mHighlightRectTrans.pivot != mTextComponent.rectTransform.pivot)
 			{
-				mCaretRectTrans.localPosition = mTextComponent.rectTransform.localPosition;
-				mCaretRectTrans.localRotation = mTextComponent.rectTransform.localRotation;
-				mCaretRectTrans.localScale = mTextComponent.rectTransform.localScale;
-				mCaretRectTrans.anchorMin = mTextComponent.rectTransform.anchorMin;
-				mCaretRectTrans.anchorMax = mTextComponent.rectTransform.anchorMax;
-				mCaretRectTrans.anchoredPosition = mTextComponent.rectTransform.anchoredPosition;
-				mCaretRectTrans.sizeDelta = mTextComponent.rectTransform.sizeDelta;
-				mCaretRectTrans.pivot = mTextComponent.rectTransform.pivot;
+				mHighlightRectTrans.localPosition = mTextComponent.rectTransform.localPosition;
+				mHighlightRectTrans.localRotation = mTextComponent.rectTransform.localRotation;
+				mHighlightRectTrans.localScale = mTextComponent.rectTransform.localScale;
+				mHighlightRectTrans.anchorMin = mTextComponent.rectTransform.anchorMin;
+				mHighlightRectTrans.anchorMax = mTextComponent.rectTransform.anchorMax;
+				mHighlightRectTrans.anchoredPosition = mTextComponent.rectTransform.anchoredPosition;
+				mHighlightRectTrans.sizeDelta = mTextComponent.rectTransform.sizeDelta;
+				mHighlightRectTrans.pivot = mTextComponent.rectTransform.pivot;
 			}
 		}
 
