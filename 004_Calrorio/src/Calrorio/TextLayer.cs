@@ -397,7 +397,8 @@ namespace Calrorio
 			}
 			set
 			{
-				// HACK to hide text layers when there are no sentences
+				// When Config's debug flag mHideTextLayers is set, a text layer on a page without a game
+				// (empty gametype) is kept inactive whatever value is asked for.
 				if (Config.Instance.mHideTextLayers && Page.mData.gametype == "")
 				{
 					base.Active = false;
@@ -1253,7 +1254,7 @@ namespace Calrorio
 		/// </summary>
 		private void GenerateHightlight(VertexHelper vbo, Vector2 roundingOffset)
 		{
-			// HACK fix for the issue where the <HighlightStarg> is greater than the range (bug in the build tool)
+			// Takes the highlight range from mHighlightStart and mHighlightEnd;
 			// if end is less than start then use the end as start, and start as end
 			int startChar = mHighlightStart;
 			int endChar = mHighlightEnd;
