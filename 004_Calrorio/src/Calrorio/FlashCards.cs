@@ -406,10 +406,10 @@ public class FlashCards : Game
       mVoiceButton1.Active = true;
       if (!string.IsNullOrEmpty(mData.animrecbutton1show))
       {
-        LayerAnimation animation2 = mVoiceButton1.GetAnimation(mData.animrecbutton1show);
-        if (animation2 != null)
+        LayerAnimation recordAnimation = mVoiceButton1.GetAnimation(mData.animrecbutton1show);
+        if (recordAnimation != null)
         {
-          mVoiceButton1.PlayAnimation(animation2);
+          mVoiceButton1.PlayAnimation(recordAnimation);
         }
       }
     }
@@ -451,11 +451,11 @@ public class FlashCards : Game
     {
       if (!string.IsNullOrEmpty(mData.animrecbutton1hide))
       {
-        LayerAnimation animation2 = mVoiceButton1.GetAnimation(mData.animrecbutton1hide);
-        if (animation2 != null)
+        LayerAnimation recordAnimation = mVoiceButton1.GetAnimation(mData.animrecbutton1hide);
+        if (recordAnimation != null)
         {
-          mVoiceButton1.PlayAnimation(animation2);
-          Invoke("HideRecButton1", animation2.length);
+          mVoiceButton1.PlayAnimation(recordAnimation);
+          Invoke("HideRecButton1", recordAnimation.length);
         }
         else
         {
@@ -526,10 +526,10 @@ public class FlashCards : Game
       mVoiceButton2.Active = true;
       if (!string.IsNullOrEmpty(mData.animrecbutton2show))
       {
-        LayerAnimation animation2 = mVoiceButton2.GetAnimation(mData.animrecbutton2show);
-        if (animation2 != null)
+        LayerAnimation recordAnimation = mVoiceButton2.GetAnimation(mData.animrecbutton2show);
+        if (recordAnimation != null)
         {
-          mVoiceButton2.PlayAnimation(animation2);
+          mVoiceButton2.PlayAnimation(recordAnimation);
         }
       }
     }
@@ -569,11 +569,11 @@ public class FlashCards : Game
     {
       if (!string.IsNullOrEmpty(mData.animrecbutton2hide))
       {
-        LayerAnimation animation2 = mVoiceButton2.GetAnimation(mData.animrecbutton2hide);
-        if (animation2 != null)
+        LayerAnimation recordAnimation = mVoiceButton2.GetAnimation(mData.animrecbutton2hide);
+        if (recordAnimation != null)
         {
-          mVoiceButton2.PlayAnimation(animation2);
-          Invoke("HideRecButton2", animation2.length);
+          mVoiceButton2.PlayAnimation(recordAnimation);
+          Invoke("HideRecButton2", recordAnimation.length);
         }
         else
         {
