@@ -33,15 +33,15 @@ namespace Calrorio
         /// Resets all progress. Example: 5 pages and 100 s give unread {0..4}, and Finished needs
         /// more than 70 s played.
         /// </summary>
-        public void LoadBook(int aPageNumber, float times)
+        public void LoadBook(int aPageCount, float aFullTime)
         {
-            mLoadedPageCount = aPageNumber;
-            mFullTime = times;
+            mLoadedPageCount = aPageCount;
+            mFullTime = aFullTime;
             mCurrentTime = 0;
             mPagesUnread = new HashSet<int>();
             mPagesRead  = new HashSet<int>();
 
-            for (int i = 0; i < aPageNumber; i++)
+            for (int i = 0; i < aPageCount; i++)
                 mPagesUnread.Add(i);
 
             mStarted = DateTime.Now;
