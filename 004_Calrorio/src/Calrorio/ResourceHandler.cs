@@ -95,13 +95,13 @@ namespace Calrorio
             }
         }
 
-        void ClearResourcePath( Xml.Resource aResource, string aString )
+        void ClearResourcePath( Xml.Resource aResource, string aFolderPrefix )
         {
-            if( aResource.path.Contains( aString ) == false )
+            if( aResource.path.Contains( aFolderPrefix ) == false )
                 return;
             
             string lOldPath = Path.Combine( mDirectory, aResource.path );
-            string lNewPath = Path.Combine( mDirectory, aResource.path.Replace( aString, "" ) );
+            string lNewPath = Path.Combine( mDirectory, aResource.path.Replace( aFolderPrefix, "" ) );
             // A file is moved only when it exists and both ends stay inside the book folder.
             if( File.Exists( lOldPath )
             &&  IsInsideDirectory( lOldPath )
@@ -112,7 +112,7 @@ namespace Calrorio
 
             // The stored path is stripped even when no file was moved. That is how an already
             // flattened book is read.
-            aResource.path = aResource.path.Replace( aString, "" );
+            aResource.path = aResource.path.Replace( aFolderPrefix, "" );
         }
 
         /// <summary>
