@@ -113,9 +113,9 @@ namespace Calrorio
             int fillStart = (int)firstMonthDay.DayOfWeek > (int)firstDayOfWeek ? (int)firstMonthDay.DayOfWeek - (int)firstDayOfWeek : (int)firstMonthDay.DayOfWeek + 7 - (int)firstDayOfWeek;
             for (int i = 1; i <= fillStart; i++)
             {
-                var dayPrefab = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
+                var dayToggle = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
                     .GetComponent<Toggle>();
-                dayPrefab.interactable = false;
+                dayToggle.interactable = false;
             }
 
             for (int i = 1; i <= dayInMonth; i++)
@@ -129,20 +129,20 @@ namespace Calrorio
                 }
 
 
-                var dayPrefab = Instantiate(mDayItemPrefab, dayPanel.transform).GetComponent<Toggle>();
-                dayPrefab.interactable = true;
-                dayPrefab.group = mDaysPanel;
-                dayPrefab.isOn = i == selectedDay;
+                var dayToggle = Instantiate(mDayItemPrefab, dayPanel.transform).GetComponent<Toggle>();
+                dayToggle.interactable = true;
+                dayToggle.group = mDaysPanel;
+                dayToggle.isOn = i == selectedDay;
                 // The toggle group turns the old day off and this one on, so only the on event
                 // updates the selection.
-                dayPrefab.onValueChanged.AddListener((value) => {
+                dayToggle.onValueChanged.AddListener((value) => {
                     if (value)
                     {
                         selectedDay = day.Day;
                         UpdateResult();
                     }
                 });
-                var dayText = dayPrefab.GetComponentInChildren<Text>();
+                var dayText = dayToggle.GetComponentInChildren<Text>();
                 dayText.text = i + "";
 
             }
@@ -154,9 +154,9 @@ namespace Calrorio
             int fillEnd = (int)lastMonthDay.DayOfWeek < (int)firstDayOfWeek ? (int)firstDayOfWeek - (int)lastMonthDay.DayOfWeek : (int)firstDayOfWeek - (int)lastMonthDay.DayOfWeek + 7;
             for (int i = 1; i < fillEnd; i++)
             {
-                var dayPrefab = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
+                var dayToggle = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
                     .GetComponent<Toggle>();
-                dayPrefab.interactable = false;
+                dayToggle.interactable = false;
             }
 
             UpdateResult();
