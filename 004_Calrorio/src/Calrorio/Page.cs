@@ -332,8 +332,8 @@ namespace Calrorio
             if (prefab == null)
                 return;
 
-            var gameObject = GameObject.Instantiate(prefab, GetComponent<RectTransform>(), false);
-            mGame = gameObject.GetComponent<Game>();
+            var gameInstance = GameObject.Instantiate(prefab, GetComponent<RectTransform>(), false);
+            mGame = gameInstance.GetComponent<Game>();
             mGame.Load(this, aData, aType);
 
             // A loaded game clears the narration reference in the page data, and OnLoaded skips
@@ -418,8 +418,8 @@ namespace Calrorio
         public virtual Layer CreateLayer(Xml.Layer lData)
         {
             GameObject prefab = Config.Instance.GetLayerPrefab(lData.type);
-            GameObject gameObject = GameObject.Instantiate(prefab, mLayerRoot, false);
-            Layer layer = gameObject.GetComponent<Layer>();
+            GameObject layerObject = GameObject.Instantiate(prefab, mLayerRoot, false);
+            Layer layer = layerObject.GetComponent<Layer>();
 
             layer.Load(this, lData);
             mLayers.Insert(0, layer);
@@ -430,8 +430,8 @@ namespace Calrorio
         public virtual Layer LoadLayer(Xml.Layer lData)
         {
             GameObject prefab = Config.Instance.GetLayerPrefab(lData.type);
-            GameObject gameObject = GameObject.Instantiate(prefab, mLayerRoot, false);
-            Layer layer = gameObject.GetComponent<Layer>();
+            GameObject layerObject = GameObject.Instantiate(prefab, mLayerRoot, false);
+            Layer layer = layerObject.GetComponent<Layer>();
 
             layer.Load(this, lData);
             mLayers.Add(layer);
@@ -594,8 +594,8 @@ namespace Calrorio
             if (alreadyLoaded != null)
                 return alreadyLoaded;
 
-            GameObject gameObject = GameObject.Instantiate(Config.Instance.mAudioPrefab, mAudioRoot, false);
-            AudioEffect effect = gameObject.GetComponent<AudioEffect>();
+            GameObject effectObject = GameObject.Instantiate(Config.Instance.mAudioPrefab, mAudioRoot, false);
+            AudioEffect effect = effectObject.GetComponent<AudioEffect>();
 
             effect.Load(aData);
             if (aIndex == -1)
