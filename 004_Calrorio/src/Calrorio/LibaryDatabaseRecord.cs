@@ -35,10 +35,10 @@ namespace Calrorio
 
         public override bool Equals(System.Object aObjektum)
         {
-            if (aObjektum is LibaryDatabaseRecord LibaryDatabaseRecord)
+            if (aObjektum is LibaryDatabaseRecord lRecord)
             {
                 // Compares book names, so only records with the same name count as equal.
-                return string.Equals(LibaryDatabaseRecord.mBookName, mBookName);
+                return string.Equals(lRecord.mBookName, mBookName);
             }
             return false;
         }
