@@ -95,7 +95,7 @@ namespace Calrorio
         {
             // Each page contributes up to 2 attempts out of 2 elements, e.g. one page with only
             // the left side up gives 1 / 2.
-            var ret2 = new SumFlashCardsResult(base.SumValue(prev))
+            var result = new SumFlashCardsResult(base.SumValue(prev))
             {
                 mNumberOfAttempts = (mLeftUpside ? 1 : 0) + (mRightUpside ? 1 : 0),
                 mNumberOfElements = 2
@@ -103,14 +103,14 @@ namespace Calrorio
             if (prev != null)
             {
                 // Counts are carried over only when the previous sum is also a flash-card sum.
-                if (prev as SumFlashCardsResult is SumFlashCardsResult r)
+                if (prev is SumFlashCardsResult r)
                 {
-                    ret2.mNumberOfAttempts += r.mNumberOfAttempts;
-                    ret2.mNumberOfElements += r.mNumberOfElements;
+                    result.mNumberOfAttempts += r.mNumberOfAttempts;
+                    result.mNumberOfElements += r.mNumberOfElements;
                 }
             }
 
-            return ret2;
+            return result;
         }
     }
 
