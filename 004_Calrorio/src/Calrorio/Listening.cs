@@ -267,12 +267,12 @@ namespace Calrorio
 			}
 			// Thresholds: below 0.33 is Bad, below 0.66 is Average, otherwise Good. Example: 1 of
 			// 3 gives 0.333, which is Average; 2 of 3 gives 0.667, which is Good.
-			float percent = (float)numCorrect / mData.items.Count;
-			if (percent < (0.33f))
+			float rate = (float)numCorrect / mData.items.Count;
+			if (rate < (0.33f))
 			{
 				UserRating = Rating.Bad;
 			}
-			else if (percent >= (0.33f) && percent < (0.66f))
+			else if (rate >= (0.33f) && rate < (0.66f))
 			{
 				UserRating = Rating.Average;
 			}
