@@ -53,7 +53,7 @@ namespace Calrorio
 			int middleIndex = startIndex++;
 
 			const int segment = 12;
-			const float doublePi = 3.1415927f * 2;
+			const float doublePi = Mathf.PI * 2;
 			// Using <= adds 13 rim points so the last matches the first and closes the fan with 12
 			// triangles.
 			for (int i = 0; i <= segment; ++i)
