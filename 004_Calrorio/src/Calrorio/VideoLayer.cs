@@ -107,8 +107,7 @@ namespace Calrorio
         /// </summary>
         private void ConvertToNewVariableSystem()
         {
-            var currentCount = mData.variables.Count;
-            if (currentCount > 0) return;
+            if (mData.variables.Count > 0) return;
 
             mData.SetVariable<bool>("loop", mData.videoloop);
             mData.SetVariable<bool>("autoplay", mData.autoplay);
