@@ -471,8 +471,7 @@ namespace Calrorio
             {
                 if (mFrames.Count > 0)
                 {
-                    Texture frame = mFrames[mCurrentIndex];
-                    mImage.texture = frame;
+                    mImage.texture = mFrames[mCurrentIndex];
                 }
             }
         }
