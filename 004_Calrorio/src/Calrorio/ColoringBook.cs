@@ -574,8 +574,7 @@ namespace Calrorio
             // Shifts from the pivot-relative local point to texture pixels. For example, a 200
             // wide layer with pivot x 0.5 adds 100. Texture and rect are assumed to match in pixel
             // size.
-            Vector2 v = (Vector2)aTransform.InverseTransformPoint(aInput) + new Vector2(aTransform.sizeDelta.x * aTransform.pivot.x, aTransform.sizeDelta.y * aTransform.pivot.y);
-            return v;
+            return (Vector2)aTransform.InverseTransformPoint(aInput) + new Vector2(aTransform.sizeDelta.x * aTransform.pivot.x, aTransform.sizeDelta.y * aTransform.pivot.y);
         }
 
         /// <summary>
