@@ -120,7 +120,6 @@ namespace Calrorio
 
             Layer l = null;
             Layer op = null;
-            CardLayer cl = null;
             foreach (Pair p in mData.pairs)
             {
                 l = mPage.GetLayer(p.layer1);
@@ -138,13 +137,11 @@ namespace Calrorio
                 op.InteractionType = Layer.InteractType.Press;
                 op.InteractionTarget = l;
 
-                cl = (CardLayer)l;
                 // mItems always gets both cards of a pair together, so its count is even and half
                 // of it is the number of pairs.
-                mItems.Add(cl);
+                mItems.Add((CardLayer)l);
 
-                cl = (CardLayer)op;
-                mItems.Add(cl);
+                mItems.Add((CardLayer)op);
             }
 
             mScore = 0;
