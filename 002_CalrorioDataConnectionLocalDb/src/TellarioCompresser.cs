@@ -53,16 +53,7 @@ namespace Calrorio.DataConnection.LocalDb
             ReadFully(zipStream, bytes, sizeof(int));
             int fileLength = BitConverter.ToInt32(bytes, 0);
             bytes = new byte[fileLength];
-            int totalRead = 0;
-            while (totalRead < bytes.Length)
-            {
-                int read = zipStream.Read(bytes, totalRead, bytes.Length - totalRead);
-                if (read <= 0)
-                {
-                    break;
-                }
-                totalRead += read;
-            }
+            ReadFully(zipStream, bytes, bytes.Length);
 
             string sFilePath = Path.Combine(sDir, sRelativePath);
             if (!IsInsideDirectory(sDir, sFilePath))
