@@ -38,7 +38,7 @@ namespace Calrorio.App.UI
 
 		public ColoringBookOverlay mColoringBookOverlay;
 
-		protected Coroutine mResultRoutine;
+		private Coroutine mResultRoutine;
 
 
 		public bool HasGame
@@ -117,10 +117,7 @@ namespace Calrorio.App.UI
 			// Only string-named Invoke calls are cancelled here; the result is shown by a
 			// coroutine, which is stopped separately.
 			CancelInvoke("ShowResultDelayed");
-			if (mResultRoutine != null) {
-				StopCoroutine (mResultRoutine);
-				mResultRoutine = null;
-			}
+			StopResultRoutine();
 		}
 
 		public void SetActive(bool aActive){
@@ -237,10 +234,7 @@ namespace Calrorio.App.UI
 			}
 				
 			CancelInvoke("ShowResultDelayed");
-			if (mResultRoutine != null) {
-				StopCoroutine (mResultRoutine);
-				mResultRoutine = null;
-			}
+			StopResultRoutine();
 				
 		}
 
@@ -269,6 +263,13 @@ namespace Calrorio.App.UI
 			float lDelay = Config.Instance != null ? Config.Instance.mGameEndDelay : 1.5f;
 
 			mResultRoutine = StartCoroutine(ShowResultDelayed(lDelay));
+		}
+
+		protected void StopResultRoutine(){
+			if (mResultRoutine != null) {
+				StopCoroutine (mResultRoutine);
+				mResultRoutine = null;
+			}
 		}
 
 		IEnumerator ShowResultDelayed(float lDelay){

@@ -110,11 +110,7 @@ namespace Calrorio.App.UI
             // Stops a pending delayed result call so no result window appears after the game has
             // stopped.
             CancelInvoke("ShowResultDelayed");
-            if (mResultRoutine != null)
-            {
-                StopCoroutine(mResultRoutine);
-                mResultRoutine = null;
-            }
+            StopResultRoutine();
             if (mWindowInfo.gameObject.activeSelf)
                 mWindowInfo.gameObject.SetActive(false);
             if (mWindowResult.gameObject.activeSelf)
