@@ -185,6 +185,11 @@ namespace Calrorio.DataConnection.LocalDb
             notification.createdAt = DateTime.Now;
             database.mNotificationsNotSent.Add(notification);
             mNotificationsInFlight.Add(notification);
+            Send(notification);
+        }
+
+        private void Send(Notification notification)
+        {
             mEndpoint.SendData(() => { mNotificationsInFlight.Remove(notification); OnNotificationSent(notification); },
                 (message, errorCode) => { mNotificationsInFlight.Remove(notification); OnErrorRecived(message, errorCode); }, notification);
         }
@@ -210,8 +215,7 @@ namespace Calrorio.DataConnection.LocalDb
             {
                 if (mUserProvider.IsUserHavePermission(not.userId) && mNotificationsInFlight.Add(not))
                 {
-                    mEndpoint.SendData(() => { mNotificationsInFlight.Remove(not); OnNotificationSent(not); },
-                        (message, errorCode) => { mNotificationsInFlight.Remove(not); OnErrorRecived(message, errorCode); }, not);
+                    Send(not);
                 }
             }
         }
