@@ -183,18 +183,24 @@ namespace Calrorio
                     // Answers become pressable only after the fade in, matching their disabling in
                     // OnAnswerClick.
                     mIsFading = false;
-                    if (mReadButtonLayer != null)
-                        mReadButtonLayer.InteractionEnabled = true;
-                    if (mAnswer1Layer != null)
-                        mAnswer1Layer.InteractionEnabled = true;
-                    if (mAnswer2Layer != null)
-                        mAnswer2Layer.InteractionEnabled = true;
-                    if (mAnswer3Layer != null)
-                        mAnswer3Layer.InteractionEnabled = true;
-                    if (mAnswer4Layer != null)
-                        mAnswer4Layer.InteractionEnabled = true;
+                    SetButtonsInteractable(true);
                 }
             }
+        }
+
+        //----------------------------------------------------------------------
+        private void SetButtonsInteractable(bool aInteractable)
+        {
+            if (mReadButtonLayer != null)
+                mReadButtonLayer.InteractionEnabled = aInteractable;
+            if (mAnswer1Layer != null)
+                mAnswer1Layer.InteractionEnabled = aInteractable;
+            if (mAnswer2Layer != null)
+                mAnswer2Layer.InteractionEnabled = aInteractable;
+            if (mAnswer3Layer != null)
+                mAnswer3Layer.InteractionEnabled = aInteractable;
+            if (mAnswer4Layer != null)
+                mAnswer4Layer.InteractionEnabled = aInteractable;
         }
 
         //----------------------------------------------------------------------
@@ -223,16 +229,7 @@ namespace Calrorio
                     mAnswer4Layer.CanvasGroup.alpha = 1.0f;
             }
 
-            if (mReadButtonLayer != null)
-                mReadButtonLayer.InteractionEnabled = true;
-            if (mAnswer1Layer != null)
-                mAnswer1Layer.InteractionEnabled = true;
-            if (mAnswer2Layer != null)
-                mAnswer2Layer.InteractionEnabled = true;
-            if (mAnswer3Layer != null)
-                mAnswer3Layer.InteractionEnabled = true;
-            if (mAnswer4Layer != null)
-                mAnswer4Layer.InteractionEnabled = true;
+            SetButtonsInteractable(true);
 
             // Loads the question without speaking it.
             LoadQuestion(mQuestionIndex, false);
@@ -519,16 +516,7 @@ namespace Calrorio
                     break;
             }
 
-            if (mReadButtonLayer)
-                mReadButtonLayer.InteractionEnabled = false;
-            if (mAnswer1Layer != null)
-                mAnswer1Layer.InteractionEnabled = false;
-            if (mAnswer2Layer != null)
-                mAnswer2Layer.InteractionEnabled = false;
-            if (mAnswer3Layer != null)
-                mAnswer3Layer.InteractionEnabled = false;
-            if (mAnswer4Layer != null)
-                mAnswer4Layer.InteractionEnabled = false;
+            SetButtonsInteractable(false);
 
             Answer vAnswer = new Answer();
             vAnswer.iscorrect = vIsCorrect;
