@@ -86,6 +86,15 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void ALoginIsOnlineWhenItsCallbackRunsThoughNoTableRefreshesAfterIt()
+        {
+            var table = new DatabaseUserTable(Calrorio.DataConnection.API.EndpointProvider.AccountEndpoint);
+            UsertableInnerState? inner = null;
+            Answer<LoginState>(cb => table.Login((state, code) => { inner = table.InnerState; cb(state, code); }, "teacher@school.example", "Teach123"));
+            Assert.Equal(UsertableInnerState.Online_LoggedIn, inner);
+        }
+
+        [Fact]
         public void ClassCodeLogsTheChildInAndLogOutLeavesNoUser()
         {
             StartApp();

@@ -115,6 +115,38 @@ namespace Calrorio.Tests
             Assert.Equal(25, Field<int>("ActiveUser", "tokens"));
         }
 
+        /// <summary>Queues a session of the child that is not sent yet, as while offline.</summary>
+        void Unsent(DateTime startedAt, string book) =>
+            DatabaseTables.bookReadingDataTable.SendData(new BookReadingData { userId = childId, bookId = book, startedAt = startedAt, duration = 1300, pagesVisited = new[] { 0 }, lastPageVisited = 0 }, false);
+
+        [Fact]
+        public void UnsentSessionsOfOneDayKeepTheStreakAndOnesOfABookNoLongerListedEarnNothing()
+        {
+            ParentWithChild();
+            Process.Online(false);
+            Unsent(DateTime.Now.AddDays(-1), "b1");
+            Unsent(DateTime.Now, "b1");
+            float progress = DatabaseTables.statisticsProvider.TodayStreakProgress(childId);
+            Unsent(DateTime.Now, "b1");
+            Assert.Equal(progress, DatabaseTables.statisticsProvider.TodayStreakProgress(childId));
+
+            Unsent(DateTime.Now, "gone");
+            Assert.Equal(3 * 1300, DatabaseTables.statisticsProvider.GetStatistics(childId).totalReadTime);
+        }
+
+        [Fact]
+        public void ALaterDayAndWeekStartTheirTotalsFromZero()
+        {
+            ParentWithChild((0, "b2", Enumerable.Range(0, 15).ToArray()));
+            Assert.True(Users.GetMyChildren().Single().statistics.thisWeekTokenCount > 0);
+            Process.Online(false);
+            StatisticProvider.Now = DateTime.Now.AddDays(14);
+            Unsent(StatisticProvider.Now, "b1");
+            var statistic = DatabaseTables.statisticsProvider.GetStatistics(childId);
+            Assert.Equal((1300f, 1300f), (statistic.todayReadTime, statistic.thisWeekReadTime));
+            Assert.Equal((0, 0), (statistic.thisWeekTokenCount, statistic.lastWeekTokenCount));
+        }
+
         [Fact]
         public void BadgesShowEarnedFirstAndTheStreakBadgeForTheStreakReached()
         {

@@ -46,6 +46,7 @@ namespace Calrorio.Tests
         public void HomeShelvesListTheShelfBooksPopularBooksAndTheTopicOfInterest()
         {
             Open(child: true);
+            DatabaseTables.bookTable.GetById("b4").terms = null; // a book the server sends without terms
             PresenterNavigator._OpenScreen("Library");
             Assert.Equal(new[] { "How Bees Build", "The Fox and the Moon" }, Titles(ShelfTitled("HomeScreenShelves", "New this month")));
             var shelves = Data("HomeScreenShelves").GetItems();
@@ -59,6 +60,7 @@ namespace Calrorio.Tests
         public void BookDetailsShowTheBookAndTogglingFavouriteReachesTheTableTheServerAndTheShelf()
         {
             Open(child: true);
+            DatabaseTables.bookTable.GetById("b1").terms = null;
             PresenterNavigator._OpenScreen("BookDetails", Params("BookDetails", "bookId", "b3"));
             var screen = PresenterNavigator.GetPresenterScreen("BookDetails").transform;
             Assert.Equal("The Fox and the Moon", screen.Find("BookDetails").GetComponent<Text>().text);
@@ -109,6 +111,7 @@ namespace Calrorio.Tests
         public void SearchByTextAndByTopicReturnsTheMatchingBooksOnly()
         {
             Open(child: false);
+            DatabaseTables.bookTable.GetById("b4").terms = null;
             PresenterNavigator._OpenScreen("Library");
             SearchText.text = "owl";
             SearchSubmit.Submit();
@@ -143,6 +146,20 @@ namespace Calrorio.Tests
             var similar = Titles(rewards.GetItems().Single());
             Assert.NotEmpty(similar);
             Assert.DoesNotContain("The Owl Who Stayed Up", similar);
+
+            // The reward strip, 1000 wide in a 300 wide view, centres its middle slot.
+            var screen = PresenterNavigator.GetPresenterScreen("BookRewards").transform;
+            var strip = Scenes.Object("RewardStrip", screen);
+            ((RectTransform)strip.transform).sizeDelta = new Vector2(300, 100);
+            var scroll = strip.AddComponent<ScrollRect>();
+            scroll.content = (RectTransform)Scenes.Object("Content", strip.transform).transform;
+            scroll.content.sizeDelta = new Vector2(1000, 100);
+            var positioner = strip.AddComponent<Calrorio.App.UI.BookRewardContentPositioner>();
+            (positioner.scrollRect, positioner.horizontalLayout) = (scroll, scroll.content.gameObject.AddComponent<HorizontalLayoutGroup>());
+            positioner.contentSizeFitter = scroll.content.gameObject.AddComponent<ContentSizeFitter>();
+            positioner.bookTotalCountPresenter = Show(screen, "BookRewards", "bookTotalCount");
+            strip.SetActive(true);
+            Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 3);
         }
 
         [Fact]

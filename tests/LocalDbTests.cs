@@ -55,6 +55,31 @@ namespace Calrorio.Tests
         }
 
         [Fact]
+        public void ADownloadThatFailedIsTriedAgainOnTheNextRefresh()
+        {
+            using (var server = new Loopback(Catalogue))
+            {
+                Start(server);
+                Pump(() => DatabaseTables.bookTable.GetAll().Length == 2);
+                DatabaseTables.SaveToDisk();
+            }
+
+            int downloads = 0;
+            using var newer = new Loopback(r => r.Path.EndsWith("latestUpdate") ? (200, "{\"result\":\"2026-03-01T00:00:00\"}")
+                : r.Path.EndsWith("/books") && downloads++ == 0 ? (404, "{}") : Catalogue(r));
+            Start(newer);
+            TableState? state = null;
+            DatabaseTables.bookTable.RefreshTable(s => state = s, true);
+            Pump(() => state != null);
+            Assert.Equal(1, downloads);
+
+            state = null;
+            DatabaseTables.bookTable.RefreshTable(s => state = s, true);
+            Pump(() => state != null);
+            Assert.Equal(2, downloads);
+        }
+
+        [Fact]
         public void ConfigFallsBackToDefaultsWhereTheServerHasNoRow()
         {
             using var server = new Loopback(Catalogue);

@@ -241,8 +241,9 @@ namespace Calrorio.DataConnection.API
         }
 
         /// <summary>
-        /// An array becomes its first element, or null if it is empty. An object is converted and
-        /// kept, and any other value, such as false or a string, becomes null.
+        /// An array becomes its first element, or null if it is empty. An object is kept, for
+        /// ConvertObject converts it with the other children, and any other value, such as false
+        /// or a string, becomes null.
         /// </summary>
         static void ReplaceArrayToObj(JObject obj, string key)
         {
@@ -255,7 +256,6 @@ namespace Calrorio.DataConnection.API
                 }
                 else if (value is JObject objValue)
                 {
-                    ConvertObject(objValue);
                     obj[key] = objValue;
                 }
                 else

@@ -85,6 +85,7 @@ namespace Calrorio.DataConnection.LocalDb
             if (state == State.LoadingOffline ||
                 state == State.Offline ||
                 state == State.NoData ||
+                state == State.NeedsUpdate ||
                 state == State.UpToDate)
             {
                 return true;
@@ -101,6 +102,7 @@ namespace Calrorio.DataConnection.LocalDb
 
             if (state == State.LoadingOffline ||
                 state == State.Offline ||
+                state == State.NeedsUpdate ||
                 state == State.UpToDate)
             {
                 mState = State.UpdateCheckRequested;

@@ -637,6 +637,10 @@ namespace Calrorio.DataConnection.LocalDb
                     () => // remote data arrived, start updating
                     {
                         activeUser.SetData(user, children); // save data so the sub-values are assigned to this instance
+                        // These run before the refreshes start, so Online_LoggedIn is reached
+                        // before done is called, even when a refresh answers at once.
+                        SendOneTimeNotification(TableState.Downloaded);
+                        InnerState = UsertableInnerState.Online_LoggedIn;
                         if(bookUserData != null) // get information on what the user has and not read yet
                         {
                             bookUserData.RefreshTable(
@@ -661,11 +665,6 @@ namespace Calrorio.DataConnection.LocalDb
                         {
                             if(done != null) done();
                         }  
-
-                        // These run right after the refreshes start, so Online_LoggedIn is reached
-                        // before done is called when the refreshes complete later.
-                        SendOneTimeNotification(TableState.Downloaded);
-                        InnerState = UsertableInnerState.Online_LoggedIn;
                     }
                 );                 
             }

@@ -164,8 +164,8 @@ namespace Calrorio.DataConnection.LocalDb
                         if (i > 0)
                         {
                             // A calendar gap between neighbouring sessions clears the found day,
-                            // so only the last consecutive run counts.
-                            if (notSentReadingDatas[i].startedAt.Date.AddDays(-1) !=
+                            // so only the last consecutive run counts; the same day is no gap.
+                            if (notSentReadingDatas[i].startedAt.Date.AddDays(-1) >
                                 notSentReadingDatas[i - 1].startedAt.Date )
                             {
                                 lastDay = new DateTime();
@@ -214,11 +214,12 @@ namespace Calrorio.DataConnection.LocalDb
                     result = AddReleventData(result, relevantData);
                     result.currentStreak = (int) GetStreakProgress(me);
 
-                    // Exactly one week after the last stored date, this week's tokens become last
-                    // week's; a gap longer than a week skips this shift.
-                    if ((StartOfWeek(Now) - StartOfWeek(lastDateTime)).Days == 7)
+                    // One week after the last stored date, this week's tokens become last week's;
+                    // after a longer gap both are old and start from zero.
+                    var weeksGap = (StartOfWeek(Now) - StartOfWeek(lastDateTime)).Days;
+                    if (weeksGap >= 7)
                     {
-                        result.lastWeekTokenCount = result.thisWeekTokenCount;
+                        result.lastWeekTokenCount = weeksGap == 7 ? result.thisWeekTokenCount : 0;
                         result.thisWeekTokenCount = 0;
                     }
 
@@ -340,12 +341,17 @@ namespace Calrorio.DataConnection.LocalDb
 
                 if (dataTime.Date.Equals(today))
                 {
+                    // A stored total from an earlier day is not today's, so it starts from zero.
+                    if (!readToday)
+                        result.todayReadTime = 0;
                     readToday = true;
                     result.todayReadTime += data.duration;
                 }
 
                 if (StartOfWeek(dataTime).Equals(thisWeek))
                 {
+                    if (!readThisWeek)
+                        result.thisWeekReadTime = 0;
                     readThisWeek = true;
                     result.thisWeekReadTime += data.duration;
                 }
@@ -427,7 +433,7 @@ namespace Calrorio.DataConnection.LocalDb
                 {
                     // A book with no stored user data starts from this session's pages and
                     // duration.
-                    oldData = new ProgressData{bookId = book.id, pagesVisited = data.pagesVisited, timeSpent = data.duration};
+                    oldData = new ProgressData{bookId = data.bookId, pagesVisited = data.pagesVisited, timeSpent = data.duration};
                     bookUserDatas.Add(oldData);
                 }
                 else

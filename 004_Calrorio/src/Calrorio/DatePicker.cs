@@ -108,9 +108,8 @@ namespace Calrorio
 
             //fill start
             var firstMonthDay = new DateTime(selectedYear, selectedMonth, 1);
-            // Blank cells before day 1. When day 1 falls on the first weekday this gives 7, not 0:
-            // one whole blank row, and day 1 then opens a new row.
-            int fillStart = (int)firstMonthDay.DayOfWeek > (int)firstDayOfWeek ? (int)firstMonthDay.DayOfWeek - (int)firstDayOfWeek : (int)firstMonthDay.DayOfWeek + 7 - (int)firstDayOfWeek;
+            // Blank cells before day 1; none when day 1 falls on the first weekday.
+            int fillStart = (int)firstMonthDay.DayOfWeek >= (int)firstDayOfWeek ? (int)firstMonthDay.DayOfWeek - (int)firstDayOfWeek : (int)firstMonthDay.DayOfWeek + 7 - (int)firstDayOfWeek;
             for (int i = 1; i <= fillStart; i++)
             {
                 var dayToggle = Instantiate(mFaultDayItemPrefab, dayPanel.transform)
@@ -121,8 +120,8 @@ namespace Calrorio
             for (int i = 1; i <= dayInMonth; i++)
             {
                 var day = new DateTime(selectedYear, selectedMonth, i);
-                // Each week starts a new row panel at the culture's first weekday.
-                if (day.DayOfWeek == firstDayOfWeek)
+                // Each week after the first starts a new row panel at the culture's first weekday.
+                if (day.DayOfWeek == firstDayOfWeek && i > 1)
                 {
                     //new row
                     dayPanel = Instantiate(mWeekPanelPrefab, mDaysPanel.transform);

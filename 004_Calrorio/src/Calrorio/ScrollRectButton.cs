@@ -80,16 +80,16 @@ namespace Calrorio
 					break;
 
 				case Direction.Up:
-					if (mScrollRect.verticalNormalizedPosition > 0 != mButton.interactable)
+					if (mScrollRect.verticalNormalizedPosition < 1 != mButton.interactable)
 					{
-						mButton.interactable = mScrollRect.verticalNormalizedPosition > 0;
+						mButton.interactable = mScrollRect.verticalNormalizedPosition < 1;
 					}
 					break;
 
 				case Direction.Down:
-					if (mScrollRect.verticalNormalizedPosition < 1 != mButton.interactable)
+					if (mScrollRect.verticalNormalizedPosition > 0 != mButton.interactable)
 					{
-						mButton.interactable = mScrollRect.verticalNormalizedPosition < 1;
+						mButton.interactable = mScrollRect.verticalNormalizedPosition > 0;
 					}
 					break;
 			}
@@ -117,13 +117,13 @@ namespace Calrorio
 					break;
 
 				case Direction.Up:
-					if(mScrollRect.verticalNormalizedPosition <= 0)
+					if(mScrollRect.verticalNormalizedPosition >= 1)
 						return;
 					momentum += new Vector2(0, -mSpeed);
 					break;
 
 				case Direction.Down:
-					if(mScrollRect.verticalNormalizedPosition >= 1)
+					if(mScrollRect.verticalNormalizedPosition <= 0)
 						return;
 					momentum += new Vector2(0, mSpeed);
 					break;

@@ -51,9 +51,9 @@ namespace Calrorio.App.UI
 			if(bookTotalCount <= 0)
 				return;
 
-			// The slot's centre offset minus half the viewport width, divided by the scroll range
-			// and clamped to 0..1.
-			scrollRect.horizontalNormalizedPosition = UnityEngine.Mathf.Clamp01((FindObjectsOfType<Calrorio.DataConnection.Presenter.ListItemPresenter>()[0].gameObject.transform.GetComponent<RectTransform>().sizeDelta.x / 2 * (itemWidth + itemSpace) + itemWidth / 2 - rtScrollRectWidth / 2) / maxWidth);
+			// The middle slot's centre offset minus half the viewport width, divided by the scroll
+			// range and clamped to 0..1.
+			scrollRect.horizontalNormalizedPosition = UnityEngine.Mathf.Clamp01((Mathf.Floor(bookTotalCount / 2) * (itemWidth + itemSpace) + itemWidth / 2 - rtScrollRectWidth / 2) / maxWidth);
 
 			contentSizeFitter.enabled = true;
 		}

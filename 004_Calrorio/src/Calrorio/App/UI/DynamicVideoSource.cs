@@ -47,16 +47,14 @@ namespace Calrorio.App.UI
                 // loading starts.
                 return;
             }
+            // Reset and fetched before the coroutine, whose first step runs at once.
+            panelIndex = 0;
+
+            mPlayer = GetComponent<VideoPlayer>();
             if (isActiveAndEnabled)
             {
                 StartCoroutine(LoadVideoClip());
             }
-            // The coroutine is started before panelIndex is reset and before mPlayer is fetched.
-            // Its first step runs at once, so it loads the clip for whichever panel was left from
-            // the last time.
-            panelIndex = 0;
-
-            mPlayer = GetComponent<VideoPlayer>();
             mScrollSnap.ResetSimpleScrollSnap();
             mPlayer.clip = currentVideoClip;
             SetupRenderTexture();

@@ -486,7 +486,7 @@ namespace Calrorio.DataConnection.Presenter
 				// Books are ranked by how many of the child's interest terms they carry. Ties keep
 				// table order, because OrderByDescending is a stable sort.
 				var descRecommended = DatabaseTables.bookTable.GetAll(TranslationManager.GetLang())
-									  .Select(b => new { book = b, recommends = b.terms.Count(t => targetTerms.Contains(t)) })
+									  .Select(b => new { book = b, recommends = b.terms?.Count(t => targetTerms.Contains(t)) ?? 0 })
 									  .OrderByDescending(e => e.recommends)
 									  .Take(limit);
 
@@ -554,7 +554,7 @@ namespace Calrorio.DataConnection.Presenter
 			{
 				shelf.title = topic.title;
 
-				var books = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => { return b.terms.Contains(topic.id); }, null, TranslationManager.GetLang());
+				var books = DatabaseTables.bookTable.SelectItems((Calrorio.DataConnection.Model.Book b) => { return b.terms != null && b.terms.Contains(topic.id); }, null, TranslationManager.GetLang());
 
 				foreach (var book in books)
 				{
@@ -736,7 +736,7 @@ namespace Calrorio.DataConnection.Presenter
 				return terms;
 			}
 
-			var targetTerms = targetBook.terms.Where(t => Array.Exists(taxonomyTerms, tt => tt.id == t));
+			var targetTerms = targetBook.terms?.Where(t => Array.Exists(taxonomyTerms, tt => tt.id == t));
 
 			if (targetTerms == null)
 			{

@@ -20,7 +20,7 @@ namespace Calrorio.DataConnection.Presenter
                 return result;
             // Shuffling with a fresh Guid per book gives a different order on every call. Any book
             // sharing at least one term with the target matches.
-            result = books.Where(b => (b.terms.Intersect(targetTerms)).Count() > 0)
+            result = books.Where(b => b.terms != null && (b.terms.Intersect(targetTerms)).Count() > 0)
                 .OrderBy(b => System.Guid.NewGuid()).ToList();
                     
             // Removal comes after the shuffle, so the target book never appears in its own list.
@@ -118,7 +118,7 @@ namespace Calrorio.DataConnection.Presenter
                 // topics shared by both the book and the child count here, so a child with no
                 // overlap gets nothing from this step and falls through to the wider steps below.
                 filtered = filtered.Where((b) => {
-                    return b.terms.Intersect(levelTerms).Count() > 0 && ( 
+                    return b.terms != null && b.terms.Intersect(levelTerms).Count() > 0 && ( 
                         b.terms.Intersect(intersectTopicTerms).Count() > 0); 
                     }).OrderBy(bb => System.Guid.NewGuid()).ToList();
                 
@@ -131,7 +131,7 @@ namespace Calrorio.DataConnection.Presenter
                     // Distinct keeps the first copy, so earlier tiers keep their place at the
                     // front of the shelf.
                     filtered = filtered.Concat(DatabaseTables.bookTable.GetAll(TranslationManager.GetLang()).Where((b => {
-                        return b.terms.Intersect(levelTerms).Count() > 0 && (b.terms.Intersect(topicTerms).Count() > 0 
+                        return b.terms != null && b.terms.Intersect(levelTerms).Count() > 0 && (b.terms.Intersect(topicTerms).Count() > 0 
                             || b.terms.Intersect(childTopicTerms).Count() > 0); 
                         })).OrderBy(b => System.Guid.NewGuid()).ToList())
                             .Distinct().ToList();
@@ -146,7 +146,7 @@ namespace Calrorio.DataConnection.Presenter
                     var genreTerms = GetTerms_GenresByBook(targetBook);
                     var genreFiltered = DatabaseTables.bookTable.GetAll(TranslationManager.GetLang()).ToList();
                     genreFiltered = genreFiltered.Where((b => {
-                        return b.terms.Intersect(levelTerms).Count() > 0 && b.terms.Intersect(genreTerms).Count() > 0; 
+                        return b.terms != null && b.terms.Intersect(levelTerms).Count() > 0 && b.terms.Intersect(genreTerms).Count() > 0; 
                         })).OrderBy(b => System.Guid.NewGuid()).ToList();
                     filtered = filtered.Concat(genreFiltered).Distinct().ToList();
                     
@@ -161,7 +161,7 @@ namespace Calrorio.DataConnection.Presenter
                     // too few books share the level.
                     var genreFiltered = DatabaseTables.bookTable.GetAll(TranslationManager.GetLang()).ToList();
                     genreFiltered = genreFiltered.Where((b => {
-                        return b.terms.Intersect(levelTerms).Count() > 0; 
+                        return b.terms != null && b.terms.Intersect(levelTerms).Count() > 0; 
                         })).OrderBy(b => System.Guid.NewGuid()).ToList();
                     filtered = filtered.Concat(genreFiltered).Distinct().ToList();
                     
@@ -360,7 +360,7 @@ namespace Calrorio.DataConnection.Presenter
                     {
                         bool found = true;
 
-                        found = e.terms.Any(t => t == termId && selectedTermsByTaxonomy[firstTaxonomy].Contains(t)); 
+                        found = e.terms != null && e.terms.Any(t => t == termId && selectedTermsByTaxonomy[firstTaxonomy].Contains(t)); 
                         // Starting at 1 skips the first taxonomy, and ElementAt(i) assumes the
                         // dictionary still enumerates in insertion order, so index 0 here is
                         // firstTaxonomy.

@@ -258,7 +258,7 @@ namespace Calrorio.DataConnection.Presenter
                         // chosen topics.
                         Book[] booksOfInterest =
                             DatabaseTables.bookTable.SelectItems<int>( b =>
-                                b.terms.Intersect( interestedTopics ).Count() > 0, null, TranslationManager.GetLang() ) ;
+                                b.terms != null && b.terms.Intersect( interestedTopics ).Count() > 0, null, TranslationManager.GetLang() ) ;
 
                         foreach( Book b in booksOfInterest )
                         {
@@ -314,7 +314,7 @@ namespace Calrorio.DataConnection.Presenter
 			{
 				dataModel.title = mTopic.title;
 				dataModel.topicImage = new DynamicImage( mTopic.imageUrls, false, false );
-				foreach( Book b in DatabaseTables.bookTable.SelectItems<int>( book => book.terms.Contains( mTopic.id ), null, TranslationManager.GetLang() ) )
+				foreach( Book b in DatabaseTables.bookTable.SelectItems<int>( book => book.terms != null && book.terms.Contains( mTopic.id ), null, TranslationManager.GetLang() ) )
 				{
 					dataModel.items.Add( ConvertBookToShelfBook( b ) );
 				}

@@ -95,7 +95,7 @@ namespace Calrorio.DataConnection.Presenter
                     {
                         isSelected = isSelected &&
                                      (selectedTermsByTaxonomy.ElementAt(i).Value.Contains("any") ||
-                                      book.terms.Any(t => 
+                                      book.terms != null && book.terms.Any(t => 
                                          selectedTermsByTaxonomy.ElementAt(i).Value.Contains(t)));
                     }
 
@@ -443,7 +443,7 @@ namespace Calrorio.DataConnection.Presenter
                     if (mTopic != null)
                     {
                         selectedBooks = DatabaseTables.bookTable.SelectItems<int>(b =>
-                                b.terms.Contains(mTopic.id)
+                                b.terms != null && b.terms.Contains(mTopic.id)
                             ,null, TranslationManager.GetLang()
                         ).ToList();
                     }
@@ -497,7 +497,7 @@ namespace Calrorio.DataConnection.Presenter
                     {
                         List<Book> selectedBooks = new List<Book>();
                         selectedBooks = DatabaseTables.bookTable.SelectItems<int>(b =>
-                                b.terms.Contains(mGrammar.id)
+                                b.terms != null && b.terms.Contains(mGrammar.id)
                             , null, TranslationManager.GetLang()
                         ).ToList();
                         if (selectedBooks != null && selectedBooks.Count > 0)
@@ -530,7 +530,7 @@ namespace Calrorio.DataConnection.Presenter
                     {
                         List<Book> selectedBooks = new List<Book>();
                         selectedBooks = DatabaseTables.bookTable.SelectItems<int>(b =>
-                                b.terms.Contains(mTag.id)
+                                b.terms != null && b.terms.Contains(mTag.id)
                             , null, TranslationManager.GetLang()
                         ).ToList();
                         if (selectedBooks != null && selectedBooks.Count > 0)

@@ -146,7 +146,7 @@ namespace Calrorio.DataConnection.Presenter
                 // Levels are sorted by title, so with several matching level terms the first by
                 // title wins and the loop stops there.
                 Term[] allLevels = DatabaseTables.termTable.SelectItems<string>(t => t.taxonomyId == levelTaxonomyId.value, o => o.title, TranslationManager.GetLang());
-                if (mBook.terms.Length != 0) {
+                if (mBook.terms != null && mBook.terms.Length != 0) {
                     foreach (Term term in allLevels) {
                         if (mBook.terms.Contains(term.id) && levelColors.ContainsKey(term.title)) {
                             result.levelColor = levelColors[term.title];
@@ -171,7 +171,7 @@ namespace Calrorio.DataConnection.Presenter
             Debug.Log("[BookDetails Query] selected taxonomies: " + string.Join(", ", taxonomies.ToList()));
 
             var map = new Dictionary<string, List<string>>();
-            foreach (var termId in mBook.terms)
+            foreach (var termId in mBook.terms ?? Array.Empty<string>())
             {
                 var t = DatabaseTables.termTable.GetById(termId);
                 if (t == null) continue;
