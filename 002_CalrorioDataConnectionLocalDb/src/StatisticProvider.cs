@@ -334,6 +334,14 @@ namespace Calrorio.DataConnection.LocalDb
             
             var readToday = lastDateTime == today;
             var readThisWeek = lastWeek == thisWeek;
+            // Today's and this week's totals start from zero when the stored date falls in an
+            // earlier period, so only the new sessions of the current period count.
+            if (!readToday)
+                result.todayReadTime = 0;
+            
+            if (!readThisWeek)
+                result.thisWeekReadTime = 0;
+
             foreach (var data in relevantData)
             {
                 var dataTime = data.startedAt;
@@ -341,29 +349,14 @@ namespace Calrorio.DataConnection.LocalDb
 
                 if (dataTime.Date.Equals(today))
                 {
-                    // A stored total from an earlier day is not today's, so it starts from zero.
-                    if (!readToday)
-                        result.todayReadTime = 0;
-                    readToday = true;
                     result.todayReadTime += data.duration;
                 }
 
                 if (StartOfWeek(dataTime).Equals(thisWeek))
                 {
-                    if (!readThisWeek)
-                        result.thisWeekReadTime = 0;
-                    readThisWeek = true;
                     result.thisWeekReadTime += data.duration;
                 }
             }
-
-            // Today's and this week's totals reset when neither the stored date nor any new
-            // session falls in the current period.
-            if (!readToday)
-                result.todayReadTime = 0;
-            
-            if (!readThisWeek)
-                result.thisWeekReadTime = 0;
 
             var dayCount = (today - lastDateTime.Date).TotalDays;
             // When the stored date is today, the streak grows once, and only when today's total
