@@ -28,6 +28,14 @@ namespace Calrorio.Tests
             DatabaseTables.Initialize();
         }
 
+        void CacheTheCatalogueOnDisk()
+        {
+            using var server = new Loopback(Catalogue);
+            Start(server);
+            Pump(() => DatabaseTables.bookTable.GetAll().Length == 2 && DatabaseTables.popularBooksTable.GetItems().Length == 1);
+            DatabaseTables.SaveToDisk();
+        }
+
         public override void Dispose()
         {
             Environment.SetEnvironmentVariable("CALRORIO_API_BASE", null);
@@ -38,12 +46,7 @@ namespace Calrorio.Tests
         [Fact]
         public void TablesRefreshFromServerAndComeBackFromDiskOffline()
         {
-            using (var server = new Loopback(Catalogue))
-            {
-                Start(server);
-                Pump(() => DatabaseTables.bookTable.GetAll().Length == 2 && DatabaseTables.popularBooksTable.GetItems().Length == 1);
-                DatabaseTables.SaveToDisk();
-            }
+            CacheTheCatalogueOnDisk();
 
             Process.Online(false);
             Start(null);
@@ -57,12 +60,7 @@ namespace Calrorio.Tests
         [Fact]
         public void ADownloadThatFailedIsTriedAgainOnTheNextRefresh()
         {
-            using (var server = new Loopback(Catalogue))
-            {
-                Start(server);
-                Pump(() => DatabaseTables.bookTable.GetAll().Length == 2);
-                DatabaseTables.SaveToDisk();
-            }
+            CacheTheCatalogueOnDisk();
 
             int downloads = 0;
             using var newer = new Loopback(r => r.Path.EndsWith("latestUpdate") ? (200, "{\"result\":\"2026-03-01T00:00:00\"}")
